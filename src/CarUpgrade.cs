@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class CarUpgrade : MonoBehaviour
+{
+	public Camera cam3d;
+
+	public Transform carPivot;
+
+	public CarUpgrade()
+	{
+	}
+}

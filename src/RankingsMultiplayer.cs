@@ -1,0 +1,38 @@
+using UnityEngine;
+using TRN2;
+
+public class RankingsMultiplayer : MonoBehaviour {
+	
+	[System.Serializable]
+	public class Player {
+		public BravoText 		name;
+		public BravoText 		score;
+		public GameObject		image;
+	}	
+	public Player[]				players;
+	
+	public void Set(int _playerIdx, string _name, int _score, string _imageURL) {
+		players[_playerIdx].name.SetText(_name);
+		players[_playerIdx].score.SetText(_score);
+
+		if(_imageURL != string.Empty)
+			Blackboard.Instance.StartCoroutine(TRN2Utils.LoadImage(_imageURL, players[_playerIdx].image));
+	}
+
+	public void Set(TRN2.Match _m) {
+		for(int i = 0; i < 2; i++) {
+			int idx = i;
+			_m.GetPlayer(idx).user.GetFacebookData((facebookData)=> {
+				if(facebookData != null) {
+					Set(idx, facebookData.name, _m.GetPlayer(idx).score, facebookData.pictureURL);
+				} else {
+					_m.GetPlayer(idx).user.GetUserName((userName) => {
+						Set(idx, userName, _m.GetPlayer(idx).score, string.Empty);
+					});
+				}
+			});
+		}
+		
+		gameObject.SetActive(true);
+	}
+}

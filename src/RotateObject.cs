@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class RotateObject : MonoBehaviour 
+{
+	// Update is called once per frame
+	void Update () 
+    {
+	    transform.Rotate(Vector3.forward, Time.deltaTime * 300);
+	}
+}

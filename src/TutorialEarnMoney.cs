@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class TutorialEarnMoney : TutorialBosses2 
+{
+    protected override bool ShouldPlay()
+    {
+        return false;
+    }
+        
+	protected override void Begin()
+	{
+		TRN2Utils.DoOnNextFrame(this, delegate()
+		{
+			WaitCareerClick(delegate(int idx, Transform t){
+				WaitAnyRaceClick();
+			});
+		});
+	}
+}
