@@ -64,7 +64,7 @@ public class Display : MonoBehaviour
     {        
         // =====================================
         // initialize markers
-        if ( Blackboard.Instance.raceConfig.gameMode == RaceConfig.GameMode.SinglePlayer )
+        if ( Blackboard.Instance.raceConfig.gameMode != Blackboard.GameMode.VsAsynch )
         {
             // position markers
             positionMarkers = new CarMarker[3];

@@ -1,5 +1,5 @@
 using UnityEngine;
-using FSM;
+using State = FSM.State;
 
 [System.Serializable]
 public abstract class MainMenuState : State

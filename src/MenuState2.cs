@@ -239,7 +239,7 @@ public class MenuState2 : MonoBehaviour
 		};
 		TRN2PopUp.OnPopUpDismissed onNo = () => {};
 
-		var c = CharacterPopUp.Character.Normal;
+		var c = CharacterPopUp.Character.Mechanic;
 		var t = "SURE_TO_DELETE_MATCH";
 
 		CharacterPopUp.ShowCharacterPopUpOKCancel(c, t, "MNU_BTN_OK", "OPTION_CANCEL", onYes, onNo);	

@@ -305,7 +305,7 @@ public class RaceState : MonoBehaviour
 								                	fsm.ChangeState(stateCountdown);
 			                                    
 			                                    },
-			                                    LocalizationManager.DefaultTag.General);
+			                                    (int)LocalizationManager.DefaultTag.General);
 			            }
 			            else
 			            {
@@ -853,7 +853,7 @@ public class RaceState : MonoBehaviour
         
         TRN2Utils.DoOnNextFrame(this, delegate() { 
             display.SetTarget(carUser.transform);
-            display.raceCamera.Step(1.0f);
+            display.raceCamera.Step(1.0f, display.raceCamera.camFilter, display.raceCamera.camFilterPos);
             display.SetControl(Blackboard.Instance.saveGame.gameConfig.controlType);
             display.SetWheel(Blackboard.Instance.saveGame.gameConfig.wheelPosition, Blackboard.Instance.saveGame.gameConfig.wheelSize);
         });
@@ -1441,7 +1441,7 @@ public class RaceState : MonoBehaviour
 					                    {
 								        	SceneLoader.LoadScene("main_menu");
 					                    },
-					                    LocalizationManager.DefaultTag.General);
+					                    (int)LocalizationManager.DefaultTag.General);
 				}
 		        else if(Blackboard.Instance.raceConfig.careerSettings.tierItem == TierNode.ItemType.DailyRace 
 		            && (Blackboard.Instance.saveGame.careerProgression.dailyRacesInfo.dailyRaceIndex >= 3))

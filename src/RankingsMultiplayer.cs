@@ -19,7 +19,7 @@ public class RankingsMultiplayer : MonoBehaviour {
 			Blackboard.Instance.StartCoroutine(TRN2Utils.LoadImage(_imageURL, players[_playerIdx].image));
 	}
 
-	public void Set(TRN2.Match _m) {
+	public void Set(Match _m) {
 		for(int i = 0; i < 2; i++) {
 			int idx = i;
 			_m.GetPlayer(idx).user.GetFacebookData((facebookData)=> {

@@ -180,11 +180,11 @@ public class Splash : MonoBehaviour {
     });
     fader.Fade(Fader.FadeType.FadeIn, 1);
     fader.onFadeFinish += (Fader.FadeType fType)=>{
-      if(Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == SaveGame.MainTutorialState.GetFirstCar){
+      if(Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == SaveGame.TutorialInfo.MaintutorialState.Start){
         Blackboard.Instance.raceConfig.circuitIdx = 4;
         Blackboard.Instance.raceConfig.nLaps = 8;
         Blackboard.Instance.raceConfig.nCars = 1;
-        Blackboard.Instance.raceConfig.gameMode = Blackboard.GameMode.Championship;
+        Blackboard.Instance.raceConfig.gameMode = Blackboard.GameMode.Career;
         Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings = false;
 
         SceneLoader.LoadScene("track_F1_03", false, null);

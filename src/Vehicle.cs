@@ -86,7 +86,7 @@ public class Vehicle : IVehicle
 	private float wheelFLRotation, wheelFRRotation;
 	private float dragForce;
 
-	WheelHit wheelHit;
+	RaycastHit wheelHit;
 	Vector3 forceOnJumps;
 
 	[HideInInspector]

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+// Plays Unity's part: loads the scenes the game asks for, steps the frame loop and stands for the touch screen.
+public static class Host
+{
+	public const float frameTime = 1f / 30f;
+
+	public static string pendingScene;
+	public static string missingScene;
+	static bool started;
+
+	public static void Start(string _scene)
+	{
+		if (!started)
+		{
+			started = true;
+			Engine.onLoadLevel += (string _name) => pendingScene = _name;
+			Scenes.RegisterPrefabs();
+		}
+		Application.LoadLevel(_scene);
+		LoadPending();
+	}
+
+	static void LoadPending()
+	{
+		while (pendingScene != null)
+		{
+			string name = pendingScene;
+			pendingScene = null;
+			Engine.UnloadScene();
+			if (!Scenes.Build(name))
+				missingScene = name;
+		}
+	}
+
+	public static void Frame()
+	{
+		Engine.Step(frameTime);
+		LoadPending();
+	}
+
+	public static void Wait(float _seconds)
+	{
+		for (float t = 0; t < _seconds && missingScene == null && !Engine.quitRequested; t += frameTime)
+			Frame();
+	}
+
+	public static UIControl FindControl(string _name)
+	{
+		UIControl found = null;
+		foreach (UIControl c in UnityEngine.Object.FindObjectsOfType<UIControl>())
+			if (c.name == _name && c.gameObject.activeInHierarchy && (found == null || c is BoundingBoxButton))
+				found = c;
+		return found;
+	}
+
+	// The camera that shows a control: the nearest one in front of which it lies, those with an InputManager first.
+	public static Camera CameraFor(GameObject _go)
+	{
+		Camera best = null;
+		foreach (Camera cam in UnityEngine.Object.FindObjectsOfType<Camera>())
+		{
+			if (!cam.enabled || (cam.cullingMask & (1 << _go.layer)) == 0)
+				continue;
+			Vector3 p = cam.WorldToViewportPoint(_go.transform.position);
+			if (p.z <= 0 || p.x < 0 || p.x > 1 || p.y < 0 || p.y > 1)
+				continue;
+			if (best == null || (cam.GetComponent<InputManager>() != null && best.GetComponent<InputManager>() == null))
+				best = cam;
+		}
+		return best;
+	}
+
+	public static Vector2 ScreenPosition(GameObject _go)
+	{
+		Camera cam = CameraFor(_go);
+		Collider col = _go.GetComponent<Collider>();
+		Vector3 world = col != null ? col.bounds.center : _go.transform.position;
+		return cam != null ? (Vector2)cam.WorldToScreenPoint(world) : new Vector2(-1, -1);
+	}
+
+	public static bool Touch(string _name)
+	{
+		UIControl control = FindControl(_name);
+		if (control == null)
+			return false;
+		Drag(ScreenPosition(control.gameObject), Vector2.zero);
+		return true;
+	}
+
+	// A finger put down at a point, moved by a distance over a few frames and lifted.
+	public static void Drag(Vector2 _from, Vector2 _by)
+	{
+		Input.SetTouches(new Touch { fingerId = 0, position = _from, phase = TouchPhase.Began });
+		Frame();
+		for (int i = 1; i <= 3 && _by != Vector2.zero; i++)
+		{
+			Input.SetTouches(new Touch { fingerId = 0, position = _from + _by * (i / 3f), deltaPosition = _by / 3f, phase = TouchPhase.Moved });
+			Frame();
+		}
+		Input.SetTouches(new Touch { fingerId = 0, position = _from + _by, phase = TouchPhase.Ended });
+		Frame();
+		Input.SetTouches();
+		Frame();
+	}
+
+	public static void Key(KeyCode _key)
+	{
+		Input.SetKeyDown(_key);
+		Frame();
+	}
+
+	// What is on screen: the scene, the pop-ups, the texts and the buttons that are active.
+	public static string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.Append("[scene ").Append(Application.loadedLevelName).Append("]");
+		IEnumerable<string> popUps = UnityEngine.Object.FindObjectsOfType<TRN2PopUp>().Where(p => p.gameObject.activeInHierarchy).Select(p => p.GetType().Name);
+		if (popUps.Any())
+			sb.Append("\n  pop-ups: ").Append(string.Join(", ", popUps));
+		IEnumerable<string> texts = UnityEngine.Object.FindObjectsOfType<BravoText>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.GetText())).Select(t => "\"" + t.GetText() + "\"");
+		if (texts.Any())
+			sb.Append("\n  texts: ").Append(string.Join(" ", texts));
+		IEnumerable<string> buttons = UnityEngine.Object.FindObjectsOfType<BoundingBoxButton>().Where(b => b.gameObject.activeInHierarchy && b.enabled).Select(b => b.name).Distinct();
+		if (buttons.Any())
+			sb.Append("\n  buttons: ").Append(string.Join(", ", buttons));
+		return sb.ToString();
+	}
+}

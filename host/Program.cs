@@ -1,0 +1,80 @@
+using System;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+// The start: `dotnet run --project host [-- SCENE] [--data DIR] [--script FILE]`, then commands on standard input
+// (or from the script): touch NAME, drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit.
+public static class Program
+{
+	public static int Main(string[] _args)
+	{
+		string scene = "splash";
+		TextReader input = Console.In;
+		for (int i = 0; i < _args.Length; i++)
+		{
+			if (_args[i] == "--data")
+				Application.persistentDataPath = _args[++i];
+			else if (_args[i] == "--script")
+				input = File.OpenText(_args[++i]);
+			else
+				scene = _args[i];
+		}
+		Host.Start(scene);
+		string shown = null;
+		while (true)
+		{
+			Host.Frame();
+			string screen = Host.Screen();
+			if (screen != shown)
+				Console.WriteLine(shown = screen);
+			if (Host.missingScene != null)
+			{
+				Console.WriteLine("scene \"" + Host.missingScene + "\" has no builder yet: the host stops");
+				return 1;
+			}
+			if (Engine.quitRequested)
+				return 0;
+			string line = input.ReadLine();
+			if (line == null || line.Trim() == "quit")
+				return 0;
+			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0)
+				continue;
+			switch (words[0])
+			{
+				case "touch":
+					if (!Host.Touch(words[1]))
+						Console.WriteLine("no active control named " + words[1]);
+					break;
+				case "drag":
+					UIControl control = Host.FindControl(words[1]);
+					if (control == null)
+						Console.WriteLine("no active control named " + words[1]);
+					else
+						Host.Drag(Host.ScreenPosition(control.gameObject), new Vector2(Number(words[2]), Number(words[3])));
+					break;
+				case "key":
+					Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					break;
+				case "wait":
+					Host.Wait(Number(words[1]));
+					break;
+				case "scene":
+					Host.Start(words[1]);
+					break;
+				case "screen":
+					shown = null;
+					break;
+				default:
+					Console.WriteLine("commands: touch NAME, drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit");
+					break;
+			}
+		}
+	}
+
+	static float Number(string _word)
+	{
+		return float.Parse(_word, CultureInfo.InvariantCulture);
+	}
+}

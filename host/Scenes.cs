@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// The scenes and prefabs of the game as the host builds them: each a few root objects with their components;
+// everything else is filled by SceneFiller. Only the values that a scene alone holds are written here.
+public static partial class Scenes
+{
+	static Dictionary<string, Action> builders = new Dictionary<string, Action>() {
+		{ "splash", Splash },
+	};
+
+	public static bool Build(string _name)
+	{
+		Action build;
+		if (!builders.TryGetValue(_name, out build))
+			return false;
+		build();
+		return true;
+	}
+
+	public static void RegisterPrefabs()
+	{
+		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
+	}
+
+	// The camera that shows the 2D interface and hands its touches to the game.
+	static Camera UICamera(string _name)
+	{
+		GameObject go = SceneFiller.Create(_name, typeof(Camera), typeof(InputManager));
+		return go.GetComponent<Camera>();
+	}
+
+	// Blackboard lives across scenes; a scene started directly gets it as the splash would have left it.
+	static void EnsureBlackboard()
+	{
+		if (UnityEngine.Object.FindObjectOfType<Blackboard>() == null)
+			SceneFiller.Create("Blackboard", typeof(Blackboard));
+	}
+
+	static void Splash()
+	{
+		EnsureBlackboard();
+		UICamera("UICamera");
+		SceneFiller.values["Splash.length"] = 1f;
+		SceneFiller.Create("Splash", typeof(Splash));
+	}
+
+	static GameObject CharacterPopUpPrefab()
+	{
+		SceneFiller.kinds["CharacterPopUp.nodes"] = new[] { typeof(CharacterPopUpMenuOK), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpMenu3Options),
+			typeof(TutorialPopUp), typeof(FuelPopUp), typeof(CharacterPopUpBossIntro), typeof(PartArrivedPopUp), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpSpec) };
+		SceneFiller.counts["CharacterPopUp.nodes"] = 9;
+		return SceneFiller.Prefab("CharacterPopUp", typeof(Camera), typeof(InputManager), typeof(CharacterPopUp));
+	}
+}

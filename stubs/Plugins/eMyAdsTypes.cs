@@ -1,0 +1,4 @@
+// Stand-in for the ads wrapper's ad kinds.
+public enum eMyAdsTypes {
+	INTERSTITIAL
+}

@@ -1,0 +1,13 @@
+// Stand-in for the Unity engine's Collision: the other side of a contact, passed to OnCollisionEnter/Exit.
+using System;
+
+namespace UnityEngine {
+	public class Collision {
+		public Vector3 relativeVelocity;
+		public Collider collider;
+
+		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
+		public GameObject gameObject { get { return collider.gameObject; } }
+		public Transform transform { get { return collider.transform; } }
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine's Color: RGBA floats with Unity's named colours and blending operators.
+using System;
+
+namespace UnityEngine {
+	[Serializable]
+	public struct Color {
+		public float r, g, b, a;
+
+		public Color(float _r, float _g, float _b, float _a) { r = _r; g = _g; b = _b; a = _a; }
+		public Color(float _r, float _g, float _b) { r = _r; g = _g; b = _b; a = 1f; }
+
+		public static Color red { get { return new Color(1f, 0f, 0f); } }
+		public static Color green { get { return new Color(0f, 1f, 0f); } }
+		public static Color blue { get { return new Color(0f, 0f, 1f); } }
+		public static Color white { get { return new Color(1f, 1f, 1f); } }
+		public static Color black { get { return new Color(0f, 0f, 0f); } }
+		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f); } }
+		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
+		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
+
+		public static Color Lerp(Color _a, Color _b, float _t) {
+			_t = Mathf.Clamp01(_t);
+			return new Color(_a.r + (_b.r - _a.r) * _t, _a.g + (_b.g - _a.g) * _t, _a.b + (_b.b - _a.b) * _t, _a.a + (_b.a - _a.a) * _t);
+		}
+
+		public static Color operator +(Color _x, Color _y) { return new Color(_x.r + _y.r, _x.g + _y.g, _x.b + _y.b, _x.a + _y.a); }
+		public static Color operator -(Color _x, Color _y) { return new Color(_x.r - _y.r, _x.g - _y.g, _x.b - _y.b, _x.a - _y.a); }
+		public static Color operator *(Color _x, Color _y) { return new Color(_x.r * _y.r, _x.g * _y.g, _x.b * _y.b, _x.a * _y.a); }
+		public static Color operator *(Color _x, float _f) { return new Color(_x.r * _f, _x.g * _f, _x.b * _f, _x.a * _f); }
+		public static Color operator *(float _f, Color _x) { return _x * _f; }
+		public static bool operator ==(Color _x, Color _y) { return _x.r == _y.r && _x.g == _y.g && _x.b == _y.b && _x.a == _y.a; }
+		public static bool operator !=(Color _x, Color _y) { return !(_x == _y); }
+
+		public override bool Equals(object _other) { return _other is Color && this == (Color)_other; }
+		public override int GetHashCode() { return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1); }
+		public override string ToString() {
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+		}
+	}
+}

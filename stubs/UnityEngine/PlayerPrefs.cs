@@ -1,0 +1,78 @@
+// Stand-in for the Unity engine's PlayerPrefs: small keyed values kept in playerprefs.json under Application.persistentDataPath (written at each change).
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace UnityEngine {
+	public static class PlayerPrefs {
+		class Store {
+			public Dictionary<string, int> ints = new Dictionary<string, int>();
+			public Dictionary<string, float> floats = new Dictionary<string, float>();
+			public Dictionary<string, string> strings = new Dictionary<string, string>();
+		}
+
+		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
+		static Store store;
+		static string storePath;
+
+		// Read again whenever the data folder changes (a test may point it elsewhere).
+		static Store Data {
+			get {
+				string path = Path.Combine(Application.persistentDataPath, "playerprefs.json");
+				if (store == null || path != storePath) {
+					storePath = path;
+					store = File.Exists(path) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(path), options) : new Store();
+				}
+				return store;
+			}
+		}
+
+		public static int GetInt(string _key, int _default = 0) {
+			int v;
+			return Data.ints.TryGetValue(_key, out v) ? v : _default;
+		}
+
+		public static float GetFloat(string _key, float _default = 0f) {
+			float v;
+			return Data.floats.TryGetValue(_key, out v) ? v : _default;
+		}
+
+		public static string GetString(string _key, string _default = "") {
+			string v;
+			return Data.strings.TryGetValue(_key, out v) ? v : _default;
+		}
+
+		public static void SetInt(string _key, int _value) {
+			Data.ints[_key] = _value;
+			Save();
+		}
+
+		public static void SetFloat(string _key, float _value) {
+			Data.floats[_key] = _value;
+			Save();
+		}
+
+		public static void SetString(string _key, string _value) {
+			Data.strings[_key] = _value;
+			Save();
+		}
+
+		public static bool HasKey(string _key) { return Data.ints.ContainsKey(_key) || Data.floats.ContainsKey(_key) || Data.strings.ContainsKey(_key); }
+
+		public static void DeleteKey(string _key) {
+			Data.ints.Remove(_key);
+			Data.floats.Remove(_key);
+			Data.strings.Remove(_key);
+			Save();
+		}
+
+		public static void DeleteAll() {
+			Data.ints.Clear();
+			Data.floats.Clear();
+			Data.strings.Clear();
+			Save();
+		}
+
+		public static void Save() { File.WriteAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"), JsonSerializer.Serialize(Data, options)); }
+	}
+}

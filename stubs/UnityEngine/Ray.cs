@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine's Ray: an origin and a normalized direction.
+using System;
+
+namespace UnityEngine {
+	public struct Ray {
+		Vector3 m_Origin, m_Direction;
+
+		public Ray(Vector3 _origin, Vector3 _direction) {
+			m_Origin = _origin;
+			m_Direction = _direction.normalized;
+		}
+
+		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
+		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
+
+		public Vector3 GetPoint(float _distance) { return m_Origin + m_Direction * _distance; }
+
+		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine's RaycastHit: what a physics ray hit.
+using System;
+
+namespace UnityEngine {
+	public struct RaycastHit {
+		public Vector3 point;
+		public Vector3 normal;
+		public float distance;
+		public Collider collider;
+
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
+	}
+}

@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine's Renderer: keeps its switch and materials (material gives the renderer its own copy, as in Unity); draws nothing.
+namespace UnityEngine {
+	public class Renderer : Component {
+		public bool enabled = true;
+		public Material sharedMaterial = new Material(Shader.Find("Diffuse"));
+
+		bool ownMaterial;
+
+		public Material material {
+			get {
+				if (!ownMaterial && sharedMaterial != null) {
+					sharedMaterial = new Material(sharedMaterial);
+					ownMaterial = true;
+				}
+				return sharedMaterial;
+			}
+			set {
+				sharedMaterial = value;
+				ownMaterial = true;
+			}
+		}
+
+		public Material[] sharedMaterials { get { return new Material[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
+		public Material[] materials { get { return new Material[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
+
+		// Without meshes: a unit box around the object, scaled as it is.
+		public Bounds bounds {
+			get {
+				Vector3 s = transform.lossyScale;
+				return new Bounds(transform.position, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
+			}
+		}
+	}
+}

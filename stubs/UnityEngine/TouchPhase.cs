@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine's TouchPhase: what a finger did this frame.
+namespace UnityEngine {
+	public enum TouchPhase {
+		Began,
+		Moved,
+		Stationary,
+		Ended,
+		Canceled
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine's WaitForSeconds: a coroutine waits this long in scaled game time.
+namespace UnityEngine {
+	public sealed class WaitForSeconds : YieldInstruction {
+		internal float seconds;
+
+		public WaitForSeconds(float _seconds) { seconds = _seconds; }
+	}
+}
