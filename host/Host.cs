@@ -9,6 +9,7 @@ public static class Host
 {
 	public const float frameTime = 1f / 30f;
 
+	public static Action onFrame;
 	public static string pendingScene;
 	public static string missingScene;
 	static bool started;
@@ -41,6 +42,8 @@ public static class Host
 	{
 		Engine.Step(frameTime);
 		LoadPending();
+		if (onFrame != null)
+			onFrame();
 	}
 
 	public static void Wait(float _seconds)

@@ -20,14 +20,16 @@ public static class Program
 			else
 				scene = _args[i];
 		}
-		Host.Start(scene);
 		string shown = null;
-		while (true)
-		{
-			Host.Frame();
+		Host.onFrame = () => {
 			string screen = Host.Screen();
 			if (screen != shown)
 				Console.WriteLine(shown = screen);
+		};
+		Host.Start(scene);
+		while (true)
+		{
+			Host.Frame();
 			if (Host.missingScene != null)
 			{
 				Console.WriteLine("scene \"" + Host.missingScene + "\" has no builder yet: the host stops");

@@ -8,20 +8,31 @@ public static partial class Scenes
 {
 	static Dictionary<string, Action> builders = new Dictionary<string, Action>() {
 		{ "splash", Splash },
+		{ "main_menu", MainMenu },
+		{ "classic_menu", ClassicMenu },
 	};
 
 	public static bool Build(string _name)
 	{
 		Action build;
-		if (!builders.TryGetValue(_name, out build))
+		if (builders.TryGetValue(_name, out build))
+			build();
+		else if (_name.StartsWith("track_"))
+			Track(_name);
+		else
 			return false;
-		build();
 		return true;
 	}
 
 	public static void RegisterPrefabs()
 	{
 		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
+		Resources.Register("popups/InfoPopUp", PopUp("InfoPopUp", typeof(InfoPopUp)));
+		Resources.Register("popups/LoadingPopUp", PopUp("LoadingPopUp", typeof(LoadingPopUp)));
+		Resources.Register("popups/MiniLoadingPopUp", PopUp("MiniLoadingPopUp", typeof(LoadingPopUp)));
+		MainMenuPrefabs();
+		TrackPrefabs();
+		ClassicMenuPrefabs();
 	}
 
 	// The camera that shows the 2D interface and hands its touches to the game.
@@ -46,11 +57,21 @@ public static partial class Scenes
 		SceneFiller.Create("Splash", typeof(Splash));
 	}
 
+	// A pop-up comes with its own camera, whose InputManager takes the touches while it is shown.
+	static GameObject PopUp(string _name, params Type[] _components)
+	{
+		Type[] all = new Type[_components.Length + 2];
+		all[0] = typeof(Camera);
+		all[1] = typeof(InputManager);
+		_components.CopyTo(all, 2);
+		return SceneFiller.Prefab(_name, all);
+	}
+
 	static GameObject CharacterPopUpPrefab()
 	{
 		SceneFiller.kinds["CharacterPopUp.nodes"] = new[] { typeof(CharacterPopUpMenuOK), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpMenu3Options),
 			typeof(TutorialPopUp), typeof(FuelPopUp), typeof(CharacterPopUpBossIntro), typeof(PartArrivedPopUp), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpSpec) };
 		SceneFiller.counts["CharacterPopUp.nodes"] = 9;
-		return SceneFiller.Prefab("CharacterPopUp", typeof(Camera), typeof(InputManager), typeof(CharacterPopUp));
+		return PopUp("CharacterPopUp", typeof(CharacterPopUp));
 	}
 }

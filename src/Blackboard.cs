@@ -3,68 +3,57 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-public class Blackboard : MonoBehaviour
-{
-	public enum ScenarioType
-	{
+public class Blackboard : MonoBehaviour {
+	public enum ScenarioType {
 		F1,
 		DIRT,
 		WATER
 	}
 
-	public enum GameMode
-	{
+	public enum GameMode {
 		Career,
 		Championship,
 		TimeTrial,
 		VsAsynch
 	}
 
-	public enum StageState
-	{
+	public enum StageState {
 		Locked,
 		Unlocked
 	}
 
-	public enum Team
-	{
+	public enum Team {
 		Red,
 		Blue,
 		Green,
 		Yellow
 	}
 
-	public class AssynchMatchInfo
-	{
+	public class AssynchMatchInfo {
 		public Match match;
 		public User user;
 	}
 
 	[Serializable]
-	public class RaceConfig
-	{
+	public class RaceConfig {
 		[Serializable]
-		public class CPUSettings
-		{
+		public class CPUSettings {
 			public float speed;
 			public float accel;
 			public float stiffness;
 			public string name;
 			public Dictionary<string, int> carConfig;
 
-			public CPUSettings()
-			{
+			public CPUSettings() {
 			}
 
-			public CPUSettings(float _speed, float _accel, float _stiffness)
-			{
+			public CPUSettings(float _speed, float _accel, float _stiffness) {
 				speed = _speed;
 				accel = _accel;
 				stiffness = _stiffness;
 			}
 
-			public bool LessEqual(CPUSettings _other)
-			{
+			public bool LessEqual(CPUSettings _other) {
 				return (speed <= _other.speed || Mathf.Approximately(speed, _other.speed))
 					&& (accel <= _other.accel || Mathf.Approximately(accel, _other.accel))
 					&& (stiffness <= _other.stiffness || Mathf.Approximately(stiffness, _other.stiffness));
@@ -72,15 +61,13 @@ public class Blackboard : MonoBehaviour
 		}
 
 		[Serializable]
-		public class CareerSettings
-		{
+		public class CareerSettings {
 			public bool ignoreCareerSettings = true;
 			public int tier;
 			public TierNode.ItemType tierItem;
 			public int raceIdx;
 
-			public void Set(int _tier, TierNode.ItemType _tierItem, int _raceIdx)
-			{
+			public void Set(int _tier, TierNode.ItemType _tierItem, int _raceIdx) {
 				ignoreCareerSettings = false;
 				tier = _tier;
 				tierItem = _tierItem;
@@ -89,16 +76,14 @@ public class Blackboard : MonoBehaviour
 		}
 
 		[Serializable]
-		public class HandicapSettings
-		{
+		public class HandicapSettings {
 			public int targetCPU;
 			public float handicapOffset;
 			public float hardPathOffset;
 			public float minHandicap = -0.3f;
 			public float maxHandicap = 0.3f;
 
-			public HandicapSettings()
-			{
+			public HandicapSettings() {
 			}
 		}
 
@@ -127,8 +112,7 @@ public class Blackboard : MonoBehaviour
 			}
 		}
 
-		public void Set(int _circuitIdx, bool _mirror, int _nLaps, int _nCars, GameMode _gameMode)
-		{
+		public void Set(int _circuitIdx, bool _mirror, int _nLaps, int _nCars, GameMode _gameMode) {
 			circuitIdx = _circuitIdx;
 			mirror = _mirror;
 			nLaps = _nLaps;
@@ -160,8 +144,7 @@ public class Blackboard : MonoBehaviour
 
 	int sessions;
 
-	void Awake()
-	{
+	void Awake() {
 		if (Instance != null && Instance != this) {
 			Destroy(gameObject);
 			return;
@@ -171,15 +154,13 @@ public class Blackboard : MonoBehaviour
 		Load();
 	}
 
-	void OnDestroy()
-	{
+	void OnDestroy() {
 		if (Instance == this) {
 			Instance = null;
 		}
 	}
 
-	public void Load()
-	{
+	public void Load() {
 		saveGame = DataStore.Load<SaveGame>(DataStore.persistentDataPath + "/savegame.json");
 		if (saveGame == null) {
 			saveGame = new SaveGame();
@@ -199,8 +180,7 @@ public class Blackboard : MonoBehaviour
 	}
 
 	// The copy that Splash saved in the data folder wins over the one shipped in Resources.
-	T LoadData<T>(string _name) where T : class
-	{
+	T LoadData<T>(string _name) where T : class {
 		T data = DataStore.Load<T>(DataStore.persistentDataPath + "/" + _name + ".json");
 		if (data == null) {
 			data = JsonConvert.DeserializeObject<T>(((TextAsset)Resources.Load(_name)).text);
@@ -208,13 +188,11 @@ public class Blackboard : MonoBehaviour
 		return data;
 	}
 
-	public void Save()
-	{
+	public void Save() {
 		DataStore.Save<SaveGame>(saveGame, DataStore.persistentDataPath + "/savegame.json");
 	}
 
-	public void AskForIntersital()
-	{
+	public void AskForIntersital() {
 		sessions++;
 		if (gameParams.remotelyDisabledAds || saveGame.IapDisabledAds || gameParams.sessionsPerAd <= 0) {
 			return;

@@ -11,7 +11,7 @@ public class CarIA : MonoBehaviour {
 	public Circuit easyCircuit;
 	public Circuit hardCircuit;
 	public Path path = Path.normalMaxVel;
-	// Seconds of the car's speed that it looks ahead on the path.
+	// Look-ahead: the car heads for the point of the path MIN_LOOK_AHEAD + speed * nextPointDist meters ahead of it.
 	public float nextPointDist = 0.45f;
 	public bool controEnabled = true;
 	// Throttle multiplier (CarHandicap).

@@ -1,18 +1,14 @@
 using System;
 
 // The career (Resources/careerDef.json): per tier, for each category (F1, DIRT, WATER in that order) a ladder of race sets and the bosses.
-public class CareerDef
-{
-	public class Circuit
-	{
+public class CareerDef {
+	public class Circuit {
 		public int stage;
 		public bool mirrored;
 	}
 
-	public class LadderRace
-	{
-		public class RaceSet
-		{
+	public class LadderRace {
+		public class RaceSet {
 			public Circuit[] circuits;
 			public Blackboard.RaceConfig.CPUSettings cpuSettings;
 			public int reward;
@@ -22,10 +18,8 @@ public class CareerDef
 		public RaceSet[] races;
 	}
 
-	public class BossRace
-	{
-		public class Race
-		{
+	public class BossRace {
+		public class Race {
 			public Circuit circuit;
 			public Blackboard.RaceConfig.CPUSettings cpuSettings;
 			public int reward;
@@ -35,10 +29,8 @@ public class CareerDef
 		public Race[] races;
 	}
 
-	public class Tier
-	{
-		public class TierRaces
-		{
+	public class Tier {
+		public class TierRaces {
 			public LadderRace ladderRaces;
 			public BossRace bossRaces;
 		}

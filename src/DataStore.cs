@@ -4,20 +4,17 @@ using System.IO;
 using Newtonsoft.Json;
 
 // The game's files in the data folder, as JSON.
-public static class DataStore
-{
+public static class DataStore {
 	public static string persistentDataPath {
 		get { return Application.persistentDataPath; }
 	}
 
-	public static void Save<T>(T _obj, string _path)
-	{
+	public static void Save<T>(T _obj, string _path) {
 		File.WriteAllText(_path, JsonConvert.SerializeObject(_obj, Formatting.Indented));
 	}
 
 	// default(T) when the file is missing or cannot be read.
-	public static T Load<T>(string _path)
-	{
+	public static T Load<T>(string _path) {
 		if (!File.Exists(_path)) {
 			return default(T);
 		}

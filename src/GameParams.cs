@@ -1,10 +1,8 @@
 using System;
 
 // Tunables: shipped in Resources/gameParams.json, updated from the remote tweaks by Splash and kept in the data folder.
-public class GameParams
-{
-	public class InGameRewards
-	{
+public class GameParams {
+	public class InGameRewards {
 		public float nitro = 10f;
 		public float nitroChainMult = 1.5f;
 		public float overtake = 5f;
@@ -47,8 +45,7 @@ public class GameParams
 	public bool useNewMatchMakingMode;
 
 	// Store pack ids are named like the fields that hold their amounts.
-	public int getPackQuantity(string _id)
-	{
+	public int getPackQuantity(string _id) {
 		switch (_id) {
 		case "coinspack0": return coinspack0;
 		case "coinspack1": return coinspack1;

@@ -4,10 +4,8 @@ using Newtonsoft.Json;
 
 // Fuel: up to maxSize units, one unit comes back every rechargingSpeed seconds, also while the game is closed
 // (the meter is kept in the SaveGame with the time its next unit started charging).
-public class GasMeter
-{
-	public enum GasMeterType
-	{
+public class GasMeter {
+	public enum GasMeterType {
 		Normal,
 		Multiplayer
 	}
@@ -19,8 +17,7 @@ public class GasMeter
 	[JsonIgnore] public int maxSize;
 	[JsonIgnore] public float rechargingSpeed;
 
-	public void Set(GasMeterType _type, int _maxSize, float _rechargingSpeed)
-	{
+	public void Set(GasMeterType _type, int _maxSize, float _rechargingSpeed) {
 		type = _type;
 		maxSize = _maxSize;
 		rechargingSpeed = _rechargingSpeed;
@@ -30,13 +27,11 @@ public class GasMeter
 		Recharge();
 	}
 
-	TimeSpan Period()
-	{
+	TimeSpan Period() {
 		return TimeSpan.FromSeconds(Mathf.Max(1f, rechargingSpeed));
 	}
 
-	void Recharge()
-	{
+	void Recharge() {
 		DateTime now = DateTime.Now;
 		if (units >= maxSize) {
 			chargeStart = now.Ticks;
@@ -52,28 +47,24 @@ public class GasMeter
 		chargeStart = units >= maxSize ? now.Ticks : chargeStart + delivered * Period().Ticks;
 	}
 
-	public int GetNumUnits()
-	{
+	public int GetNumUnits() {
 		Recharge();
 		return units;
 	}
 
-	public void Consume()
-	{
+	public void Consume() {
 		Recharge();
 		if (units > 0) {
 			units--;
 		}
 	}
 
-	public void Fill()
-	{
+	public void Fill() {
 		units = maxSize;
 		chargeStart = DateTime.Now.Ticks;
 	}
 
-	public void FillOneUnit()
-	{
+	public void FillOneUnit() {
 		Recharge();
 		if (units < maxSize) {
 			units++;
@@ -81,8 +72,7 @@ public class GasMeter
 		Recharge();
 	}
 
-	public TimeSpan TimeUntilNextDelivery()
-	{
+	public TimeSpan TimeUntilNextDelivery() {
 		Recharge();
 		if (units >= maxSize) {
 			return TimeSpan.Zero;
@@ -90,8 +80,7 @@ public class GasMeter
 		return new DateTime(chargeStart) + Period() - DateTime.Now;
 	}
 
-	public TimeSpan TimeUntilFull()
-	{
+	public TimeSpan TimeUntilFull() {
 		TimeSpan next = TimeUntilNextDelivery();
 		if (units >= maxSize) {
 			return TimeSpan.Zero;
@@ -99,8 +88,7 @@ public class GasMeter
 		return next + TimeSpan.FromTicks(Period().Ticks * (maxSize - units - 1));
 	}
 
-	public int SecondsForFirstDelivery()
-	{
+	public int SecondsForFirstDelivery() {
 		return (int)TimeUntilNextDelivery().TotalSeconds;
 	}
 }

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 
 // Texts by key from Resources/strings_<Language>.json; keys a language lacks show in English, unknown keys show as themselves.
-public class LocalizationManager
-{
-	public enum DefaultTag
-	{
+public class LocalizationManager {
+	public enum DefaultTag {
 		General
 	}
 
@@ -15,8 +13,7 @@ public class LocalizationManager
 
 	Dictionary<string, string> texts = new Dictionary<string, string>();
 
-	public static LocalizationManager getInstance()
-	{
+	public static LocalizationManager getInstance() {
 		if (instance == null) {
 			instance = new LocalizationManager();
 			instance.LoadLanguage(SystemLanguage.English);
@@ -24,8 +21,7 @@ public class LocalizationManager
 		return instance;
 	}
 
-	public void LoadLanguage(SystemLanguage _language)
-	{
+	public void LoadLanguage(SystemLanguage _language) {
 		texts = ReadStrings(SystemLanguage.English);
 		if (_language != SystemLanguage.English) {
 			foreach (KeyValuePair<string, string> text in ReadStrings(_language)) {
@@ -34,8 +30,7 @@ public class LocalizationManager
 		}
 	}
 
-	static Dictionary<string, string> ReadStrings(SystemLanguage _language)
-	{
+	static Dictionary<string, string> ReadStrings(SystemLanguage _language) {
 		TextAsset asset = Resources.Load("strings_" + _language) as TextAsset;
 		if (asset == null) {
 			return new Dictionary<string, string>();
@@ -43,8 +38,7 @@ public class LocalizationManager
 		return JsonConvert.DeserializeObject<Dictionary<string, string>>(asset.text);
 	}
 
-	public string GetText(string _key)
-	{
+	public string GetText(string _key) {
 		string text;
 		if (_key != null && texts.TryGetValue(_key, out text)) {
 			return text;

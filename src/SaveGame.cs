@@ -2,13 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class SaveGame
-{
-	public class TutorialInfo
-	{
+public class SaveGame {
+	public class TutorialInfo {
 		// Start and Controls are the same step: the first race, where TutorialControls starts the countdown instead of RaceState.
-		public enum MaintutorialState
-		{
+		public enum MaintutorialState {
 			Start,
 			Controls = Start,
 			RacingSeries,
@@ -20,24 +17,20 @@ public class SaveGame
 		public MaintutorialState mainTutorialState = MaintutorialState.Start;
 	}
 
-	public class GameConfig
-	{
-		public enum ControlType
-		{
+	public class GameConfig {
+		public enum ControlType {
 			TOUCH,
 			VIRTUAL_WHELL,
 			KEYBOARD,
 			AI
 		}
 
-		public enum WheelPosition
-		{
+		public enum WheelPosition {
 			Left,
 			Right
 		}
 
-		public enum WheelSize
-		{
+		public enum WheelSize {
 			Big,
 			Small
 		}
@@ -50,19 +43,15 @@ public class SaveGame
 		public SystemLanguage language = SystemLanguage.English;
 	}
 
-	public class CareerProgression
-	{
-		public enum Tier
-		{
+	public class CareerProgression {
+		public enum Tier {
 			Tier1,
 			Tier2,
 			Tier3
 		}
 
-		public class TierProgression
-		{
-			public class CategoryProgression
-			{
+		public class TierProgression {
+			public class CategoryProgression {
 				public int raceSeriesStage;
 				public int bossStage;
 			}
@@ -72,8 +61,7 @@ public class SaveGame
 			public CategoryProgression offroadBossStage = new CategoryProgression();
 			public CategoryProgression boatBossStage = new CategoryProgression();
 
-			public CategoryProgression Get(Blackboard.ScenarioType _category)
-			{
+			public CategoryProgression Get(Blackboard.ScenarioType _category) {
 				switch (_category) {
 				case Blackboard.ScenarioType.DIRT: return offroadBossStage;
 				case Blackboard.ScenarioType.WATER: return boatBossStage;
@@ -82,14 +70,12 @@ public class SaveGame
 			}
 		}
 
-		public class DailyRacesInfo
-		{
+		public class DailyRacesInfo {
 			public int dailyRaceIndex;
 			public long dayStart;
 
 			// The next time the daily races restart (gameParams.dailyRacesStartTime, every day).
-			public DateTime GetDateForNextDay()
-			{
+			public DateTime GetDateForNextDay() {
 				GameParams gp = Blackboard.Instance.gameParams;
 				DateTime next = DateTime.Today.AddHours(gp.dailyRacesStartTimeHour).AddMinutes(gp.dailyRacesStartTimeMinutes);
 				if (next <= DateTime.Now) {
@@ -98,8 +84,7 @@ public class SaveGame
 				return next;
 			}
 
-			public int GetRaceIndex()
-			{
+			public int GetRaceIndex() {
 				long currentDayStart = GetDateForNextDay().AddDays(-1).Ticks;
 				if (currentDayStart != dayStart) {
 					dayStart = currentDayStart;
@@ -108,8 +93,7 @@ public class SaveGame
 				return dailyRaceIndex;
 			}
 
-			public void Increase()
-			{
+			public void Increase() {
 				GetRaceIndex();
 				dailyRaceIndex++;
 			}
@@ -119,8 +103,7 @@ public class SaveGame
 		public DailyRacesInfo dailyRacesInfo = new DailyRacesInfo();
 
 		// Tiers are added as the career asks for them; only the first starts unlocked.
-		public TierProgression GetTierProgression(int _tier)
-		{
+		public TierProgression GetTierProgression(int _tier) {
 			while (tiers.Count <= _tier) {
 				TierProgression tp = new TierProgression();
 				tp.locked = tiers.Count > 0;
@@ -129,13 +112,11 @@ public class SaveGame
 			return tiers[_tier];
 		}
 
-		public TierProgression GetTierProgression(Tier _tier)
-		{
+		public TierProgression GetTierProgression(Tier _tier) {
 			return GetTierProgression((int)_tier);
 		}
 
-		public int GetHighestTier()
-		{
+		public int GetHighestTier() {
 			int highest = 0;
 			for (int i = 0; i < tiers.Count; i++) {
 				if (!tiers[i].locked) {
@@ -146,13 +127,11 @@ public class SaveGame
 		}
 	}
 
-	public class SelectedPart
-	{
+	public class SelectedPart {
 		public Dictionary<string, Dictionary<string, int>> parts = new Dictionary<string, Dictionary<string, int>>();
 
 		// Every attribute of the category, 0 (the default part) unless chosen.
-		public Dictionary<string, int> GetParts(Blackboard.ScenarioType _category)
-		{
+		public Dictionary<string, int> GetParts(Blackboard.ScenarioType _category) {
 			string key = VehicleSpecs.CategoryToStr(_category);
 			Dictionary<string, int> p;
 			if (!parts.TryGetValue(key, out p)) {
@@ -167,38 +146,31 @@ public class SaveGame
 			return p;
 		}
 
-		public int Get(Blackboard.ScenarioType _category, string _part)
-		{
+		public int Get(Blackboard.ScenarioType _category, string _part) {
 			return GetParts(_category)[_part];
 		}
 
-		public void Set(Blackboard.ScenarioType _category, string _part, int _idx)
-		{
+		public void Set(Blackboard.ScenarioType _category, string _part, int _idx) {
 			GetParts(_category)[_part] = _idx;
 		}
 	}
 
-	public class VehiclePartsStatus
-	{
-		public class Status
-		{
+	public class VehiclePartsStatus {
+		public class Status {
 			public int level;
 			public long deliveryDate;
 
-			public bool IsBeingDelivered()
-			{
+			public bool IsBeingDelivered() {
 				return deliveryDate != 0 && DateTime.Now.Ticks < deliveryDate;
 			}
 
 			// The level in use: one being delivered does not count yet.
-			public int GetLevel()
-			{
+			public int GetLevel() {
 				return IsBeingDelivered() ? level - 1 : level;
 			}
 		}
 
-		public class DeliveryInfo
-		{
+		public class DeliveryInfo {
 			public string category;
 			public string carPart;
 			public string carPartIdx;
@@ -208,8 +180,7 @@ public class SaveGame
 		// category -> part -> index -> status; the default part (index 0) is owned from the start.
 		public Dictionary<string, Dictionary<string, Dictionary<int, Status>>> statuses = new Dictionary<string, Dictionary<string, Dictionary<int, Status>>>();
 
-		public Status Get(string _category, string _part, int _idx)
-		{
+		public Status Get(string _category, string _part, int _idx) {
 			Dictionary<string, Dictionary<int, Status>> category;
 			if (!statuses.TryGetValue(_category, out category)) {
 				category = new Dictionary<string, Dictionary<int, Status>>();
@@ -229,14 +200,12 @@ public class SaveGame
 			return status;
 		}
 
-		public Status Get(Blackboard.ScenarioType _category, string _part, int _idx)
-		{
+		public Status Get(Blackboard.ScenarioType _category, string _part, int _idx) {
 			return Get(VehicleSpecs.CategoryToStr(_category), _part, _idx);
 		}
 
 		// Every part whose delivery is pending (DeliveryManager hands each over when its date passes).
-		public List<DeliveryInfo> GetPartsNotifications()
-		{
+		public List<DeliveryInfo> GetPartsNotifications() {
 			List<DeliveryInfo> list = new List<DeliveryInfo>();
 			foreach (KeyValuePair<string, Dictionary<string, Dictionary<int, Status>>> category in statuses) {
 				foreach (KeyValuePair<string, Dictionary<int, Status>> part in category.Value) {
@@ -256,8 +225,7 @@ public class SaveGame
 		}
 	}
 
-	public class StageInfo
-	{
+	public class StageInfo {
 		public Blackboard.StageState state = Blackboard.StageState.Unlocked;
 	}
 
@@ -285,8 +253,7 @@ public class SaveGame
 	public string careerURL = string.Empty;
 	public string vehicleSpecsURL = string.Empty;
 
-	public StageInfo Stage(int _idx)
-	{
+	public StageInfo Stage(int _idx) {
 		while (stages.Count <= _idx) {
 			stages.Add(new StageInfo());
 		}

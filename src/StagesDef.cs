@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 
 // The classic menu's stages (Resources/stagesDef.json): each a circuit of one of the tracks in Blackboard.trackPaths.
-public class StagesDef
-{
-	public enum SceneId
-	{
+public class StagesDef {
+	public enum SceneId {
 		F1_01,
 		F1_02,
 		F1_03,
@@ -13,8 +11,7 @@ public class StagesDef
 		WATER_01
 	}
 
-	public class Stage
-	{
+	public class Stage {
 		public SceneId scene;
 		public int circuitIndex;
 		public bool mirrored;

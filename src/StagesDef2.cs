@@ -1,10 +1,8 @@
 using System;
 
 // The career's stages per category (Resources/stagesDef2.json): the track scene to load and the circuit in it.
-public class StagesDef2
-{
-	public class StageDef
-	{
+public class StagesDef2 {
+	public class StageDef {
 		public string scene;
 		public int circuitIndex;
 	}
@@ -13,8 +11,7 @@ public class StagesDef2
 	public StageDef[] offroad;
 	public StageDef[] boat;
 
-	public StageDef GetStage(Blackboard.ScenarioType _category, int _stage)
-	{
+	public StageDef GetStage(Blackboard.ScenarioType _category, int _stage) {
 		switch (_category) {
 		case Blackboard.ScenarioType.DIRT: return offroad[_stage];
 		case Blackboard.ScenarioType.WATER: return boat[_stage];
