@@ -55,6 +55,10 @@ namespace UnityEngine {
 		public void SetParent(Transform _parent) { SetParent(_parent, true); }
 
 		public void SetParent(Transform _parent, bool _worldPositionStays) {
+			if (_parent != null && _parent.IsChildOf(this)) {
+				Debug.LogError("Cannot make " + name + " a child of itself");
+				return;
+			}
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
 			Attach(_parent);
