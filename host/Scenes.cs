@@ -64,7 +64,9 @@ public static partial class Scenes
 		all[0] = typeof(Camera);
 		all[1] = typeof(InputManager);
 		_components.CopyTo(all, 2);
-		return SceneFiller.Prefab(_name, all);
+		GameObject go = SceneFiller.Prefab(_name, all);
+		go.GetComponent<Camera>().depth = 10;
+		return go;
 	}
 
 	static GameObject CharacterPopUpPrefab()
