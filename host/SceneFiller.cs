@@ -93,6 +93,12 @@ public static class SceneFiller
 
 	public static void Fill(object _target, int _depth)
 	{
+		Fill(_target, _depth, _target as Component);
+	}
+
+	// _holder: the component whose object holds the target's placeholders (a [Serializable] state's objects go under its MonoBehaviour)
+	static void Fill(object _target, int _depth, Component _holder)
+	{
 		for (Type t = _target.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly && t != typeof(object); t = t.BaseType)
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
@@ -104,7 +110,7 @@ public static class SceneFiller
 					f.SetValue(_target, value);
 					continue;
 				}
-				object made = Make(_target, f, f.GetValue(_target), _depth);
+				object made = Make(_target, f, f.GetValue(_target), _depth, _holder);
 				if (made != null)
 					f.SetValue(_target, made);
 			}
@@ -119,12 +125,12 @@ public static class SceneFiller
 		return false;
 	}
 
-	static object Make(object _owner, FieldInfo _f, object _current, int _depth)
+	static object Make(object _owner, FieldInfo _f, object _current, int _depth, Component _holder)
 	{
 		Type ft = _f.FieldType;
 		if (ft == typeof(string))
 			return _current == null ? "" : null;
-		Component parent = _owner as Component;
+		Component parent = _holder;
 		Type[] kinds = Lookup(SceneFiller.kinds, _owner, _f);
 		string[] itemNames = Lookup(names, _owner, _f);
 		int count = 0;
@@ -181,7 +187,7 @@ public static class SceneFiller
 		if (!typeof(UnityEngine.Object).IsAssignableFrom(_type))
 		{
 			object o = Activator.CreateInstance(_type);
-			Fill(o, _depth + 1);
+			Fill(o, _depth + 1, _parent);
 			return o;
 		}
 		if (_type == typeof(GameObject) || _type == typeof(Transform) || typeof(Component).IsAssignableFrom(_type))
@@ -224,6 +230,8 @@ public static class SceneFiller
 			return null;
 		UnityEngine.Object asset = (UnityEngine.Object)Activator.CreateInstance(_type);
 		asset.name = name;
+		if (_type.IsSerializable)
+			Fill(asset, _depth + 1, _parent);
 		return asset;
 	}
 

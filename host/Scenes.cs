@@ -33,6 +33,7 @@ public static partial class Scenes
 		MainMenuPrefabs();
 		TrackPrefabs();
 		ClassicMenuPrefabs();
+		MultiplayerPrefabs();
 	}
 
 	// The camera that shows the 2D interface and hands its touches to the game.
