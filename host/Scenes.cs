@@ -27,6 +27,7 @@ public static partial class Scenes
 	public static void RegisterPrefabs()
 	{
 		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
+		SceneFiller.prefabs["multiplayerItemPrefab"] = () => SceneFiller.Prefab("MultiplayerItem", typeof(MultiplayerMenu));
 		Resources.Register("popups/InfoPopUp", PopUp("InfoPopUp", typeof(InfoPopUp)));
 		Resources.Register("popups/LoadingPopUp", PopUp("LoadingPopUp", typeof(LoadingPopUp)));
 		Resources.Register("popups/MiniLoadingPopUp", PopUp("MiniLoadingPopUp", typeof(LoadingPopUp)));
@@ -76,5 +77,35 @@ public static partial class Scenes
 			typeof(TutorialPopUp), typeof(FuelPopUp), typeof(CharacterPopUpBossIntro), typeof(PartArrivedPopUp), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpSpec) };
 		SceneFiller.counts["CharacterPopUp.nodes"] = 9;
 		return PopUp("CharacterPopUp", typeof(CharacterPopUp));
+	}
+
+	// The options (pause) menu of the menus and the tracks, with the names of the options its toggles compare.
+	// It comes inactive: its Awake runs when the caller has placed it and activates it.
+	static PauseMenu PauseMenuNode(string _name)
+	{
+		GameObject go = new GameObject(_name);
+		go.SetActive(false);
+		FovFixer fovFixer = go.AddComponent<FovFixer>();
+		fovFixer.cam = go.AddComponent<Camera>();
+		go.AddComponent<HUDGuide>().fovFixer = fovFixer;
+		foreach (string toggle in new[] { "toggleControlButton", "toggleWheelPosition", "toggleWheelSize", "toggleLanguageButton" })
+			SceneFiller.kinds["PauseMenu." + toggle] = new[] { typeof(BoundingBoxButton) };
+		SceneFiller.Add(go, typeof(PauseMenu));
+		PauseMenu menu = go.GetComponent<PauseMenu>();
+		Options(menu.toggleControlButton, "touch", "wheel", "gamepad", "ai");
+		Options(menu.toggleWheelPosition, "left", "right");
+		Options(menu.toggleWheelSize, "big", "small");
+		Options(menu.toggleLanguageButton, "english", "spanish", "french", "german", "italian");
+		return menu;
+	}
+
+	static void Options(ToggleBoundingboxButton _toggle, params string[] _names)
+	{
+		foreach (string name in _names)
+		{
+			GameObject item = new GameObject(name);
+			item.transform.parent = _toggle.transform;
+			_toggle.items.Add(item);
+		}
 	}
 }
