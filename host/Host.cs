@@ -38,8 +38,11 @@ public static class Host
 		}
 	}
 
+	// While the game waits on the network, frames take their real time, so that a wait lasts long enough for the answer.
 	public static void Frame()
 	{
+		if (HTTP.Request.inFlight > 0)
+			System.Threading.Thread.Sleep((int)(frameTime * 1000));
 		Engine.Step(frameTime);
 		LoadPending();
 		if (onFrame != null)

@@ -35,6 +35,7 @@ public static partial class Scenes
 		TrackPrefabs();
 		ClassicMenuPrefabs();
 		MultiplayerPrefabs();
+		CareerPrefabs();
 	}
 
 	// The camera that shows the 2D interface and hands its touches to the game.

@@ -18,6 +18,9 @@ namespace HTTP {
 		public Exception exception;
 		private volatile bool done;
 
+		// Requests sent and not answered yet (the host keeps its clock at real speed while the game waits on the network).
+		public static int inFlight;
+
 		public bool isDone {
 			get { return done; }
 		}
@@ -43,6 +46,7 @@ namespace HTTP {
 			done = false;
 			response = null;
 			exception = null;
+			System.Threading.Interlocked.Increment(ref inFlight);
 			Task.Run(async () => {
 				try {
 					HttpRequestMessage message = new HttpRequestMessage(new HttpMethod(method), uri);
@@ -59,6 +63,7 @@ namespace HTTP {
 				} catch (Exception e) {
 					exception = e;
 				}
+				System.Threading.Interlocked.Decrement(ref inFlight);
 				done = true;
 			});
 		}
