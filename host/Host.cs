@@ -64,6 +64,14 @@ public static class Host
 		return found;
 	}
 
+	// The _nth (from 1) active control of that name, from the top of the screen down: the rows of a list share their buttons' names.
+	public static UIControl FindControl(string _name, int _nth)
+	{
+		List<UIControl> found = UnityEngine.Object.FindObjectsOfType<UIControl>().Where(c => c.name == _name && c.gameObject.activeInHierarchy)
+			.OrderByDescending(c => ScreenPosition(c.gameObject).y).ToList();
+		return _nth >= 1 && _nth <= found.Count ? found[_nth - 1] : null;
+	}
+
 	// The camera that shows a control: the nearest one in front of which it lies, those with an InputManager first.
 	public static Camera CameraFor(GameObject _go)
 	{
@@ -92,6 +100,36 @@ public static class Host
 	public static bool Touch(string _name)
 	{
 		UIControl control = FindControl(_name);
+		if (control != null)
+			return Touch(control);
+		GameObject target = FindTouchable(_name);
+		if (target != null)
+			Drag(ScreenPosition(target), Vector2.zero);
+		return target != null;
+	}
+
+	// A named thing on screen that is no control itself: an item that a control holds (a menu bar's option), else an object with a collider.
+	public static GameObject FindTouchable(string _name)
+	{
+		GameObject found = null;
+		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+			if (t.name == _name && t.gameObject.activeInHierarchy)
+			{
+				if (t.GetComponentInParent<UIControl>() != null)
+					return t.gameObject;
+				if (found == null && t.GetComponent<Collider>() != null)
+					found = t.gameObject;
+			}
+		return found;
+	}
+
+	public static bool Touch(string _name, int _nth)
+	{
+		return Touch(FindControl(_name, _nth));
+	}
+
+	static bool Touch(UIControl control)
+	{
 		if (control == null)
 			return false;
 		Drag(ScreenPosition(control.gameObject), Vector2.zero);
@@ -131,9 +169,19 @@ public static class Host
 		IEnumerable<string> texts = UnityEngine.Object.FindObjectsOfType<BravoText>().Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.GetText())).Select(t => "\"" + t.GetText() + "\"");
 		if (texts.Any())
 			sb.Append("\n  texts: ").Append(string.Join(" ", texts));
+		IEnumerable<string> fuel = UnityEngine.Object.FindObjectsOfType<GasCounterController>().Where(g => g.gameObject.activeInHierarchy)
+			.Select(g => g.gasMeterType + " " + Bars(g, g.gasBar) + "/" + (Bars(g, g.gasBar) + Bars(g, g.gasBarEmpty)));
+		if (fuel.Any())
+			sb.Append("\n  fuel: ").Append(string.Join(", ", fuel));
 		IEnumerable<string> buttons = UnityEngine.Object.FindObjectsOfType<BoundingBoxButton>().Where(b => b.gameObject.activeInHierarchy && b.enabled).Select(b => b.name).Distinct();
 		if (buttons.Any())
 			sb.Append("\n  buttons: ").Append(string.Join(", ", buttons));
 		return sb.ToString();
+	}
+
+	// The bars of a fuel gauge that are shown, full or empty.
+	static int Bars(GasCounterController _gauge, GameObject _bar)
+	{
+		return _gauge.bg.GetComponentsInChildren<Transform>().Count(t => t.name == _bar.name + "(Clone)");
 	}
 }

@@ -9,31 +9,55 @@ public static partial class Scenes
 		SceneFiller.names["StateAssynchMultiplayer.randomOpponentButton"] = new[] { "RandomOpponent" };
 		SceneFiller.names["StateAssynchMultiplayer.facebookButton"] = new[] { "FacebookFriend" };
 		SceneFiller.names["MenuState2.backButton"] = new[] { "Back" };
-		SceneFiller.kinds["StateAssynchMultiplayer.node"] = new[] { typeof(HUDGuide) };
-		SceneFiller.kinds["StateFacebookMultiplayer.node"] = new[] { typeof(HUDGuide) };
 		SceneFiller.prefabs["multiplayerItemPrefab"] = MultiplayerItemPrefab;
-		SceneFiller.names["StateFacebookMultiplayer.multiplayerAddItemPrefab"] = new[] { "Invite" };
-		SceneFiller.kinds["StateFacebookMultiplayer.multiplayerAddItemPrefab"] = new[] { typeof(BoundingBoxButton) };
+		SceneFiller.prefabs["multiplayerAddItemPrefab"] = MultiplayerAddItemPrefab;
 		SceneFiller.values["ScrollList.padding"] = 0.1f;
+		SceneFiller.names["StateAssynchMultiplayer.scrollList"] = new[] { "MatchList" };
+		SceneFiller.names["StateFacebookMultiplayer.scrollList"] = new[] { "FriendList" };
+		SceneFiller.then["StateAssynchMultiplayer.scrollList"] = (object _list) => ((ScrollList)_list).transform.position = new Vector3(-7.2f, 3.6f, 9.5f);
+		SceneFiller.then["StateFacebookMultiplayer.scrollList"] = (object _list) => ((ScrollList)_list).transform.position = new Vector3(-7.2f, 2.7f, 9.5f);
 		SceneFiller.kinds["MultiplayerMenu.picture"] = new[] { typeof(MeshRenderer) };
 		SceneFiller.prefabs["matchInfoPopUp"] = () => PopUp("MatchInfoPopUp", typeof(MatchInfoPopUp));
 		SceneFiller.counts["MatchInfoPopUp.buttons"] = 2;
 		SceneFiller.names["MatchInfoPopUp.buttons"] = new[] { "Race", "Cancel" };
+		SceneFiller.kinds["MatchInfoPopUp.carPreviewPrefab"] = new[] { typeof(CarPreview) };
 		SceneFiller.kinds["ScreenShotManager.photoFlash"] = new[] { typeof(MeshRenderer) };
+		SceneFiller.then["StateShareScreenshot.node"] = (object _node) => ScreenShotButton((GameObject)_node);
 	}
 
-	// A row of the multiplayer lists: the whole row plays, the delete button sits three levels down (the states reach the row through parent.parent.parent).
+	// The share screen's camera button: ScreenShotManager saves the screen to the gallery, with a flash.
+	static void ScreenShotButton(GameObject _node)
+	{
+		GameObject go = new GameObject("ScreenShot");
+		go.transform.parent = _node.transform;
+		go.AddComponent<ScreenShotManager>().button = go.AddComponent<BoundingBoxButton>();
+		SceneFiller.Add(go, typeof(BoundingBoxButton));
+	}
+
+	// A row of the multiplayer lists, right of the list's handle and in front of the grid: the whole row plays, the delete button
+	// sits three levels down (the states reach the row through parent.parent.parent).
 	static GameObject MultiplayerItemPrefab()
 	{
 		GameObject go = new GameObject("MultiplayerItem");
 		go.SetActive(false);
 		MultiplayerMenu item = go.AddComponent<MultiplayerMenu>();
-		item.playButton = RowButton("playButton", go.transform, new Vector3(0f, 0f, 0f), 3f);
+		item.playButton = RowButton("playButton", go.transform, new Vector3(2.4f, 0f, -0.5f), 3f);
 		Transform frame = new GameObject("DeleteFrame").transform;
 		frame.parent = new GameObject("DeletePivot").transform;
 		frame.parent.parent = go.transform;
-		item.deleteMatchButton = RowButton("deleteMatchButton", frame, new Vector3(2.2f, 0f, -0.01f), 0.8f);
+		item.deleteMatchButton = RowButton("deleteMatchButton", frame, new Vector3(4.6f, 0f, -0.5f), 0.8f);
 		SceneFiller.Add(go);
+		Engine.MakePrefab(go);
+		go.SetActive(true);
+		return go;
+	}
+
+	// The last row of the friends list: invite friends.
+	static GameObject MultiplayerAddItemPrefab()
+	{
+		GameObject go = new GameObject("MultiplayerAddItem");
+		go.SetActive(false);
+		RowButton("Invite", go.transform, new Vector3(2.4f, 0f, -0.5f), 3f);
 		Engine.MakePrefab(go);
 		go.SetActive(true);
 		return go;

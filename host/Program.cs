@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 
 // The start: `dotnet run --project host [-- SCENE] [--data DIR] [--script FILE]`, then commands on standard input
-// (or from the script): touch NAME, drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit.
+// (or from the script): touch NAME [N] (the Nth of that name from the top), drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit.
 public static class Program
 {
 	public static int Main(string[] _args)
@@ -46,7 +46,7 @@ public static class Program
 			switch (words[0])
 			{
 				case "touch":
-					if (!Host.Touch(words[1]))
+					if (!(words.Length > 2 ? Host.Touch(words[1], int.Parse(words[2])) : Host.Touch(words[1])))
 						Console.WriteLine("no active control named " + words[1]);
 					break;
 				case "drag":
@@ -69,7 +69,7 @@ public static class Program
 					shown = null;
 					break;
 				default:
-					Console.WriteLine("commands: touch NAME, drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit");
+					Console.WriteLine("commands: touch NAME [N], drag NAME DX DY, key NAME, wait SECONDS, screen, scene NAME, quit");
 					break;
 			}
 		}

@@ -20,6 +20,8 @@ public static class SceneFiller
 	public static Dictionary<string, object> values = new Dictionary<string, object>();
 	// field name or Resources path -> the prefab's builder
 	public static Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>();
+	// "Type.field" -> what the scene's layout adds once the field is filled (named children, a value per item, parents)
+	public static Dictionary<string, Action<object>> then = new Dictionary<string, Action<object>>();
 
 	static int placed;
 
@@ -111,8 +113,12 @@ public static class SceneFiller
 					continue;
 				}
 				object made = Make(_target, f, f.GetValue(_target), _depth, _holder);
-				if (made != null)
-					f.SetValue(_target, made);
+				if (made == null)
+					continue;
+				f.SetValue(_target, made);
+				Action<object> after = Lookup(then, _target, f);
+				if (after != null)
+					after(made);
 			}
 	}
 

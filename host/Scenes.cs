@@ -27,7 +27,8 @@ public static partial class Scenes
 	public static void RegisterPrefabs()
 	{
 		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
-		SceneFiller.prefabs["multiplayerItemPrefab"] = () => SceneFiller.Prefab("MultiplayerItem", typeof(MultiplayerMenu));
+		foreach (string character in new[] { "mechanic", "boss0", "boss1", "boss2", "boss3", "boss4", "boss5", "boss6", "boss7", "boss8", "boss9", "boss10", "boss11" })
+			Resources.Register("characters/" + character, SceneFiller.Prefab(character, typeof(exSprite)));
 		Resources.Register("popups/InfoPopUp", PopUp("InfoPopUp", typeof(InfoPopUp)));
 		Resources.Register("popups/LoadingPopUp", PopUp("LoadingPopUp", typeof(LoadingPopUp)));
 		Resources.Register("popups/MiniLoadingPopUp", PopUp("MiniLoadingPopUp", typeof(LoadingPopUp)));
@@ -68,6 +69,9 @@ public static partial class Scenes
 		all[1] = typeof(InputManager);
 		_components.CopyTo(all, 2);
 		GameObject go = SceneFiller.Prefab(_name, all);
+		// On the pop-ups' layers, which its camera alone sees: a touch on it does not reach the scene behind.
+		TRN2Utils.ChangeLayerRecursively(go, LayerMask.NameToLayer("InfoPopUp"));
+		go.GetComponent<Camera>().cullingMask = LayerMask.GetMask("InfoPopUp", "LoadingPopUp");
 		go.GetComponent<Camera>().depth = 10;
 		return go;
 	}
@@ -77,6 +81,7 @@ public static partial class Scenes
 		SceneFiller.kinds["CharacterPopUp.nodes"] = new[] { typeof(CharacterPopUpMenuOK), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpMenu3Options),
 			typeof(TutorialPopUp), typeof(FuelPopUp), typeof(CharacterPopUpBossIntro), typeof(PartArrivedPopUp), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpSpec) };
 		SceneFiller.counts["CharacterPopUp.nodes"] = 9;
+		SceneFiller.kinds["CharacterPopUpBossIntro.carPreviewPrefab"] = new[] { typeof(CarPreview) };
 		return PopUp("CharacterPopUp", typeof(CharacterPopUp));
 	}
 

@@ -3,7 +3,8 @@ using System;
 using Newtonsoft.Json;
 
 // Fuel: up to maxSize units, one unit comes back every rechargingSpeed seconds, also while the game is closed
-// (the meter is kept in the SaveGame with the time its next unit started charging).
+// (the meter is kept in the SaveGame with the time its next unit started charging). A unit used or given is saved at once:
+// the callers that start a race or refill the tank do not save themselves.
 public class GasMeter {
 	public enum GasMeterType {
 		Normal,
@@ -57,11 +58,13 @@ public class GasMeter {
 		if (units > 0) {
 			units--;
 		}
+		Blackboard.Instance.Save();
 	}
 
 	public void Fill() {
 		units = maxSize;
 		chargeStart = DateTime.Now.Ticks;
+		Blackboard.Instance.Save();
 	}
 
 	public void FillOneUnit() {
@@ -70,6 +73,7 @@ public class GasMeter {
 			units++;
 		}
 		Recharge();
+		Blackboard.Instance.Save();
 	}
 
 	public TimeSpan TimeUntilNextDelivery() {

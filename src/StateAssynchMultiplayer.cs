@@ -313,7 +313,7 @@ public class StateAssynchMultiplayer : MainMenuState
 			Blackboard.Instance.assynchMatchInfo.match = m;
 			Blackboard.Instance.raceConfig.gameMode = Blackboard.GameMode.VsAsynch;
 
-			if( m.RaceState == Match.MatchState.RaceAgainstOpponent || m.RaceState == Match.MatchState.RecordingRaceForOpponent )
+			if( m.RaceState == Match.MatchState.RaceAgainstOpponent || m.RaceState == Match.MatchState.WatchingResults )
 			{
 				Blackboard.RaceConfig.CPUSettings playerSpecs = new Blackboard.RaceConfig.CPUSettings();
 				Blackboard.RaceConfig.CPUSettings opponentSpecs = new Blackboard.RaceConfig.CPUSettings();

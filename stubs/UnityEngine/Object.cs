@@ -69,7 +69,10 @@ namespace UnityEngine {
 					}
 				}
 			}
-			return found.ToArray();
+			// An array of the type asked for, as Unity gives: callers cast it (`(Water[])FindObjectsOfType(typeof(Water))`).
+			Object[] typed = (Object[])Array.CreateInstance(_type, found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object {
