@@ -82,6 +82,11 @@ public static partial class Scenes
 			typeof(TutorialPopUp), typeof(FuelPopUp), typeof(CharacterPopUpBossIntro), typeof(PartArrivedPopUp), typeof(CharacterPopUpMenuOKCancel), typeof(CharacterPopUpSpec) };
 		SceneFiller.counts["CharacterPopUp.nodes"] = 9;
 		SceneFiller.kinds["CharacterPopUpBossIntro.carPreviewPrefab"] = new[] { typeof(CarPreview) };
+		SceneFiller.then["FuelPopUp.timeOneText"] = (object _text) => {
+			FuelPopUp fuel = ((BravoText)_text).transform.parent.GetComponent<FuelPopUp>();
+			foreach (Component debug in new Component[] { fuel.refillButton, fuel.fillOneButton, fuel.timeText, fuel.timeOneText })
+				debug.transform.parent = fuel.developNode.transform;
+		};
 		return PopUp("CharacterPopUp", typeof(CharacterPopUp));
 	}
 

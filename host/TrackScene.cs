@@ -107,6 +107,7 @@ public static partial class Scenes
 			{ "Display.finalLapTxt", new[] { typeof(BravoText) } },
 			{ "Display.wrongWayTxt", new[] { typeof(BravoText) } },
 			{ "Display.countdown", new[] { typeof(exSprite), typeof(Countdown) } },
+			{ "HUDRace.countdown", new[] { typeof(exSprite), typeof(Countdown) } },
 			{ "Display.cameraPrefab", new[] { typeof(Camera), typeof(SpringCamera), typeof(RaceCamera) } },
 			{ "Display.carMarkerPrefab", new[] { typeof(CarMarker) } },
 			{ "Display.topBarPrefab", new[] { typeof(TopBar) } },

@@ -14,6 +14,7 @@ public static class TestGame
 		Host.pendingScene = null;
 		Host.missingScene = null;
 		Engine.exceptions.Clear();
+		MenuState2.jumpToMap = MenuState2.jumpToMultiplayer = MenuState.jumpToMultiplayer = false;
 		string dir = Path.Combine(Path.GetTempPath(), "trn2-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Application.persistentDataPath = dir;

@@ -1,0 +1,69 @@
+using UnityEngine;
+using Xunit;
+
+public class CareerTests
+{
+	// The main menu on a save past the tutorial, opened on the career map.
+	static SaveGame Map(System.Action<SaveGame> _edit)
+	{
+		TestGame.Fresh();
+		SaveGame save = new SaveGame();
+		save.tutorialInfo.mainTutorialState = SaveGame.TutorialInfo.MaintutorialState.Done;
+		_edit(save);
+		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
+		Host.Start("main_menu");
+		Host.Wait(1);
+		Host.Touch("cancelButton");
+		Host.Wait(0.5f);
+		Assert.True(Host.Touch("Career"));
+		Host.Wait(1.5f);
+		return save;
+	}
+
+	static void Touch(string _name)
+	{
+		Assert.True(Host.Touch(_name), "no " + _name + " on screen:\n" + Host.Screen());
+		Host.Wait(0.5f);
+	}
+
+	[Fact]
+	public void GoOnALadderRaceWithFuelConfiguresTheRaceAndLoadsItsTrack()
+	{
+		Map(_s => { });
+		int fuel = Blackboard.Instance.gasMeter.GetNumUnits();
+		Touch("F1Race");
+		Touch("Go");
+		Host.Wait(1);
+		Assert.StartsWith("track_F1", Application.loadedLevelName);
+		Blackboard.RaceConfig config = Blackboard.Instance.raceConfig;
+		Assert.Equal(Blackboard.GameMode.Career, config.gameMode);
+		Assert.Equal(TierNode.ItemType.Race, config.careerSettings.tierItem);
+		Assert.Equal(8, config.nCars);
+		Assert.Equal(fuel - 1, Blackboard.Instance.gasMeter.GetNumUnits());
+		Assert.Equal(fuel - 1, DataStore.Load<SaveGame>(DataStore.persistentDataPath + "/savegame.json").gasMeter.units);
+	}
+
+	[Fact]
+	public void GoWithoutFuelOpensTheFuelPopUpAndStaysOnTheMap()
+	{
+		Map(_s => { _s.gasMeter.units = 0; _s.gasMeter.chargeStart = System.DateTime.Now.Ticks; _s.nTimesFuelPopUpShown = 1; });
+		Touch("F1Race");
+		Touch("Go");
+		Assert.Equal("main_menu", Application.loadedLevelName);
+		Assert.NotNull(Object.FindObjectOfType<FuelPopUp>());
+	}
+
+	[Fact]
+	public void ARaceHarderThanTheCarAsksBeforeItStarts()
+	{
+		Map(_s => { });
+		Touch("F1Boss");
+		Touch("Go");
+		Assert.Equal("main_menu", Application.loadedLevelName);
+		Touch("buttonCenter");
+		Host.Wait(1);
+		Assert.StartsWith("track_F1", Application.loadedLevelName);
+		Assert.Equal(TierNode.ItemType.Boss, Blackboard.Instance.raceConfig.careerSettings.tierItem);
+		Assert.Equal(2, Blackboard.Instance.raceConfig.nCars);
+	}
+}
