@@ -201,13 +201,23 @@ public static partial class Scenes
 		SceneFiller.counts.Remove("ScrollList2.buttons");
 		SceneFiller.names.Remove("ScrollList2.buttons");
 		SceneFiller.kinds.Remove("ScrollList2.buttons");
-		foreach (UIControl item in popUp.GetComponent<CoinsPopUp3>().scrollList2.buttons)
+		// The list runs across the middle of the screen, its packs in front of it, each with its debug button just below.
+		ScrollList2 list = popUp.GetComponent<CoinsPopUp3>().scrollList2;
+		list.transform.position = new Vector3(-7f, 0f, 10f);
+		list.topLeft.position = new Vector3(-7f, 0.5f, 10f);
+		list.bottomRight.position = new Vector3(7f, -0.5f, 10f);
+		list.padding = 0.2f;
+		BoxCollider area = list.GetComponent<BoxCollider>();
+		area.center = new Vector3(7f, 0f, 0.2f);
+		area.size = new Vector3(14f, 1f, 0.2f);
+		foreach (UIControl item in list.buttons)
 		{
 			SceneFiller.Add(item.gameObject, typeof(CoinButton));
 			CoinButton button = item.GetComponent<CoinButton>();
 			button.id = item.name;
 			button.key = "PACK_" + item.name.ToUpper();
 			button.type = _type;
+			button.freeButton.transform.localPosition = new Vector3(0f, -0.9f, 0f);
 		}
 		return popUp;
 	}
