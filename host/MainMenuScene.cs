@@ -39,7 +39,7 @@ public static partial class Scenes
 			{ "GachaMachineController.menu", menu },
 			{ "HUDGuide.fovFixer", hud.gameObject.AddComponent<FovFixer>() },
 			{ "StateOptions.node", options.gameObject },
-			{ "MenuBottomBar.maxOnScreenItems", 5 },
+			{ "MenuBottomBar.maxOnScreenItems", 6 },
 		};
 		foreach (KeyValuePair<string, object> v in scene)
 			SceneFiller.values[v.Key] = v.Value;
@@ -55,6 +55,7 @@ public static partial class Scenes
 		SceneFiller.names["MenuState2.carPivots"] = new[] { "F1", "Offroad", "Boat" };
 		SceneFiller.names["WorkshopButton.button"] = new[] { "Spanner" };
 		SceneFiller.names["ButtonSkipUpgrade.button"] = new[] { "Skip" };
+		SceneFiller.names["StateWorkshopParts.decalColorButtonPrefab"] = new[] { "DecalColor" };
 		SceneFiller.names["TopBar.gasButton"] = new[] { "Fuel" };
 		SceneFiller.names["TopBar.multiplayerGasButton"] = new[] { "MultiplayerFuel" };
 		SceneFiller.counts["StateMainMenu.options"] = 5;
@@ -98,6 +99,7 @@ public static partial class Scenes
 		foreach (string key in scene.Keys)
 			SceneFiller.values.Remove(key);
 		SceneFiller.values.Remove("NewPartsChecker.workshopButton");
+		SceneFiller.then.Remove("TopBar.workshopButton");
 		InputManager input = hud.GetComponent<InputManager>();
 		UnityEngine.Object.Destroy(input.backUIControl.gameObject);
 		input.backUIControl = menu.backButton;
@@ -140,6 +142,14 @@ public static partial class Scenes
 		barCollider.center = new Vector3(8f, -0.3f, 0f);
 		barCollider.size = new Vector3(16f, 0.6f, 0.2f);
 
+		// The decal colours in a row along the top of the screen, in front of the grid.
+		ScrollList2 colours = menu.stateWorkshopParts.decalColorsScrollList;
+		colours.transform.position = colours.topLeft.position = new Vector3(-7.5f, 5.07f, 9.5f);
+		colours.bottomRight.position = new Vector3(7.5f, 5.07f, 9.5f);
+		colours.padding = 0.1f;
+		colours.GetComponent<BoxCollider>().center = new Vector3(7.5f, 0f, 0.1f);
+		colours.GetComponent<BoxCollider>().size = new Vector3(15f, 0.8f, 0.2f);
+
 		// The cars along the top of the screen, behind the controller that takes touches on the 3D view.
 		MenuCameraController controller = menu.stateMainMenu.menuCameraController;
 		controller.transform.position = new Vector3(0f, 0f, 15f);
@@ -151,6 +161,9 @@ public static partial class Scenes
 			pivot.gameObject.layer = LayerMask.NameToLayer("HUD");
 			pivot.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
 		}
+		// The volume sliders run a little to either side of where they stand.
+		foreach (Slider slider in new[] { options.musicVolumeSlider, options.fxVolumeSlider })
+			slider.limits = new Rect(slider.transform.localPosition.x - 1f, slider.transform.localPosition.y, 2f, 0f);
 		go.SetActive(true);
 		options.gameObject.SetActive(true);
 	}
@@ -202,6 +215,9 @@ public static partial class Scenes
 		SceneFiller.names.Remove("ScrollList2.buttons");
 		SceneFiller.kinds.Remove("ScrollList2.buttons");
 		// The list runs across the middle of the screen, its packs in front of it, each with its debug button just below.
+		InputManager input = popUp.GetComponent<InputManager>();
+		UnityEngine.Object.DestroyImmediate(input.backUIControl.gameObject);
+		input.backUIControl = popUp.GetComponent<CoinsPopUp3>().okButton;
 		ScrollList2 list = popUp.GetComponent<CoinsPopUp3>().scrollList2;
 		list.transform.position = new Vector3(-7f, 0f, 10f);
 		list.topLeft.position = new Vector3(-7f, 0.5f, 10f);
@@ -215,7 +231,7 @@ public static partial class Scenes
 			SceneFiller.Add(item.gameObject, typeof(CoinButton));
 			CoinButton button = item.GetComponent<CoinButton>();
 			button.id = item.name;
-			button.key = "PACK_" + item.name.ToUpper();
+			button.key = _type.ToString();
 			button.type = _type;
 			button.freeButton.transform.localPosition = new Vector3(0f, -0.9f, 0f);
 		}

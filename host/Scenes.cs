@@ -37,6 +37,7 @@ public static partial class Scenes
 		ClassicMenuPrefabs();
 		MultiplayerPrefabs();
 		CareerPrefabs();
+		TutorialPrefabs();
 	}
 
 	// The camera that shows the 2D interface and hands its touches to the game.

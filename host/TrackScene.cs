@@ -40,7 +40,7 @@ public static partial class Scenes
 			circuits[i].transform.position = trackCenter;
 			float rz = 60f + 5f * i;
 			circuits[i].circuit = TrackLoop(circuits[i].transform, "circuit", 80f, rz);
-			circuits[i].iaPaths = new[] { TrackLoop(circuits[i].transform, "iaPath", 78f, rz - 2f) };
+			circuits[i].iaPaths = new[] { TrackLoop(circuits[i].transform, "iaPath", 81.5f, rz + 1.5f) };
 		}
 
 		SceneFiller.values["RaceState.circuits"] = circuits;

@@ -8,13 +8,17 @@ public static class AchievementsManager {
 	private static bool loggedIn;
 	private static string userName;
 
+	// Signs the player in silently unless they signed out (GooglePlayMenu keeps that in PlayerPrefs).
 	public static void Init(Action _onDone) {
+		if (PlayerPrefs.GetInt("AchievementsLoggedInState", 1) == 1)
+			LogIn(() => { }, (_e) => { });
 		_onDone();
 	}
 
 	public static void LogIn(Action _onSuccess, Action<string> _onFail) {
 		userName = Settings.Get("playerName") ?? "Player";
 		loggedIn = true;
+		PlayerPrefs.SetInt("AchievementsLoggedInState", 1);
 		Debug.Log("Google Play: signed in as " + userName);
 		_onSuccess();
 	}
