@@ -11,6 +11,8 @@ public static class SceneLoader {
 		if (_showLoading) {
 			TRN2Utils.ShowLoadingPopUp("Loading...");
 		}
+		// A scene left from a pause (retry, exit) starts with the clock running again.
+		Time.timeScale = 1f;
 		Application.LoadLevel(_name);
 		if (_onLoaded != null) {
 			_onLoaded();

@@ -3,27 +3,16 @@ using Xunit;
 
 public class CareerTests
 {
-	// The main menu on a save past the tutorial, opened on the career map.
-	static SaveGame Map(System.Action<SaveGame> _edit)
+	static void Map(System.Action<SaveGame> _edit)
 	{
-		TestGame.Fresh();
-		SaveGame save = new SaveGame();
-		save.tutorialInfo.mainTutorialState = SaveGame.TutorialInfo.MaintutorialState.Done;
-		_edit(save);
-		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
-		Host.Start("main_menu");
+		TestGame.MainMenu(_edit);
+		TestGame.Touch("Career");
 		Host.Wait(1);
-		Host.Touch("cancelButton");
-		Host.Wait(0.5f);
-		Assert.True(Host.Touch("Career"));
-		Host.Wait(1.5f);
-		return save;
 	}
 
 	static void Touch(string _name)
 	{
-		Assert.True(Host.Touch(_name), "no " + _name + " on screen:\n" + Host.Screen());
-		Host.Wait(0.5f);
+		TestGame.Touch(_name);
 	}
 
 	[Fact]

@@ -41,6 +41,32 @@ public static class TestGame
 		return _done();
 	}
 
+	// The main menu on a save past the tutorial, changed as the test needs, past the new-parts pop-up.
+	public static SaveGame MainMenu(Action<SaveGame> _edit)
+	{
+		Fresh();
+		SaveGame save = new SaveGame();
+		save.tutorialInfo.mainTutorialState = SaveGame.TutorialInfo.MaintutorialState.Done;
+		_edit(save);
+		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
+		Host.Start("main_menu");
+		Host.Wait(1);
+		Host.Touch("cancelButton");
+		Host.Wait(0.5f);
+		return save;
+	}
+
+	public static void Touch(string _name)
+	{
+		Assert.True(Host.Touch(_name), "no " + _name + " on screen:\n" + Host.Screen());
+		Host.Wait(0.5f);
+	}
+
+	public static FSM.State CurrentState()
+	{
+		return UnityEngine.Object.FindObjectOfType<MenuState2>().fsm.GetCurrentState();
+	}
+
 	// Boots from the splash until the game leaves it.
 	public static string Boot()
 	{
