@@ -100,6 +100,7 @@ public static partial class Scenes
 			{ "CarMarker.camHUD", null },
 			{ "CarMarker.cam3d", null },
 			{ "CarMarker.target", null },
+			{ "GasCounterController.bg", null },
 		};
 		Dictionary<string, Type[]> kinds = new Dictionary<string, Type[]>() {
 			{ "Display.hud", new[] { typeof(HUDGuide), typeof(HUDRace) } },
@@ -115,6 +116,8 @@ public static partial class Scenes
 			{ "TopBar.moneyButton", new[] { typeof(BoundingBoxButton), typeof(MoneyButton) } },
 			{ "TopBar.money2Button", new[] { typeof(BoundingBoxButton), typeof(MoneyButton) } },
 			{ "TopBar.pivot", new[] { typeof(HUDGuide) } },
+			{ "TopBar.gasButton", new[] { typeof(BoundingBoxButton), typeof(exSpriteBorder), typeof(GasCounterController) } },
+			{ "TopBar.multiplayerGasButton", new[] { typeof(BoundingBoxButton), typeof(exSpriteBorder), typeof(GasCounterController) } },
 			{ "FeedbackMsgManager.feedbackMsgPrefab", new[] { typeof(FeedbackMsg) } },
 			{ "Scores.scorePrefab", new[] { typeof(ScoreLine) } },
 		};
@@ -130,7 +133,17 @@ public static partial class Scenes
 
 		Display display = go.GetComponent<Display>();
 		display.cameraPrefab.GetComponent<SpringCamera>().enabled = false;
-		display.topBarPrefab.GetComponent<TopBar>().money2Button.moneyType = 1;
+		// The top bar: the second money counter counts diamonds; each fuel counter sizes its button (its background) to its cells.
+		TopBar topBar = display.topBarPrefab.GetComponent<TopBar>();
+		topBar.money2Button.moneyType = 1;
+		foreach (BoundingBoxButton gas in new[] { topBar.gasButton, topBar.multiplayerGasButton })
+		{
+			GasCounterController counter = gas.GetComponent<GasCounterController>();
+			counter.bg = gas.GetComponent<exSpriteBorder>();
+			counter.bg.width = 0.7f;
+			counter.bg.height = 0.8f;
+		}
+		topBar.multiplayerGasButton.GetComponent<GasCounterController>().gasMeterType = GasCounterController.GasMeterType.Multiplayer;
 		display.finalLapTxt.GetComponent<BravoText>().SetText("FINAL LAP");
 		display.finalLapTxt.gameObject.SetActive(false);
 		display.wrongWayTxt.GetComponent<BravoText>().SetText("WRONG WAY");

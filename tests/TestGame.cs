@@ -47,6 +47,7 @@ public static class TestGame
 		Fresh();
 		SaveGame save = new SaveGame();
 		save.tutorialInfo.mainTutorialState = SaveGame.TutorialInfo.MaintutorialState.Done;
+		save.nAffordableItems = 10000;
 		_edit(save);
 		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
 		Host.Start("main_menu");
