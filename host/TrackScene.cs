@@ -93,6 +93,7 @@ public static partial class Scenes
 
 		Dictionary<string, object> values = new Dictionary<string, object>() {
 			{ "Display.camera2D", cam },
+			{ "Display.topBar", null },
 			{ "HUDGuide.fovFixer", fovFixer },
 			{ "RaceCamera.target", null },
 			{ "RaceCamera.lapCounter", null },
