@@ -152,6 +152,29 @@ public static class Host
 		Frame();
 	}
 
+	// A finger kept on a control for a while, following it as it moves (a thumb on the controls tutorial's guide), then lifted.
+	public static bool Hold(string _name, float _seconds)
+	{
+		UIControl control = FindControl(_name);
+		if (control == null)
+			return false;
+		Vector2 at = ScreenPosition(control.gameObject);
+		TouchPhase phase = TouchPhase.Began;
+		for (float t = 0; t < _seconds && control != null && control.gameObject.activeInHierarchy; t += frameTime)
+		{
+			Vector2 to = ScreenPosition(control.gameObject);
+			Input.SetTouches(new Touch { fingerId = 0, position = to, deltaPosition = to - at, phase = phase });
+			Frame();
+			at = to;
+			phase = TouchPhase.Moved;
+		}
+		Input.SetTouches(new Touch { fingerId = 0, position = at, phase = TouchPhase.Ended });
+		Frame();
+		Input.SetTouches();
+		Frame();
+		return true;
+	}
+
 	public static void Key(KeyCode _key)
 	{
 		Input.SetKeyDown(_key);

@@ -12,6 +12,9 @@ public static partial class Scenes
 		{ "classic_menu", ClassicMenu },
 	};
 
+	// What another file puts beside a scene's own objects once it is built (the tutorials).
+	static Action<string> built;
+
 	public static bool Build(string _name)
 	{
 		Action build;
@@ -21,6 +24,8 @@ public static partial class Scenes
 			Track(_name);
 		else
 			return false;
+		if (built != null)
+			built(_name);
 		return true;
 	}
 

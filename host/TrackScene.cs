@@ -41,6 +41,22 @@ public static partial class Scenes
 			float rz = 60f + 5f * i;
 			circuits[i].circuit = TrackLoop(circuits[i].transform, "circuit", 80f, rz);
 			circuits[i].iaPaths = new[] { TrackLoop(circuits[i].transform, "iaPath", 81.5f, rz + 1.5f) };
+			// Two nitro triggers across the track, half a lap apart, pushing the way the cars run (a 35 m/s push for a second).
+			SceneFiller.values["TurboTrigger.force"] = 35f * 1000f / Time.fixedDeltaTime;
+			SceneFiller.values["TurboTrigger.time"] = 1f;
+			for (int k = 0; k < 2; k++)
+			{
+				float a = Mathf.PI * (0.5f + k);
+				GameObject trigger = SceneFiller.Create("Nitro" + k, typeof(BoxCollider), typeof(TurboTrigger));
+				trigger.transform.parent = circuits[i].transform;
+				trigger.transform.localPosition = new Vector3(Mathf.Cos(a) * 80f, 0.5f, Mathf.Sin(a) * rz);
+				trigger.transform.rotation = Quaternion.LookRotation(new Vector3(-Mathf.Sin(a) * 80f, 0f, Mathf.Cos(a) * rz));
+				BoxCollider box = trigger.GetComponent<BoxCollider>();
+				box.isTrigger = true;
+				box.size = new Vector3(10f, 1f, 2f);
+			}
+			SceneFiller.values.Remove("TurboTrigger.force");
+			SceneFiller.values.Remove("TurboTrigger.time");
 		}
 
 		SceneFiller.values["RaceState.circuits"] = circuits;
