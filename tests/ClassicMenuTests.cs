@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class ClassicMenuTests
+{
+	static void Menu(Action<SaveGame> _edit)
+	{
+		TestGame.Fresh();
+		SaveGame save = new SaveGame();
+		save.tutorialInfo.mainTutorialState = SaveGame.TutorialInfo.MaintutorialState.Done;
+		_edit(save);
+		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
+		Host.Start("classic_menu");
+		Host.Wait(1);
+	}
+
+	[Fact]
+	public void ChampionshipTrackSelectShowsThePageWithSavedStatesAndAStageLoadsItsCircuitWithEightCars()
+	{
+		Menu(_s => _s.Stage(1).state = Blackboard.StageState.Locked);
+		TestGame.Touch("buttonChampionship");
+		Host.Wait(0.5f);
+		StageSelector[] page = Array.ConvertAll(new[] { "tracks0", "tracks1" }, _n => GameObject.Find(_n).GetComponent<StageSelector>());
+		Assert.False(page[0].lockedNode.activeSelf);
+		Assert.True(page[1].lockedNode.activeSelf);
+		Assert.Equal(Blackboard.Instance.stagesDef.stages[0].scene + " 1", page[0].nameText.GetText());
+
+		TestGame.Touch("tracks0");
+		Host.Wait(0.5f);
+		Assert.StartsWith("track_", Application.loadedLevelName);
+		Assert.Equal(8, Blackboard.Instance.raceConfig.nCars);
+		Assert.Equal(Blackboard.Instance.stagesDef.stages[0].circuitIndex, Blackboard.Instance.raceConfig.circuitIdx);
+	}
+
+	[Fact]
+	public void TheTeamChosenIsSaved()
+	{
+		Menu(_s => { });
+		TestGame.Touch("buttonTeam");
+		Host.Wait(1);
+		TestGame.Touch("buttonNext");
+		Host.Wait(1);
+		TestGame.Touch("buttonOk");
+		Host.Wait(1);
+		Assert.Equal(Blackboard.Team.Blue, DataStore.Load<SaveGame>(DataStore.persistentDataPath + "/savegame.json").team);
+	}
+
+	// One time trial on the first track, the player's car on AI control, to its end; "You win" or "You Lose".
+	static string TimeTrial()
+	{
+		Host.Start("classic_menu");
+		Host.Wait(1);
+		TestGame.Touch("buttonTimeAttack");
+		Host.Wait(0.5f);
+		TestGame.Touch("tracks0");
+		Host.Wait(1);
+		TestGame.Touch("goButton");
+		Assert.True(TestGame.WaitFor(() => Host.Screen().Contains("You win") || Host.Screen().Contains("You Lose"), 300), "the race did not end:\n" + Host.Screen());
+		return Host.Screen().Contains("You win") ? "You win" : "You Lose";
+	}
+
+	// The saved ghost played at another pace: slower (> 1) or faster (< 1) than it was driven.
+	static float Pace(string _path, float _factor)
+	{
+		GhostData ghost = GhostData.Load(_path);
+		foreach (GhostData.Sample sample in ghost.samples)
+			sample.time *= _factor;
+		ghost.raceTime *= _factor;
+		File.WriteAllBytes(_path, ghost.ToBytes());
+		return ghost.raceTime;
+	}
+
+	[Fact]
+	public void ATimeTrialFasterThanTheSavedGhostReplacesItAndASlowerOneDoesNot()
+	{
+		Menu(_s => _s.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI);
+		Assert.Equal("You win", TimeTrial());
+		string path = TRN2Utils.GetGhostPath();
+		Assert.True(File.Exists(path));
+
+		float slowGhost = Pace(path, 2f);
+		Assert.Equal("You win", TimeTrial());
+		float driven = GhostData.Load(path).raceTime;
+		Assert.True(driven < slowGhost * 0.75f, driven + " against " + slowGhost);
+
+		float fastGhost = Pace(path, 0.5f);
+		Assert.Equal("You Lose", TimeTrial());
+		Assert.Equal(fastGhost, GhostData.Load(path).raceTime);
+	}
+}
