@@ -21,7 +21,13 @@ public static partial class Scenes
 		if (builders.TryGetValue(_name, out build))
 			build();
 		else if (_name.StartsWith("track_"))
+		{
+			// A track started directly has its own Blackboard, set to ignore the career (the race opens the debug menu).
+			bool direct = UnityEngine.Object.FindObjectOfType<Blackboard>() == null;
 			Track(_name);
+			if (direct)
+				Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings = true;
+		}
 		else
 			return false;
 		if (built != null)

@@ -34,30 +34,30 @@ public static partial class Scenes
 		ground.AddComponent<BoxCollider>().size = new Vector3(300f, 1f, 300f);
 
 		CircuitConf[] circuits = new CircuitConf[count];
+		SceneFiller.values["TurboTrigger.force"] = 35f * 1000f / Time.fixedDeltaTime;
+		SceneFiller.values["TurboTrigger.time"] = 1f;
 		for (int i = 0; i < count; i++)
 		{
 			circuits[i] = new GameObject("Circuit" + i).AddComponent<CircuitConf>();
 			circuits[i].transform.position = trackCenter;
-			float rz = 60f + 5f * i;
-			circuits[i].circuit = TrackLoop(circuits[i].transform, "circuit", 80f, rz);
-			circuits[i].iaPaths = new[] { TrackLoop(circuits[i].transform, "iaPath", 81.5f, rz + 1.5f) };
-			// Two nitro triggers across the track, half a lap apart, pushing the way the cars run (a 35 m/s push for a second).
-			SceneFiller.values["TurboTrigger.force"] = 35f * 1000f / Time.fixedDeltaTime;
-			SceneFiller.values["TurboTrigger.time"] = 1f;
+			float half = 50f + 5f * i;
+			circuits[i].circuit = TrackLoop(circuits[i].transform, "circuit", half, 45f);
+			circuits[i].iaPaths = new[] { TrackLoop(circuits[i].transform, "iaPath", half, 46.5f) };
+			// A nitro trigger across the track at the start of each straight, pushing the way the cars run (35 m/s for a second).
 			for (int k = 0; k < 2; k++)
 			{
-				float a = Mathf.PI * (0.5f + k);
+				float side = k == 0 ? 1f : -1f;
 				GameObject trigger = SceneFiller.Create("Nitro" + k, typeof(BoxCollider), typeof(TurboTrigger));
 				trigger.transform.parent = circuits[i].transform;
-				trigger.transform.localPosition = new Vector3(Mathf.Cos(a) * 80f, 0.5f, Mathf.Sin(a) * rz);
-				trigger.transform.rotation = Quaternion.LookRotation(new Vector3(-Mathf.Sin(a) * 80f, 0f, Mathf.Cos(a) * rz));
+				trigger.transform.localPosition = new Vector3(side * (half - 10f), 0.5f, side * 45f);
+				trigger.transform.rotation = Quaternion.LookRotation(Vector3.left * side);
 				BoxCollider box = trigger.GetComponent<BoxCollider>();
 				box.isTrigger = true;
 				box.size = new Vector3(10f, 1f, 2f);
 			}
-			SceneFiller.values.Remove("TurboTrigger.force");
-			SceneFiller.values.Remove("TurboTrigger.time");
 		}
+		SceneFiller.values.Remove("TurboTrigger.force");
+		SceneFiller.values.Remove("TurboTrigger.time");
 
 		SceneFiller.values["RaceState.circuits"] = circuits;
 		SceneFiller.values["RaceState.scenarioType"] = type;
@@ -68,16 +68,23 @@ public static partial class Scenes
 		SceneFiller.values.Remove("RaceState.cpuNames");
 	}
 
-	// An oval through 12 control points, 0.5 m above the ground, run anticlockwise seen from above.
-	static UniSplineComponent TrackLoop(Transform _parent, string _name, float _rx, float _rz)
+	// A stadium run anticlockwise seen from above, 0.5 m over the ground: two straights of twice _half along x, joined by
+	// half circles of radius _radius; it starts (the goal) in the middle of the near straight.
+	static UniSplineComponent TrackLoop(Transform _parent, string _name, float _half, float _radius)
 	{
 		UniSplineComponent spline = new GameObject(_name).AddComponent<UniSplineComponent>();
 		spline.transform.parent = _parent;
 		spline.transform.localPosition = Vector3.zero;
-		for (int i = 0; i < 12; i++)
+		List<Vector3> points = spline.Spline.points;
+		for (int end = 0; end < 2; end++)
 		{
-			float a = i * Mathf.PI * 2f / 12f;
-			spline.Spline.points.Add(new Vector3(Mathf.Cos(a) * _rx, 0.5f, Mathf.Sin(a) * _rz));
+			float side = end == 0 ? 1f : -1f;
+			points.Add(new Vector3(0f, 0.5f, -side * _radius));
+			for (int i = 0; i <= 4; i++)
+			{
+				float a = Mathf.PI * (i / 4f - 0.5f);
+				points.Add(new Vector3(side * (_half + Mathf.Cos(a) * _radius), 0.5f, side * Mathf.Sin(a) * _radius));
+			}
 		}
 		return spline;
 	}

@@ -19,6 +19,14 @@ public static partial class Scenes
 		GameObject finger = SceneFiller.Prefab("TutorialFingerGuide", typeof(TutorialFingerGuide));
 		SceneFiller.prefabs["tutorialPrefab"] = () => tutorial;
 		SceneFiller.prefabs["tutorialFingerPrefab"] = () => finger;
+		// Each volume slider runs along a bar in a row of the options, a row that the controls tutorial greys out.
+		foreach (string slider in new[] { "PauseMenu.musicVolumeSlider", "PauseMenu.fxVolumeSlider" })
+			SceneFiller.then[slider] = (object _slider) => {
+				Transform t = ((Slider)_slider).transform;
+				GameObject row = NamedChildren(t.parent.gameObject, t.name + "Row")[0];
+				row.transform.position = t.position;
+				Reparent(NamedChildren(row, t.name + "Bar")[0], t);
+			};
 		// The race HUD's time, position and laps each stand in an anchor that the controls tutorial hides.
 		SceneFiller.then["HUDRace.time"] = (object _time) => {
 			HUDRace hud = ((BravoText)_time).transform.parent.GetComponent<HUDRace>();
@@ -27,6 +35,8 @@ public static partial class Scenes
 			Reparent(anchors[1], hud.position, hud.positionSuffix);
 			Reparent(anchors[2], hud.laps, hud.totalLaps);
 		};
+		Func<GameObject> pause = SceneFiller.prefabs["pauseMenuPrefab"];
+		SceneFiller.prefabs["pauseMenuPrefab"] = () => { GameObject p = pause(); p.SetActive(true); return p; }; // TEMP
 		built += (string _scene) => {
 			if (_scene.StartsWith("track_"))
 				Tutorials(trackTutorials, new Dictionary<string, object>() { { "raceState", UnityEngine.Object.FindObjectOfType<RaceState>() } });

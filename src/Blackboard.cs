@@ -62,7 +62,7 @@ public class Blackboard : MonoBehaviour {
 
 		[Serializable]
 		public class CareerSettings {
-			public bool ignoreCareerSettings = true;
+			public bool ignoreCareerSettings;
 			public int tier;
 			public TierNode.ItemType tierItem;
 			public int raceIdx;
