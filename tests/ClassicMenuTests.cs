@@ -55,8 +55,6 @@ public class ClassicMenuTests
 		TestGame.Touch("buttonTimeAttack");
 		Host.Wait(0.5f);
 		TestGame.Touch("tracks0");
-		Host.Wait(1);
-		TestGame.Touch("goButton");
 		Assert.True(TestGame.WaitFor(() => Host.Screen().Contains("You win") || Host.Screen().Contains("You Lose"), 300), "the race did not end:\n" + Host.Screen());
 		return Host.Screen().Contains("You win") ? "You win" : "You Lose";
 	}
