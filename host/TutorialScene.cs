@@ -35,13 +35,11 @@ public static partial class Scenes
 			Reparent(anchors[1], hud.position, hud.positionSuffix);
 			Reparent(anchors[2], hud.laps, hud.totalLaps);
 		};
-		Func<GameObject> pause = SceneFiller.prefabs["pauseMenuPrefab"];
-		SceneFiller.prefabs["pauseMenuPrefab"] = () => { GameObject p = pause(); p.SetActive(true); return p; }; // TEMP
 		built += (string _scene) => {
 			if (_scene.StartsWith("track_"))
 				Tutorials(trackTutorials, new Dictionary<string, object>() { { "raceState", UnityEngine.Object.FindObjectOfType<RaceState>() } });
 			else if (_scene == "main_menu")
-				Tutorials(menuTutorials, MenuTargets(UnityEngine.Object.FindObjectOfType<MenuState2>()));
+				MenuTutorials(UnityEngine.Object.FindObjectOfType<MenuState2>());
 		};
 	}
 
@@ -66,14 +64,26 @@ public static partial class Scenes
 		return go;
 	}
 
+	// The menus' options are icons (a renderer with bounds), around which a tutorial lays its touchable frame.
+	static void MenuTutorials(MenuState2 _menu)
+	{
+		foreach (Transform[] list in new[] { _menu.stateMainMenu.options, _menu.stateWorkshop.carIcons, _menu.stateWorkshop.boatIcons,
+			_menu.stateWorkshopCustomizeCar.optionsCars, _menu.stateWorkshopCustomizeCar.optionsBoat })
+			foreach (Transform option in list)
+				option.gameObject.AddComponent<MeshRenderer>();
+		Tutorials(menuTutorials, MenuTargets(_menu));
+	}
+
 	static Dictionary<string, object> MenuTargets(MenuState2 _menu)
 	{
 		TierNode tier = _menu.stateCareer.careerMap.tierNodes[0];
 		StateWorkshopParts parts = _menu.stateWorkshopParts;
+		// The map's items are touched, as the HUD is, through the HUD camera's InputManager, which a tutorial hands their touches to.
+		Camera hud = GameObject.Find("HUDCamera").camera;
 		return new Dictionary<string, object>() {
 			{ "menuState2", _menu },
-			{ "camera2D", GameObject.Find("HUDCamera").camera },
-			{ "camera3D", _menu.stateCareer.iconsCamera },
+			{ "camera2D", hud },
+			{ "camera3D", hud },
 			{ "menuBottomBar", _menu.bottomBar },
 			{ "menuCameraController", _menu.stateMainMenu.menuCameraController },
 			{ "workshopButton", _menu.stateMainMenu.options[0] },
