@@ -87,4 +87,28 @@ public class ClassicMenuTests
 		Assert.Equal("You Lose", TimeTrial());
 		Assert.Equal(fastGhost, GhostData.Load(path).raceTime);
 	}
+
+	[Fact]
+	public void TheOlderMultiplayerCreatesAParseUserThenLinksItsFacebookId()
+	{
+		string me = "fbC" + Guid.NewGuid().ToString("N").Substring(0, 8);
+		TestGame.WithProfile("{ \"me\": { \"id\": \"" + me + "\", \"name\": \"Cleo\" }, \"friends\": [] }", () => {
+			Menu(_s => { });
+			TestGame.Touch("buttonMultiplayer");
+			Assert.True(TestGame.WaitFor(() => !string.IsNullOrEmpty(Blackboard.Instance.saveGame.parseUser), 20), Host.Screen());
+			string id = Blackboard.Instance.saveGame.parseUser;
+			Assert.True(string.IsNullOrEmpty(ServerUser(id).facebookId));
+			Host.Wait(2);
+			TestGame.Touch("newFriendsMatchButton");
+			Assert.True(TestGame.WaitFor(() => ServerUser(id).facebookId == me, 20), Host.Screen());
+		});
+	}
+
+	static User ServerUser(string _id)
+	{
+		User user = null;
+		ParseCalls.GetUser(_id, (User _u) => user = _u, (int _s, int _c, string _m) => user = new User());
+		Assert.True(TestGame.WaitFor(() => user != null, 20));
+		return user;
+	}
 }

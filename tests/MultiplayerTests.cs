@@ -21,11 +21,7 @@ public class MultiplayerTests
 		BravoFacebookManager.LogOut();
 		Environment.SetEnvironmentVariable("TRN2_facebookProfileFile", _profile);
 		TestGame.MainMenu(_s => _s.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI);
-		TestGame.Touch("Multiplayer");
-		Assert.True(TestGame.WaitFor(() => !string.IsNullOrEmpty(Blackboard.Instance.saveGame.parseUser), 20), Host.Screen());
-		Host.Wait(1);
-		Assert.True(TestGame.WaitFor(() => Object.FindObjectOfType<LoadingPopUp>() == null, 20), Host.Screen());
-		Host.Wait(1);
+		TestGame.OpenMultiplayer();
 	}
 
 	static List<Match> Matches(string _userId)

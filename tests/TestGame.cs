@@ -68,6 +68,33 @@ public static class TestGame
 		return UnityEngine.Object.FindObjectOfType<MenuState2>().fsm.GetCurrentState();
 	}
 
+	// The main menu's multiplayer list, once the player is logged in and the matches are in.
+	public static void OpenMultiplayer()
+	{
+		Touch("Multiplayer");
+		Assert.True(WaitFor(() => !string.IsNullOrEmpty(Blackboard.Instance.saveGame.parseUser), 20), Host.Screen());
+		Host.Wait(1);
+		Assert.True(WaitFor(() => UnityEngine.Object.FindObjectOfType<LoadingPopUp>() == null, 20), Host.Screen());
+		Host.Wait(1);
+	}
+
+	// A Facebook profile of the test's own for the stand-in sign-in.
+	public static void WithProfile(string _json, Action _test)
+	{
+		string path = Path.Combine(Path.GetTempPath(), "trn2-profile-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(path, _json);
+		Environment.SetEnvironmentVariable("TRN2_facebookProfileFile", path);
+		BravoFacebookManager.LogOut();
+		try
+		{
+			_test();
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TRN2_facebookProfileFile", null);
+		}
+	}
+
 	// Boots from the splash until the game leaves it.
 	public static string Boot()
 	{
