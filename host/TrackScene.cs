@@ -96,6 +96,7 @@ public static partial class Scenes
 		SceneFiller.prefabs["pauseMenuPrefab"] = () => {
 			GameObject go = PauseMenuNode("PauseMenu").gameObject;
 			Engine.MakePrefab(go);
+			go.SetActive(true);
 			return go;
 		};
 		Resources.Register("GhostTrail", SceneFiller.Prefab("GhostTrail"));

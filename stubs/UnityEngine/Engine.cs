@@ -127,10 +127,15 @@ namespace UnityEngine {
 
 		static void Broadcast(string _name) {
 			foreach (MonoBehaviour mb in behaviours.ToArray()) {
-				if (mb.enabledNotified && mb.started && !mb.destroyed) {
+				if (mb.enabledNotified && mb.started && !mb.destroyed && !Doomed(mb) && !Doomed(mb.gameObject)) {
 					Call(mb, _name);
 				}
 			}
+		}
+
+		// Destroy()ed without delay: no more updates before it goes at the end of the frame.
+		static bool Doomed(Object _obj) {
+			return _obj.destroyQueued && _obj.destroyAt <= Time.time;
 		}
 
 		static void RunStarts() {
