@@ -156,13 +156,35 @@ public static class Host
 	public static bool Hold(string _name, float _seconds)
 	{
 		UIControl control = FindControl(_name);
-		if (control == null)
+		if (control != null)
+			Hold(control, _seconds, () => Vector2.zero, () => false);
+		return control != null;
+	}
+
+	// A thumb on the race HUD's wheel, turning it (on screen, from its centre) toward the road a little ahead of the player's car,
+	// where the controls tutorial suggests the thumb (TutorialControls.SuggestedFingerPos), until a pop-up opens.
+	public static bool Steer(float _seconds)
+	{
+		RaceState race = UnityEngine.Object.FindObjectOfType<RaceState>();
+		if (race == null || !race.display.hud.wheel.gameObject.activeInHierarchy)
 			return false;
-		Vector2 at = ScreenPosition(control.gameObject);
+		Display display = race.display;
+		Camera cam = display.raceCamera.camera;
+		Hold(display.hud.wheel, _seconds, () => {
+			Vector3 ahead = TutorialControls.SuggestedFingerPos(race.lapCounter.GetTargetData(display.target), display.raceCamera.camDisp, race.lapCounter.circuit);
+			return ((Vector2)cam.WorldToScreenPoint(ahead) - (Vector2)cam.WorldToScreenPoint(display.target.position)).normalized * 50f;
+		}, () => UnityEngine.Object.FindObjectsOfType<TRN2PopUp>().Any(p => p.gameObject.activeInHierarchy));
+		return true;
+	}
+
+	// The finger goes down on the control and then moves to its place on screen plus _offset, until the time is up or _stop.
+	static void Hold(UIControl _control, float _seconds, Func<Vector2> _offset, Func<bool> _stop)
+	{
+		Vector2 at = ScreenPosition(_control.gameObject);
 		TouchPhase phase = TouchPhase.Began;
-		for (float t = 0; t < _seconds && control != null && control.gameObject.activeInHierarchy; t += frameTime)
+		for (float t = 0; t < _seconds && _control != null && _control.gameObject.activeInHierarchy && !_stop(); t += frameTime)
 		{
-			Vector2 to = ScreenPosition(control.gameObject);
+			Vector2 to = ScreenPosition(_control.gameObject) + (phase == TouchPhase.Began ? Vector2.zero : _offset());
 			Input.SetTouches(new Touch { fingerId = 0, position = to, deltaPosition = to - at, phase = phase });
 			Frame();
 			at = to;
@@ -172,7 +194,6 @@ public static class Host
 		Frame();
 		Input.SetTouches();
 		Frame();
-		return true;
 	}
 
 	public static void Key(KeyCode _key)
