@@ -56,4 +56,18 @@ public class MainMenuTests
 		TestGame.MainMenu(_s => MenuState2.jumpToMultiplayer = true);
 		Assert.IsType<StateAssynchMultiplayer>(TestGame.CurrentState());
 	}
+
+	[Fact]
+	public void TheOptionsShowTheGooglePlayerWhoIsSignedInAndTheirAchievements()
+	{
+		TestGame.MainMenu(_s => { });
+		AchievementsManager.Init(() => { });
+		TestGame.Touch("Options");
+		Host.Wait(1);
+		Assert.Contains("\"" + AchievementsManager.GetUserName() + "\"", Host.Screen());
+		TestGame.Touch("Achievements");
+		Host.Wait(2);
+		Assert.True(AchievementsManager.IsUserLoggedIn());
+		Assert.NotNull(Host.FindControl("Achievements"));
+	}
 }
