@@ -49,12 +49,15 @@ public static partial class Scenes
 		_s.careerMap.cam.transform.localPosition = Vector3.up * 5f;
 		_s.careerMap.cam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 		_s.careerMap.menuTierPivot.localPosition = Vector3.forward;
-		// The track selector spaces its stages 26 units apart (the HUD's pixels): it stands aside with its own camera, which takes the touches on its arrows.
+		// The track selector spaces its stages 26 pixels apart: it stands aside with its own camera, which sees pixels as the HUD's
+		// does and takes the touches on its arrows.
 		TrackSelector selector = _s.trackSelector;
 		selector.transform.position = new Vector3(1000f, 0f, 0f);
 		selector.leftButton.transform.localPosition = Vector3.left * 4f;
 		selector.rightButton.transform.localPosition = Vector3.right * 4f;
-		selector.cam.transform.localPosition = new Vector3(26f, 0f, -40f);
+		selector.cam.transform.localPosition = Vector3.back * 40f;
+		selector.cam.orthographic = true;
+		selector.cam.orthographicSize = Screen.height / 2f;
 		selector.cam.depth = 1;
 	}
 

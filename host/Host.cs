@@ -72,7 +72,7 @@ public static class Host
 		return _nth >= 1 && _nth <= found.Count ? found[_nth - 1] : null;
 	}
 
-	// The camera that shows a control: the nearest one in front of which it lies, those with an InputManager first.
+	// The camera that shows a control: one in front of which it lies, those with an InputManager first, then the one above (deepest).
 	public static Camera CameraFor(GameObject _go)
 	{
 		Camera best = null;
@@ -83,7 +83,8 @@ public static class Host
 			Vector3 p = cam.WorldToViewportPoint(_go.transform.position);
 			if (p.z <= 0 || p.x < 0 || p.x > 1 || p.y < 0 || p.y > 1)
 				continue;
-			if (best == null || (cam.GetComponent<InputManager>() != null && best.GetComponent<InputManager>() == null))
+			bool input = cam.GetComponent<InputManager>() != null, bestInput = best != null && best.GetComponent<InputManager>() != null;
+			if (best == null || (input && !bestInput) || (input == bestInput && cam.depth > best.depth))
 				best = cam;
 		}
 		return best;
@@ -162,7 +163,8 @@ public static class Host
 	}
 
 	// A thumb on the race HUD's wheel, turning it (on screen, from its centre) toward the road a little ahead of the player's car,
-	// where the controls tutorial suggests the thumb (TutorialControls.SuggestedFingerPos), until a pop-up opens.
+	// where the controls tutorial suggests the thumb (TutorialControls.SuggestedFingerPos), until a pop-up opens. A mirrored
+	// race shows the screen flipped.
 	public static bool Steer(float _seconds)
 	{
 		RaceState race = UnityEngine.Object.FindObjectOfType<RaceState>();
@@ -170,20 +172,34 @@ public static class Host
 			return false;
 		Display display = race.display;
 		Camera cam = display.raceCamera.camera;
+		// The thumb goes down once the wheel has slid into its place on the HUD.
+		Transform wheel = display.hud.wheel.transform;
+		for (Vector3 last = Vector3.zero; (last != wheel.position || CameraFor(wheel.gameObject) == null) && _seconds > 0; _seconds -= frameTime)
+		{
+			last = wheel.position;
+			Frame();
+		}
 		Hold(display.hud.wheel, _seconds, () => {
 			Vector3 ahead = TutorialControls.SuggestedFingerPos(race.lapCounter.GetTargetData(display.target), display.raceCamera.camDisp, race.lapCounter.circuit);
-			return ((Vector2)cam.WorldToScreenPoint(ahead) - (Vector2)cam.WorldToScreenPoint(display.target.position)).normalized * 50f;
-		}, () => UnityEngine.Object.FindObjectsOfType<TRN2PopUp>().Any(p => p.gameObject.activeInHierarchy));
+			Vector2 dir = ((Vector2)cam.WorldToScreenPoint(ahead) - (Vector2)cam.WorldToScreenPoint(display.target.position)).normalized * 50f;
+			return display.raceCamera.mirror ? new Vector2(-dir.x, dir.y) : dir;
+		}, () => TRN2PopUpManager.Instantiated() && TRN2PopUpManager.Instance.GetTop() != null);
 		return true;
 	}
 
-	// The finger goes down on the control and then moves to its place on screen plus _offset, until the time is up or _stop.
+	// The finger goes down on the control once it is on screen and then moves to its place on screen plus _offset, until
+	// the time is up or _stop.
 	static void Hold(UIControl _control, float _seconds, Func<Vector2> _offset, Func<bool> _stop)
 	{
 		Vector2 at = ScreenPosition(_control.gameObject);
 		TouchPhase phase = TouchPhase.Began;
 		for (float t = 0; t < _seconds && _control != null && _control.gameObject.activeInHierarchy && !_stop(); t += frameTime)
 		{
+			if (phase == TouchPhase.Began && CameraFor(_control.gameObject) == null)
+			{
+				Frame();
+				continue;
+			}
 			Vector2 to = ScreenPosition(_control.gameObject) + (phase == TouchPhase.Began ? Vector2.zero : _offset());
 			Input.SetTouches(new Touch { fingerId = 0, position = to, deltaPosition = to - at, phase = phase });
 			Frame();

@@ -9,7 +9,8 @@ public static partial class Scenes
 	// MenuCamera and CameraManager move; the HUD camera with the InputManager. Controls sit on SceneFiller's grid (z=10);
 	// the bottom bar (MenuBottomBar inside BottomBar) lies along the screen's foot in front of it (z=9); the car pivots
 	// stand along the top, on the HUD layer, behind the MenuCameraController's screen-wide collider (z=15), as a touch
-	// on a car goes through it.
+	// on a car goes through it. The 2D interface is in pixels, as ex2D lays it out: the HUD camera is orthographic
+	// (orthographicSize = half the screen's height) and the menu, laid out here in the grid's units, is scaled to pixels.
 	static readonly string[] mainMenuOptions = { "Workshop", "Career", "Multiplayer", "Options", "Gacha" };
 	static readonly string[] carParts = { "chassis", "skin", "engine", "wheel", "spoiler", "Customize" };
 	static readonly string[] boatParts = { "chassis", "engine", "blade", "spoiler", "Customize" };
@@ -19,6 +20,8 @@ public static partial class Scenes
 	{
 		EnsureBlackboard();
 		Camera hud = UICamera("HUDCamera");
+		hud.orthographic = true;
+		hud.orthographicSize = Screen.height / 2f;
 		GameObject cam3d = SceneFiller.Create("MainCamera", typeof(Camera), typeof(CameraManager), typeof(MenuCamera));
 		PauseMenu options = PauseMenuNode("Options");
 		GameObject googlePlay = new GameObject("GooglePlay");
@@ -136,11 +139,11 @@ public static partial class Scenes
 		// The bottom bar: inside BottomBar, along the foot of the screen, in front of the grid.
 		MenuBottomBar bar = menu.bottomBar;
 		bar.transform.parent = menu.barBottom.transform;
-		bar.transform.position = new Vector3(-8f, -4.4f, 9f);
-		bar.bottomRight.position = new Vector3(8f, -5f, 9f);
+		bar.transform.position = new Vector3(-8f, -4.1f, 9f);
+		bar.bottomRight.position = new Vector3(8f, -5.75f, 9f);
 		BoxCollider barCollider = bar.GetComponent<BoxCollider>();
-		barCollider.center = new Vector3(8f, -0.3f, 0f);
-		barCollider.size = new Vector3(16f, 0.6f, 0.2f);
+		barCollider.center = new Vector3(8f, -0.825f, 0f);
+		barCollider.size = new Vector3(16f, 1.65f, 0.2f);
 
 		// The decal colours in a row along the top of the screen, in front of the grid.
 		ScrollList2 colours = menu.stateWorkshopParts.decalColorsScrollList;
@@ -153,17 +156,25 @@ public static partial class Scenes
 		// The cars along the top of the screen, behind the controller that takes touches on the 3D view.
 		MenuCameraController controller = menu.stateMainMenu.menuCameraController;
 		controller.transform.position = new Vector3(0f, 0f, 15f);
-		controller.GetComponent<BoxCollider>().size = new Vector3(40f, 20f, 0.2f);
 		for (int i = 0; i < menu.carPivots.Length; i++)
 		{
 			Transform pivot = menu.carPivots[i];
-			pivot.position = new Vector3(-8f + 8f * i, 10.6f, 20f);
+			pivot.position = new Vector3(-8f + 8f * i, 5.3f, 20f);
 			pivot.gameObject.layer = LayerMask.NameToLayer("HUD");
-			pivot.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 1f, 2f);
+			pivot.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 2f);
 		}
 		// The volume sliders run a little to either side of where they stand.
 		foreach (Slider slider in new[] { options.musicVolumeSlider, options.fxVolumeSlider })
 			slider.limits = new Rect(slider.transform.localPosition.x - 1f, slider.transform.localPosition.y, 2f, 0f);
+
+		// To pixels: a grid unit is what the screen's height holds 11.5 of (as seen at z=10 by a 60-degree camera).
+		// The options' camera, in the menu, sees pixels too; the controller of the 3D view measures its drags in them.
+		float pixels = Screen.height / (20f * Mathf.Tan(30f * Mathf.Deg2Rad));
+		go.transform.localScale = new Vector3(pixels, pixels, 1f);
+		options.camera.orthographic = true;
+		options.camera.orthographicSize = hud.orthographicSize;
+		controller.transform.localScale = new Vector3(1f / pixels, 1f / pixels, 1f);
+		controller.GetComponent<BoxCollider>().size = new Vector3(40f * pixels, 20f * pixels, 0.2f);
 		go.SetActive(true);
 		options.gameObject.SetActive(true);
 	}

@@ -15,7 +15,8 @@ public static partial class Scenes
 	// unless the save's tutorial state is its own), those of the menus in "main_menu", each with the scene's objects its fields name.
 	static void TutorialPrefabs()
 	{
-		GameObject tutorial = TutorialPrefab();
+		GameObject tutorial = TutorialPrefab(false);
+		menuTutorialPrefab = TutorialPrefab(true);
 		GameObject finger = SceneFiller.Prefab("TutorialFingerGuide", typeof(TutorialFingerGuide));
 		SceneFiller.prefabs["tutorialPrefab"] = () => tutorial;
 		SceneFiller.prefabs["tutorialFingerPrefab"] = () => finger;
@@ -43,9 +44,12 @@ public static partial class Scenes
 		};
 	}
 
+	static GameObject menuTutorialPrefab;
+
 	// The guide: its own camera (above the scene's, below the pop-ups') sees only the "Tutorial" layer, where a screen-wide
 	// blocker takes every touch but those on the control laid over the target, which hands them on; the pointer and the marker.
-	static GameObject TutorialPrefab()
+	// Its camera looks as the scene's 2D camera does (the target is touched along the same ray): in pixels in the main menu.
+	static GameObject TutorialPrefab(bool _pixels)
 	{
 		SceneFiller.kinds["Tutorial.tutorialCamera"] = new[] { typeof(Camera), typeof(InputManager), typeof(TutorialCamera) };
 		SceneFiller.kinds["Tutorial.blocker"] = new[] { typeof(BoxCollider) };
@@ -60,7 +64,9 @@ public static partial class Scenes
 		t.tutorialCamera.depth = 5;
 		t.tutorialUIControl.transform.localPosition = Vector3.zero;
 		t.blocker.transform.localPosition = Vector3.forward;
-		((BoxCollider)t.blocker).size = new Vector3(1000f, 1000f, 0.1f);
+		((BoxCollider)t.blocker).size = new Vector3(1000f, 1000f, 0.1f) * (_pixels ? 10f : 1f);
+		t.tutorialCamera.orthographic = _pixels;
+		t.tutorialCamera.orthographicSize = Screen.height / 2f;
 		return go;
 	}
 
@@ -81,6 +87,7 @@ public static partial class Scenes
 		// The map's items are touched, as the HUD is, through the HUD camera's InputManager, which a tutorial hands their touches to.
 		Camera hud = GameObject.Find("HUDCamera").camera;
 		return new Dictionary<string, object>() {
+			{ "tutorialPrefab", menuTutorialPrefab },
 			{ "menuState2", _menu },
 			{ "camera2D", hud },
 			{ "camera3D", hud },
