@@ -5,17 +5,12 @@ public class FingerFollow : MonoBehaviour {
 	// Also follow fingers that a UI control holds (the controls tutorial's finger guide covers the screen).
 	public bool alwaysWork;
 
-	// Share of the road's direction mixed into the player's one when the vehicle has drivingHelp.
-	const float HELP = 0.25f;
-
 	GameObject fingerMarker;
 	IVehicle vehicle;
-	CarIA ia;
 	Camera cam;
 
 	void Start() {
 		vehicle = GetComponent<IVehicle>();
-		ia = GetComponent<CarIA>();
 		cam = ((RaceCamera)FindObjectOfType(typeof(RaceCamera))).camera;
 	}
 
@@ -36,10 +31,7 @@ public class FingerFollow : MonoBehaviour {
 		fingerMarker.transform.position = point;
 
 		Vector3 dir = (point - transform.position).normalized;
-		if (vehicle.drivingHelp && ia != null) {
-			dir = Vector3.Lerp(dir, (ia.GetTargetPoint() - transform.position).normalized, HELP);
-		}
-		vehicle.Steer(dir);
+		vehicle.SteerHelped(dir);
 		vehicle.Accelerate(1f);
 	}
 

@@ -14,4 +14,13 @@ public abstract class IVehicle : MonoBehaviour {
 
 	// Releases the throttle and brakes.
 	public abstract void Stop();
+
+	// The player's direction, with drivingHelp pulled a quarter of the way toward the road ahead.
+	public void SteerHelped(Vector3 _dir) {
+		CarIA ia = GetComponent<CarIA>();
+		if (drivingHelp && ia != null) {
+			_dir = Vector3.Lerp(_dir, (ia.GetTargetPoint() - transform.position).normalized, 0.25f);
+		}
+		Steer(_dir);
+	}
 }

@@ -6,16 +6,13 @@ public class WheelController : MonoBehaviour {
 	public RaceCamera cam;
 	public HUDWheel hudWheel;
 
-	const float HELP = 0.25f;
 	const float MARKER_DIST = 3f;
 
 	GameObject directionMarker;
 	IVehicle vehicle;
-	CarIA ia;
 
 	void Awake() {
 		vehicle = GetComponent<IVehicle>();
-		ia = GetComponent<CarIA>();
 	}
 
 	// Turns the wheel so that it points to a world direction.
@@ -46,10 +43,7 @@ public class WheelController : MonoBehaviour {
 
 	void FixedUpdate() {
 		Vector3 dir = GetDirection();
-		if (vehicle.drivingHelp && ia != null) {
-			dir = Vector3.Lerp(dir, (ia.GetTargetPoint() - transform.position).normalized, HELP);
-		}
-		vehicle.Steer(dir);
+		vehicle.SteerHelped(dir);
 		vehicle.Accelerate(1f);
 
 		directionMarker.SetActive(true);
