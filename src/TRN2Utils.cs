@@ -306,6 +306,9 @@ public static class TRN2Utils {
 			}
 			VehicleSpecs.PartSpec.Level next = spec.GetLevel(level + 1);
 			int pack = next.cost.prize1 > 0 ? 0 : 1;
+			if (pack == 0 && next.cost.prize2 > 0 && saveGame.money < next.cost.prize1 && saveGame.money2 >= next.cost.prize2) {
+				pack = 1;
+			}
 			int cost = pack == 0 ? next.cost.prize1 : next.cost.prize2;
 			if (next.tier > highestTier || (_affordable && cost > (pack == 0 ? saveGame.money : saveGame.money2))) {
 				continue;

@@ -60,6 +60,23 @@ public class RaceTests
 		Assert.Equal(1, saved.careerProgression.GetTierProgression(0).Get(F1).raceSeriesStage);
 	}
 
+	// The boats are driven while they are held on the grid; they still leave it from rest.
+	[Fact]
+	public void EveryCarLeavesTheGridFromRestWhenTheCountdownEnds()
+	{
+		TestGame.MainMenu(_s => _s.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI);
+		TestGame.Touch("Career");
+		Host.Wait(1);
+		TestGame.Touch("BoatRace");
+		TestGame.Touch("Go");
+		Assert.True(TestGame.WaitFor(() => RaceState.instance != null && RaceState.instance.GetComponent<FSM>() != null && Now() == RaceState.instance.stateCountdown, 10), Host.Screen());
+		Assert.True(TestGame.WaitFor(() => Now() == RaceState.instance.stateRace, 10), Host.Screen());
+		SimpleCar[] boats = UnityEngine.Object.FindObjectsOfType<SimpleCar>();
+		Assert.True(boats.Length > 1);
+		foreach (SimpleCar boat in boats)
+			Assert.InRange(boat.rigidbody.velocity.magnitude, 0f, 1f);
+	}
+
 	static int BossRace(bool _strongBoss)
 	{
 		TestGame.MainMenu(Strong);

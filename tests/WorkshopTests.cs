@@ -56,6 +56,21 @@ public class WorkshopTests
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<CoinsPopUp3>());
 	}
 
+	// A part with both prices, when the coins don't pay it and the diamonds do, is offered and paid in diamonds.
+	[Fact]
+	public void ThePartButtonOffersTheBestPieceThatEitherCurrencyPays()
+	{
+		TestGame.MainMenu(_s => { _s.money = 0; _s.money2 = 10; });
+		TestGame.Touch("Workshop");
+		Host.Wait(1);
+		TestGame.Touch("engine");
+		TestGame.Touch("diamondsButton");
+		int bought = Blackboard.Instance.saveGame.selectedPart.Get(F1, "engine");
+		Assert.NotEqual(0, bought);
+		Assert.Equal(0, Blackboard.Instance.saveGame.money);
+		Assert.Equal(10 - Blackboard.Instance.vehicleSpecs.GetPartSpec(F1, "engine", bought).GetLevel(0).cost.prize2, Blackboard.Instance.saveGame.money2);
+	}
+
 	[Fact]
 	public void ADeliveryWhoseTimeHasPassedIsDeliveredAndAnnouncedOnce()
 	{

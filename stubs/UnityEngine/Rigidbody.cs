@@ -1,15 +1,28 @@
 // Stand-in for the Unity engine's Rigidbody: a body that Physics.Simulate integrates (gravity, forces, torques, drag).
+// A kinematic body is moved only by its transform: it keeps no velocity.
 using System;
 
 namespace UnityEngine {
 	public class Rigidbody : Component {
-		public Vector3 velocity, angularVelocity;
+		Vector3 linearVelocity, spin;
+		bool kinematic;
+
+		public Vector3 velocity { get { return linearVelocity; } set { if (!kinematic) linearVelocity = value; } }
+		public Vector3 angularVelocity { get { return spin; } set { if (!kinematic) spin = value; } }
 		public float mass = 1f;
 		public float drag = 0f;
 		public float angularDrag = 0.05f;
 		public float maxAngularVelocity = 7f;
 		public bool useGravity = true;
-		public bool isKinematic;
+		public bool isKinematic {
+			get { return kinematic; }
+			set {
+				if (value) {
+					linearVelocity = spin = Vector3.zero;
+				}
+				kinematic = value;
+			}
+		}
 		public Vector3 centerOfMass;
 
 		Vector3 acceleration, torque, angularAcceleration;
