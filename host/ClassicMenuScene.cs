@@ -66,8 +66,4 @@ public static partial class Scenes
 		foreach (Component item in _items)
 			item.transform.parent = _node.transform;
 	}
-
-	static void ClassicMenuPrefabs()
-	{
-	}
 }

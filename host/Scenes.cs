@@ -45,7 +45,6 @@ public static partial class Scenes
 		Resources.Register("popups/MiniLoadingPopUp", PopUp("MiniLoadingPopUp", typeof(LoadingPopUp)));
 		MainMenuPrefabs();
 		TrackPrefabs();
-		ClassicMenuPrefabs();
 		MultiplayerPrefabs();
 		CareerPrefabs();
 		TutorialPrefabs();

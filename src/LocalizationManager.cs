@@ -5,8 +5,9 @@ using Newtonsoft.Json;
 
 // Texts by key from Resources/strings_<Language>.json; keys a language lacks show in English, unknown keys show as themselves.
 public class LocalizationManager {
-	public enum DefaultTag {
-		General
+	// The priority that RaceState gives its boss pop-ups.
+	public static class DefaultTag {
+		public const int General = 0;
 	}
 
 	static LocalizationManager instance;

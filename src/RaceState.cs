@@ -305,7 +305,7 @@ public class RaceState : MonoBehaviour
 								                	fsm.ChangeState(stateCountdown);
 			                                    
 			                                    },
-			                                    (int)LocalizationManager.DefaultTag.General);
+			                                    LocalizationManager.DefaultTag.General);
 			            }
 			            else
 			            {
@@ -1441,7 +1441,7 @@ public class RaceState : MonoBehaviour
 					                    {
 								        	SceneLoader.LoadScene("main_menu");
 					                    },
-					                    (int)LocalizationManager.DefaultTag.General);
+					                    LocalizationManager.DefaultTag.General);
 				}
 		        else if(Blackboard.Instance.raceConfig.careerSettings.tierItem == TierNode.ItemType.DailyRace 
 		            && (Blackboard.Instance.saveGame.careerProgression.dailyRacesInfo.dailyRaceIndex >= 3))

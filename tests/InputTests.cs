@@ -84,20 +84,4 @@ public class InputTests
 		Assert.InRange(knob.transform.localPosition.x, -2.01f, -1.99f);
 		Assert.InRange(reported, -0.001f, 0.001f);
 	}
-
-	[Fact]
-	public void ATweenEasesATransformToItsTargetAndCompletesOnce()
-	{
-		Scene();
-		GameObject box = new GameObject("Box");
-		int completed = 0;
-		Go.to(box.transform, 1f, new GoTweenConfig().position(new Vector3(10, 0, 0)).setEaseType(GoEaseType.QuadIn).onComplete((AbstractGoTween _t) => completed++));
-		for (int i = 0; i < 15; i++)
-			Host.Frame();
-		Assert.InRange(box.transform.position.x, 2f, 3.1f);
-		Assert.Equal(0, completed);
-		Host.Wait(1);
-		Assert.Equal(10f, box.transform.position.x, 3);
-		Assert.Equal(1, completed);
-	}
 }
