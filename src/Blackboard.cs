@@ -12,7 +12,8 @@ public class Blackboard : MonoBehaviour {
 
 	public enum GameMode {
 		Career,
-		Championship,
+		// The classic menu's championship: a career race by another name.
+		Championship = Career,
 		TimeTrial,
 		VsAsynch
 	}

@@ -184,7 +184,7 @@ public class Splash : MonoBehaviour {
         Blackboard.Instance.raceConfig.circuitIdx = 4;
         Blackboard.Instance.raceConfig.nLaps = 8;
         Blackboard.Instance.raceConfig.nCars = 1;
-        Blackboard.Instance.raceConfig.gameMode = Blackboard.GameMode.Career;
+        Blackboard.Instance.raceConfig.gameMode = Blackboard.GameMode.Championship;
         Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings = false;
 
         SceneLoader.LoadScene("track_F1_03", false, null);

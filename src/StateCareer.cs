@@ -371,7 +371,7 @@ public class StateCareer : MainMenuState
 
 					Blackboard.Instance.raceConfig.careerSettings.Set(currentTier, currentRaceType, currentTrack);
 					
-                    Blackboard.Instance.raceConfig.Set(0, false, 2, 8, Blackboard.GameMode.Career);
+                    Blackboard.Instance.raceConfig.Set(0, false, 2, 8, Blackboard.GameMode.Championship);
 
                     TRN2Utils.LoadRandomCircuit();
 
@@ -401,7 +401,7 @@ public class StateCareer : MainMenuState
                     CareerDef.Circuit circuit = raceSet.circuits[Random.Range(0, raceSet.circuits.Length)];
                     
                     StagesDef2.StageDef stage = Blackboard.Instance.stagesDef2.GetStage(currentRaceCategory, circuit.stage);
-                    Blackboard.Instance.raceConfig.Set(stage.circuitIndex, circuit.mirrored, 2, 8, Blackboard.GameMode.Career);
+                    Blackboard.Instance.raceConfig.Set(stage.circuitIndex, circuit.mirrored, 2, 8, Blackboard.GameMode.Championship);
                     
                     if (!raceSet.cpuSettings.LessEqual(playerCarSpecs))
                     {
@@ -434,7 +434,7 @@ public class StateCareer : MainMenuState
 					Blackboard.Instance.raceConfig.careerSettings.Set(currentTier, currentRaceType, Blackboard.Instance.saveGame.careerProgression.GetTierProgression(currentTier).Get(currentRaceCategory).bossStage);
 
                     StagesDef2.StageDef stage = Blackboard.Instance.stagesDef2.GetStage(currentRaceCategory, raceSet.circuit.stage);
-                    Blackboard.Instance.raceConfig.Set(stage.circuitIndex, raceSet.circuit.mirrored, 2, 2, Blackboard.GameMode.Career);
+                    Blackboard.Instance.raceConfig.Set(stage.circuitIndex, raceSet.circuit.mirrored, 2, 2, Blackboard.GameMode.Championship);
                     Blackboard.Instance.raceConfig.CPUCars[0].name = LocalizationManager.getInstance().GetText("BOSS_MSG_TIER_" + currentTier + "_CATEGORY_" + (int)currentRaceCategory + "_NAME");
                     Blackboard.Instance.raceConfig.CPUCars[0].carConfig = TRN2Utils.GetBossCar(currentTier, currentRaceCategory);
 

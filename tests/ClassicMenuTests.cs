@@ -17,9 +17,9 @@ public class ClassicMenuTests
 	}
 
 	[Fact]
-	public void ChampionshipTrackSelectShowsThePageWithSavedStatesAndAStageLoadsItsCircuitWithEightCars()
+	public void ChampionshipTrackSelectShowsThePageWithSavedStatesAndAStageRunsItsCircuitWithEightCarsToTheResults()
 	{
-		Menu(_s => _s.Stage(1).state = Blackboard.StageState.Locked);
+		Menu(_s => { _s.Stage(1).state = Blackboard.StageState.Locked; _s.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI; });
 		TestGame.Touch("buttonChampionship");
 		Host.Wait(0.5f);
 		StageSelector[] page = Array.ConvertAll(new[] { "tracks0", "tracks1" }, _n => GameObject.Find(_n).GetComponent<StageSelector>());
@@ -32,6 +32,14 @@ public class ClassicMenuTests
 		Assert.StartsWith("track_", Application.loadedLevelName);
 		Assert.Equal(8, Blackboard.Instance.raceConfig.nCars);
 		Assert.Equal(Blackboard.Instance.stagesDef.stages[0].circuitIndex, Blackboard.Instance.raceConfig.circuitIdx);
+
+		Assert.True(TestGame.WaitFor(() => RaceState.instance != null && RaceState.instance.GetComponent<FSM>().GetCurrentState() == RaceState.instance.stateRaceEnd, 300), Host.Screen());
+		// The offer of more coins for a video goes by itself.
+		Assert.True(TestGame.WaitFor(() => Host.FindControl("cancelButton") != null, 30), Host.Screen());
+		Assert.True(TestGame.WaitFor(() => Host.FindControl("cancelButton") == null, 30), Host.Screen());
+		Host.Wait(3);
+		TestGame.Touch("buttonNext");
+		Assert.Equal("main_menu", Application.loadedLevelName);
 	}
 
 	[Fact]
@@ -42,6 +50,7 @@ public class ClassicMenuTests
 		Host.Wait(1);
 		TestGame.Touch("buttonNext");
 		Host.Wait(1);
+		Assert.Contains("Team Blue", Host.Screen());
 		TestGame.Touch("buttonOk");
 		Host.Wait(1);
 		Assert.Equal(Blackboard.Team.Blue, DataStore.Load<SaveGame>(DataStore.persistentDataPath + "/savegame.json").team);
