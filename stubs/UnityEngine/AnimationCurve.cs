@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's AnimationCurve: keys sorted by time, evaluated as Hermite segments, clamped at both ends.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine {
 	[Serializable]
@@ -19,22 +18,6 @@ namespace UnityEngine {
 		}
 
 		public Keyframe this[int _i] { get { return m_Keys[_i]; } }
-		public int length { get { return m_Keys.Length; } }
-
-		public int AddKey(float _time, float _value) { return AddKey(new Keyframe(_time, _value)); }
-		public int AddKey(Keyframe _key) {
-			List<Keyframe> list = new List<Keyframe>(m_Keys);
-			int idx = 0;
-			while (idx < list.Count && list[idx].time < _key.time) {
-				idx++;
-			}
-			if (idx < list.Count && list[idx].time == _key.time) {
-				return -1;
-			}
-			list.Insert(idx, _key);
-			m_Keys = list.ToArray();
-			return idx;
-		}
 
 		public float Evaluate(float _time) {
 			if (m_Keys.Length == 0) {

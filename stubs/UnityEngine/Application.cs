@@ -5,8 +5,6 @@ using System.IO;
 namespace UnityEngine {
 	public static class Application {
 		public static string loadedLevelName = "";
-		public static int loadedLevel;
-		public static bool isEditor = false;
 
 		static string m_persistentDataPath;
 
@@ -33,13 +31,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public static void LoadLevel(int _index) {
-			loadedLevel = _index;
-			LoadLevel(_index.ToString());
-		}
-
 		public static void Quit() { Engine.quitRequested = true; }
-
-		public static void OpenURL(string _url) { Debug.Log("OpenURL " + _url); }
 	}
 }

@@ -2,7 +2,6 @@
 namespace UnityEngine {
 	public enum AudioRolloffMode {
 		Logarithmic,
-		Linear,
-		Custom
+		Linear
 	}
 }

@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public class AudioSource : Behaviour {
 		public AudioClip clip;
 		public bool loop;
-		public bool mute;
 		public bool playOnAwake = true;
 		public float volume = 1f;
 		public float pitch = 1f;
@@ -24,8 +23,6 @@ namespace UnityEngine {
 		}
 
 		public void Stop() { playing = false; }
-
-		public void Pause() { playing = false; }
 
 		public void PlayOneShot(AudioClip _clip) { }
 

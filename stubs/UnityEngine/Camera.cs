@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's Camera: projection and viewport/screen/world conversions (perspective and orthographic); renders nothing.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine {
 	public class Camera : Behaviour {
@@ -16,32 +15,6 @@ namespace UnityEngine {
 
 		Matrix4x4 customProjection;
 		bool hasCustomProjection;
-
-		public static Camera[] allCameras {
-			get {
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in FindObjectsOfType(typeof(Camera))) {
-					Camera c = (Camera)o;
-					if (c.enabled && c.gameObject.activeInHierarchy) {
-						list.Add(c);
-					}
-				}
-				list.Sort((Camera _a, Camera _b) => _a.depth.CompareTo(_b.depth));
-				return list.ToArray();
-			}
-		}
-
-		public static Camera main {
-			get {
-				Camera[] cams = allCameras;
-				foreach (Camera c in cams) {
-					if (c.gameObject.tag == "MainCamera") {
-						return c;
-					}
-				}
-				return cams.Length > 0 ? cams[0] : null;
-			}
-		}
 
 		public Rect pixelRect {
 			get {
@@ -108,7 +81,6 @@ namespace UnityEngine {
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 _p) { return ViewportToScreenPoint(WorldToViewportPoint(_p)); }
-		public Vector3 ScreenToWorldPoint(Vector3 _p) { return ViewportToWorldPoint(ScreenToViewportPoint(_p)); }
 
 		public Ray ViewportPointToRay(Vector3 _v) {
 			Vector3 near = ViewportToWorldPoint(new Vector3(_v.x, _v.y, nearClipPlane));
@@ -117,7 +89,5 @@ namespace UnityEngine {
 		}
 
 		public Ray ScreenPointToRay(Vector3 _p) { return ViewportPointToRay(ScreenToViewportPoint(_p)); }
-
-		public void Render() { }
 	}
 }

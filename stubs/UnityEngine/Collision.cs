@@ -5,9 +5,5 @@ namespace UnityEngine {
 	public class Collision {
 		public Vector3 relativeVelocity;
 		public Collider collider;
-
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 }

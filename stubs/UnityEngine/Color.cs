@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Color: RGBA floats with Unity's named colours and blending operators.
+// Stand-in for the Unity engine's Color: RGBA floats with Unity's named colours.
 using System;
 
 namespace UnityEngine {
@@ -16,18 +16,7 @@ namespace UnityEngine {
 		public static Color black { get { return new Color(0f, 0f, 0f); } }
 		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
 
-		public static Color Lerp(Color _a, Color _b, float _t) {
-			_t = Mathf.Clamp01(_t);
-			return new Color(_a.r + (_b.r - _a.r) * _t, _a.g + (_b.g - _a.g) * _t, _a.b + (_b.b - _a.b) * _t, _a.a + (_b.a - _a.a) * _t);
-		}
-
-		public static Color operator +(Color _x, Color _y) { return new Color(_x.r + _y.r, _x.g + _y.g, _x.b + _y.b, _x.a + _y.a); }
-		public static Color operator -(Color _x, Color _y) { return new Color(_x.r - _y.r, _x.g - _y.g, _x.b - _y.b, _x.a - _y.a); }
-		public static Color operator *(Color _x, Color _y) { return new Color(_x.r * _y.r, _x.g * _y.g, _x.b * _y.b, _x.a * _y.a); }
-		public static Color operator *(Color _x, float _f) { return new Color(_x.r * _f, _x.g * _f, _x.b * _f, _x.a * _f); }
-		public static Color operator *(float _f, Color _x) { return _x * _f; }
 		public static bool operator ==(Color _x, Color _y) { return _x.r == _y.r && _x.g == _y.g && _x.b == _y.b && _x.a == _y.a; }
 		public static bool operator !=(Color _x, Color _y) { return !(_x == _y); }
 

@@ -6,25 +6,15 @@ namespace UnityEngine {
 		public static bool isDebugBuild = Environment.GetEnvironmentVariable("TRN2_DEBUG_BUILD") == "1";
 
 		public static void Log(object _message) { Write("Log", _message); }
-		public static void Log(object _message, Object _context) { Write("Log", _message); }
 		public static void LogWarning(object _message) { Write("Warning", _message); }
-		public static void LogWarning(object _message, Object _context) { Write("Warning", _message); }
 		public static void LogError(object _message) { Write("Error", _message); }
-		public static void LogError(object _message, Object _context) { Write("Error", _message); }
 
 		public static void LogException(Exception _exception) {
 			Engine.exceptions.Add(_exception);
 			Write("Exception", _exception);
 		}
 
-		public static void LogException(Exception _exception, Object _context) { LogException(_exception); }
-
-		public static void DrawLine(Vector3 _start, Vector3 _end) { }
 		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color) { }
-		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color, float _duration) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color, float _duration) { }
 
 		static void Write(string _kind, object _message) { Console.Error.WriteLine("[" + _kind + "] " + _message); }
 	}

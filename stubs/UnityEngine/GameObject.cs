@@ -11,20 +11,12 @@ namespace UnityEngine {
 		internal bool m_active = true, isPrefab, dontDestroy, notifiedLive;
 		Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string _name) {
 			name = _name;
 			m_transform = new Transform();
 			Attach(m_transform);
 			Engine.objects.Add(this);
 			notifiedLive = true;
-		}
-
-		public GameObject(string _name, params Type[] _components) : this(_name) {
-			foreach (Type t in _components) {
-				AddComponent(t);
-			}
 		}
 
 		public Transform transform { get { return m_transform; } }
@@ -40,8 +32,6 @@ namespace UnityEngine {
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 
 		public void SetActive(bool _value) {
 			if (m_active != _value) {
@@ -49,8 +39,6 @@ namespace UnityEngine {
 				Engine.Sync(this);
 			}
 		}
-
-		public bool CompareTag(string _tag) { return tag == _tag; }
 
 		internal void Attach(Component _c) {
 			_c.m_gameObject = this;
@@ -93,15 +81,6 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-
-		public Component GetComponent(string _type) {
-			foreach (Component c in components) {
-				if (c.GetType().Name == _type) {
-					return c;
-				}
-			}
-			return null;
-		}
 
 		public Component[] GetComponents(Type _type) { return components.FindAll((Component _c) => _type.IsInstanceOfType(_c)).ToArray(); }
 
@@ -156,8 +135,6 @@ namespace UnityEngine {
 			}
 			return r;
 		}
-
-		public void SendMessage(string _methodName, object _value = null) { Engine.SendMessage(this, _methodName, _value); }
 
 		// By name among the active objects of the scene; "a/b" and "/a/b" are paths (the latter from a root).
 		public static GameObject Find(string _name) {

@@ -8,10 +8,7 @@ namespace UnityEngine {
 
 		public static void DrawLine(Vector3 _from, Vector3 _to) { }
 		public static void DrawRay(Vector3 _from, Vector3 _direction) { }
-		public static void DrawRay(Ray _ray) { }
 		public static void DrawWireCube(Vector3 _center, Vector3 _size) { }
-		public static void DrawCube(Vector3 _center, Vector3 _size) { }
 		public static void DrawWireSphere(Vector3 _center, float _radius) { }
-		public static void DrawSphere(Vector3 _center, float _radius) { }
 	}
 }

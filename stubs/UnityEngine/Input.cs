@@ -1,11 +1,10 @@
-// Stand-in for the Unity engine's Input: touches and keys come from the host or a test (SetTouches, SetKeyDown, SetKey); the mouse follows the first touch, as on a phone.
+// Stand-in for the Unity engine's Input: touches and keys come from the host or a test (SetTouches, SetKeyDown, SetKey).
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public static class Input {
 		static Touch[] m_touches = new Touch[0];
 		static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), held = new HashSet<KeyCode>();
-		static Vector3 lastMouse;
 
 		public static void SetTouches(params Touch[] _touches) { m_touches = (Touch[])_touches.Clone(); }
 
@@ -21,24 +20,9 @@ namespace UnityEngine {
 		}
 
 		public static Touch[] touches { get { return (Touch[])m_touches.Clone(); } }
-		public static int touchCount { get { return m_touches.Length; } }
-		public static Touch GetTouch(int _index) { return m_touches[_index]; }
 
 		public static bool GetKeyDown(KeyCode _key) { return down.Contains(_key); }
 		public static bool GetKey(KeyCode _key) { return down.Contains(_key) || held.Contains(_key); }
-
-		public static Vector3 mousePosition {
-			get {
-				if (m_touches.Length > 0) {
-					lastMouse = new Vector3(m_touches[0].position.x, m_touches[0].position.y, 0f);
-				}
-				return lastMouse;
-			}
-		}
-
-		public static bool GetMouseButton(int _button) { return _button == 0 && m_touches.Length > 0 && m_touches[0].phase != TouchPhase.Ended && m_touches[0].phase != TouchPhase.Canceled; }
-		public static bool GetMouseButtonDown(int _button) { return _button == 0 && m_touches.Length > 0 && m_touches[0].phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int _button) { return _button == 0 && m_touches.Length > 0 && m_touches[0].phase == TouchPhase.Ended; }
 
 		internal static void BeginFrame() {
 			down = pressed;
@@ -65,7 +49,6 @@ namespace UnityEngine {
 			pressed.Clear();
 			down.Clear();
 			held.Clear();
-			lastMouse = Vector3.zero;
 		}
 	}
 }

@@ -1,19 +1,11 @@
 // Stand-in for the Unity engine's KeyCode (Unity's values): the keys the host or a test can press.
 namespace UnityEngine {
 	public enum KeyCode {
-		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Return = 13,
 		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		A = 97, D = 100, H = 104, S = 115, W = 119,
 		UpArrow = 273,
 		DownArrow = 274,
 		RightArrow = 275,
-		LeftArrow = 276,
-		LeftShift = 304,
-		Mouse0 = 323
+		LeftArrow = 276
 	}
 }

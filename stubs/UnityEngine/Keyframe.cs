@@ -7,11 +7,5 @@ namespace UnityEngine {
 		public float time, value, inTangent, outTangent;
 
 		public Keyframe(float _time, float _value) { time = _time; value = _value; inTangent = 0f; outTangent = 0f; }
-		public Keyframe(float _time, float _value, float _inTangent, float _outTangent) {
-			time = _time;
-			value = _value;
-			inTangent = _inTangent;
-			outTangent = _outTangent;
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's LayerMask: a bit mask of layers and the fixed table of layer names the game uses.
+// Stand-in for the Unity engine's LayerMask: the fixed table of layer names the game uses, and the bit masks made of them.
 using System;
 
 namespace UnityEngine {
@@ -9,17 +9,8 @@ namespace UnityEngine {
 			"Ghost", "HUD", "InfoPopUp", "LoadingPopUp", "Tutorial"
 		};
 
-		public int value;
-
-		public static implicit operator int(LayerMask _mask) { return _mask.value; }
-		public static implicit operator LayerMask(int _value) { LayerMask m; m.value = _value; return m; }
-
 		public static int NameToLayer(string _name) {
 			return string.IsNullOrEmpty(_name) ? -1 : Array.IndexOf(names, _name);
-		}
-
-		public static string LayerToName(int _layer) {
-			return _layer >= 0 && _layer < names.Length ? names[_layer] : "";
 		}
 
 		public static int GetMask(params string[] _names) {

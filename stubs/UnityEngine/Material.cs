@@ -8,8 +8,6 @@ namespace UnityEngine {
 
 		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
-		Material() : this(Shader.Find("Diffuse")) { }
-
 		public Material(Shader _shader) {
 			shader = _shader;
 			name = _shader != null ? _shader.name : "";
@@ -23,16 +21,12 @@ namespace UnityEngine {
 			colors = new Dictionary<string, Color>(_source.colors);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
 		public Color GetColor(string _propertyName) {
 			Color c;
 			return colors.TryGetValue(_propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
 		}
 
 		public void SetColor(string _propertyName, Color _color) { colors[_propertyName] = _color; }
-
-		public bool HasProperty(string _propertyName) { return colors.ContainsKey(_propertyName); }
 
 		internal override Object CloneAsset() { return new Material(this); }
 	}

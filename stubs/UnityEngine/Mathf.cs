@@ -5,7 +5,6 @@ namespace UnityEngine {
 	public static class Mathf {
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
 		public static readonly float Epsilon = float.Epsilon;
@@ -13,25 +12,16 @@ namespace UnityEngine {
 		public static float Sin(float _f) { return (float)Math.Sin(_f); }
 		public static float Cos(float _f) { return (float)Math.Cos(_f); }
 		public static float Tan(float _f) { return (float)Math.Tan(_f); }
-		public static float Asin(float _f) { return (float)Math.Asin(_f); }
-		public static float Acos(float _f) { return (float)Math.Acos(_f); }
 		public static float Atan(float _f) { return (float)Math.Atan(_f); }
 		public static float Atan2(float _y, float _x) { return (float)Math.Atan2(_y, _x); }
 		public static float Sqrt(float _f) { return (float)Math.Sqrt(_f); }
-		public static float Pow(float _f, float _p) { return (float)Math.Pow(_f, _p); }
-		public static float Exp(float _p) { return (float)Math.Exp(_p); }
-		public static float Log(float _f) { return (float)Math.Log(_f); }
-		public static float Log(float _f, float _p) { return (float)Math.Log(_f, _p); }
 		public static float Abs(float _f) { return Math.Abs(_f); }
-		public static int Abs(int _v) { return Math.Abs(_v); }
 		public static float Min(float _a, float _b) { return _a < _b ? _a : _b; }
 		public static int Min(int _a, int _b) { return _a < _b ? _a : _b; }
 		public static float Max(float _a, float _b) { return _a > _b ? _a : _b; }
 		public static int Max(int _a, int _b) { return _a > _b ? _a : _b; }
 		public static float Sign(float _f) { return _f >= 0f ? 1f : -1f; }
 		public static float Floor(float _f) { return (float)Math.Floor(_f); }
-		public static float Ceil(float _f) { return (float)Math.Ceiling(_f); }
-		public static float Round(float _f) { return (float)Math.Round(_f); }
 		public static int FloorToInt(float _f) { return (int)Math.Floor(_f); }
 		public static int CeilToInt(float _f) { return (int)Math.Ceiling(_f); }
 		public static int RoundToInt(float _f) { return (int)Math.Round(_f); }
@@ -41,7 +31,6 @@ namespace UnityEngine {
 		public static float Clamp01(float _v) { return _v < 0f ? 0f : _v > 1f ? 1f : _v; }
 
 		public static float Lerp(float _a, float _b, float _t) { return _a + (_b - _a) * Clamp01(_t); }
-		public static float InverseLerp(float _a, float _b, float _v) { return _a != _b ? Clamp01((_v - _a) / (_b - _a)) : 0f; }
 		public static float LerpAngle(float _a, float _b, float _t) {
 			float delta = Repeat(_b - _a, 360f);
 			if (delta > 180f) {
@@ -49,23 +38,7 @@ namespace UnityEngine {
 			}
 			return _a + delta * Clamp01(_t);
 		}
-		public static float MoveTowards(float _current, float _target, float _maxDelta) {
-			return Math.Abs(_target - _current) <= _maxDelta ? _target : _current + Sign(_target - _current) * _maxDelta;
-		}
-		public static float SmoothStep(float _from, float _to, float _t) {
-			_t = Clamp01(_t);
-			_t = -2f * _t * _t * _t + 3f * _t * _t;
-			return _to * _t + _from * (1f - _t);
-		}
 		public static float Repeat(float _t, float _length) { return _t - Floor(_t / _length) * _length; }
-		public static float PingPong(float _t, float _length) {
-			_t = Repeat(_t, _length * 2f);
-			return _length - Math.Abs(_t - _length);
-		}
-		public static float DeltaAngle(float _current, float _target) {
-			float delta = Repeat(_target - _current, 360f);
-			return delta > 180f ? delta - 360f : delta;
-		}
 		public static bool Approximately(float _a, float _b) {
 			return Math.Abs(_b - _a) < Math.Max(1e-6f * Math.Max(Math.Abs(_a), Math.Abs(_b)), Epsilon * 8f);
 		}

@@ -38,7 +38,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public Vector4 GetColumn(int _i) { return new Vector4(this[0, _i], this[1, _i], this[2, _i], this[3, _i]); }
 		public void SetColumn(int _i, Vector4 _v) { this[0, _i] = _v.x; this[1, _i] = _v.y; this[2, _i] = _v.z; this[3, _i] = _v.w; }
 
 		public Vector3 MultiplyPoint(Vector3 _p) {

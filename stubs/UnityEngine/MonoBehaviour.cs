@@ -21,14 +21,6 @@ namespace UnityEngine {
 			return Engine.StartCoroutine(this, routine, _methodName);
 		}
 
-		public void StopCoroutine(string _methodName) { Engine.StopCoroutines(this, (Coroutine _c) => _c.methodName == _methodName); }
-
-		public void StopCoroutine(IEnumerator _routine) { Engine.StopCoroutines(this, (Coroutine _c) => _c.routine == _routine); }
-
-		public void StopCoroutine(Coroutine _routine) { Engine.StopCoroutines(this, (Coroutine _c) => _c == _routine); }
-
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, null); }
-
-		public static void print(object _message) { Debug.Log(_message); }
 	}
 }

@@ -1,11 +1,8 @@
 // Stand-in for the Unity engine's legacy ParticleEmitter: counts what it is asked to emit; no particles are drawn.
 namespace UnityEngine {
 	public class ParticleEmitter : Component {
-		public bool emit = true;
 		public int particleCount;
 
 		public void Emit() { particleCount++; }
-
-		public void Emit(int _count) { particleCount += _count; }
 	}
 }

@@ -2,8 +2,6 @@
 namespace UnityEngine {
 	public class ParticleSystem : Component {
 		public bool enableEmission = true;
-		public bool loop = true;
-		public int particleCount;
 
 		bool playing;
 
@@ -20,8 +18,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public void Stop() { Stop(true); }
-
 		public void Stop(bool _withChildren) {
 			playing = false;
 			if (_withChildren) {
@@ -30,7 +26,5 @@ namespace UnityEngine {
 				}
 			}
 		}
-
-		public void Emit(int _count) { particleCount += _count; }
 	}
 }

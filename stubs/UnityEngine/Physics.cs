@@ -14,28 +14,12 @@ namespace UnityEngine {
 		static bool[,] ignoredLayers = new bool[32, 32];
 		static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
 
-		public static void IgnoreLayerCollision(int _layer1, int _layer2, bool _ignore = true) {
-			ignoredLayers[_layer1, _layer2] = ignoredLayers[_layer2, _layer1] = _ignore;
-		}
-
-		public static bool GetIgnoreLayerCollision(int _layer1, int _layer2) { return ignoredLayers[_layer1, _layer2]; }
-
 		public static bool Raycast(Ray _ray, out RaycastHit _hit, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) {
 			return Cast(_ray, _maxDistance, _layerMask, null, true, LiveColliders(), out _hit);
 		}
 
-		public static bool Raycast(Ray _ray, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Cast(_ray, _maxDistance, _layerMask, null, true, LiveColliders(), out hit);
-		}
-
 		public static bool Raycast(Vector3 _origin, Vector3 _direction, out RaycastHit _hit, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) {
 			return Cast(new Ray(_origin, _direction), _maxDistance, _layerMask, null, true, LiveColliders(), out _hit);
-		}
-
-		public static bool Raycast(Vector3 _origin, Vector3 _direction, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) {
-			RaycastHit hit;
-			return Cast(new Ray(_origin, _direction), _maxDistance, _layerMask, null, true, LiveColliders(), out hit);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray _ray, float _maxDistance = Mathf.Infinity, int _layerMask = DefaultRaycastLayers) {

@@ -7,8 +7,6 @@ namespace UnityEngine {
 	public static class PlayerPrefs {
 		class Store {
 			public Dictionary<string, int> ints = new Dictionary<string, int>();
-			public Dictionary<string, float> floats = new Dictionary<string, float>();
-			public Dictionary<string, string> strings = new Dictionary<string, string>();
 		}
 
 		static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
@@ -32,44 +30,8 @@ namespace UnityEngine {
 			return Data.ints.TryGetValue(_key, out v) ? v : _default;
 		}
 
-		public static float GetFloat(string _key, float _default = 0f) {
-			float v;
-			return Data.floats.TryGetValue(_key, out v) ? v : _default;
-		}
-
-		public static string GetString(string _key, string _default = "") {
-			string v;
-			return Data.strings.TryGetValue(_key, out v) ? v : _default;
-		}
-
 		public static void SetInt(string _key, int _value) {
 			Data.ints[_key] = _value;
-			Save();
-		}
-
-		public static void SetFloat(string _key, float _value) {
-			Data.floats[_key] = _value;
-			Save();
-		}
-
-		public static void SetString(string _key, string _value) {
-			Data.strings[_key] = _value;
-			Save();
-		}
-
-		public static bool HasKey(string _key) { return Data.ints.ContainsKey(_key) || Data.floats.ContainsKey(_key) || Data.strings.ContainsKey(_key); }
-
-		public static void DeleteKey(string _key) {
-			Data.ints.Remove(_key);
-			Data.floats.Remove(_key);
-			Data.strings.Remove(_key);
-			Save();
-		}
-
-		public static void DeleteAll() {
-			Data.ints.Clear();
-			Data.floats.Clear();
-			Data.strings.Clear();
 			Save();
 		}
 

@@ -102,21 +102,6 @@ namespace UnityEngine {
 			return Normalize(new Quaternion(_a.x + (sign * _b.x - _a.x) * _t, _a.y + (sign * _b.y - _a.y) * _t, _a.z + (sign * _b.z - _a.z) * _t, _a.w + (sign * _b.w - _a.w) * _t));
 		}
 
-		public static Quaternion Slerp(Quaternion _a, Quaternion _b, float _t) {
-			_t = Mathf.Clamp01(_t);
-			float d = Dot(_a, _b);
-			if (d < 0f) {
-				_b = new Quaternion(-_b.x, -_b.y, -_b.z, -_b.w);
-				d = -d;
-			}
-			if (d > 0.9995f) {
-				return Lerp(_a, _b, _t);
-			}
-			float th = (float)Math.Acos(d), s = (float)Math.Sin(th);
-			float wa = (float)Math.Sin((1f - _t) * th) / s, wb = (float)Math.Sin(_t * th) / s;
-			return new Quaternion(_a.x * wa + _b.x * wb, _a.y * wa + _b.y * wb, _a.z * wa + _b.z * wb, _a.w * wa + _b.w * wb);
-		}
-
 		static Quaternion Normalize(Quaternion _q) {
 			float mag = (float)Math.Sqrt(Dot(_q, _q));
 			return mag < Mathf.Epsilon ? identity : new Quaternion(_q.x / mag, _q.y / mag, _q.z / mag, _q.w / mag);

@@ -18,7 +18,6 @@ namespace UnityEngine {
 		}
 
 		public bool Contains(Vector2 _p) { return _p.x >= xMin && _p.x < xMax && _p.y >= yMin && _p.y < yMax; }
-		public bool Contains(Vector3 _p) { return Contains((Vector2)_p); }
 
 		public static bool operator ==(Rect _a, Rect _b) { return _a.x == _b.x && _a.y == _b.y && _a.width == _b.width && _a.height == _b.height; }
 		public static bool operator !=(Rect _a, Rect _b) { return !(_a == _b); }

@@ -20,9 +20,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public Material[] sharedMaterials { get { return new Material[] { sharedMaterial }; } set { sharedMaterial = value.Length > 0 ? value[0] : null; } }
-		public Material[] materials { get { return new Material[] { material }; } set { material = value.Length > 0 ? value[0] : null; } }
-
 		// Without meshes: a unit box around the object, scaled as it is.
 		public Bounds bounds {
 			get {

@@ -7,9 +7,5 @@ namespace UnityEngine {
 		public Type m_Type0, m_Type1, m_Type2;
 
 		public RequireComponent(Type _requiredComponent) { m_Type0 = _requiredComponent; }
-
-		public RequireComponent(Type _requiredComponent, Type _requiredComponent2) : this(_requiredComponent) { m_Type1 = _requiredComponent2; }
-
-		public RequireComponent(Type _requiredComponent, Type _requiredComponent2, Type _requiredComponent3) : this(_requiredComponent, _requiredComponent2) { m_Type2 = _requiredComponent3; }
 	}
 }

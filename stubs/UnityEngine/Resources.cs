@@ -17,8 +17,6 @@ namespace UnityEngine {
 
 		public static Object Load(string _path) { return Load(_path, typeof(Object)); }
 
-		public static T Load<T>(string _path) where T : Object { return (T)Load(_path, typeof(T)); }
-
 		// Like Unity, the same path gives the same asset each time; an asset of another type gives null.
 		public static Object Load(string _path, Type _type) {
 			GameObject prefab;

@@ -5,7 +5,6 @@ namespace UnityEngine {
 		French = 14,
 		German = 15,
 		Italian = 21,
-		Spanish = 34,
-		Unknown = 42
+		Spanish = 34
 	}
 }

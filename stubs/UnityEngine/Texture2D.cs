@@ -15,11 +15,7 @@ namespace UnityEngine {
 			format = _format;
 		}
 
-		public void ReadPixels(Rect _source, int _destX, int _destY) { }
-
 		public void ReadPixels(Rect _source, int _destX, int _destY, bool _recalculateMipMaps) { }
-
-		public void Apply() { }
 
 		public bool LoadImage(byte[] _data) {
 			if (_data == null || _data.Length < 24 || _data[1] != 'P' || _data[2] != 'N' || _data[3] != 'G') {

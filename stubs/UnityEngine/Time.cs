@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public static float unscaledDeltaTime { get { return m_unscaledDeltaTime; } }
 		public static float time { get { return m_time; } }
 		public static float realtimeSinceStartup { get { return m_realtime; } }
-		public static int frameCount { get { return Engine.frameCount; } }
 
 		internal static void BeginFrame(float _deltaTime) {
 			m_unscaledDeltaTime = _deltaTime;

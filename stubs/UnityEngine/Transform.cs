@@ -27,7 +27,6 @@ namespace UnityEngine {
 			set { m_localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return m_parent == null ? m_localScale : Scale(m_parent.lossyScale, m_localScale); } }
 
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -46,13 +45,10 @@ namespace UnityEngine {
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 
 		public Transform root { get { return m_parent == null ? this : m_parent.root; } }
-		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int _index) { return children[_index]; }
 
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
-
-		public void SetParent(Transform _parent) { SetParent(_parent, true); }
 
 		public void SetParent(Transform _parent, bool _worldPositionStays) {
 			if (_parent != null && _parent.IsChildOf(this)) {
@@ -77,12 +73,6 @@ namespace UnityEngine {
 			m_parent = _parent;
 			if (_parent != null) {
 				_parent.children.Add(this);
-			}
-		}
-
-		public void DetachChildren() {
-			foreach (Transform child in children.ToArray()) {
-				child.parent = null;
 			}
 		}
 
@@ -125,11 +115,6 @@ namespace UnityEngine {
 			return m_parent == null ? p : m_parent.TransformPoint(p);
 		}
 
-		public Vector3 TransformVector(Vector3 _vector) {
-			Vector3 v = m_localRotation * Scale(m_localScale, _vector);
-			return m_parent == null ? v : m_parent.TransformVector(v);
-		}
-
 		public Vector3 TransformDirection(Vector3 _direction) { return rotation * _direction; }
 
 		public Vector3 InverseTransformPoint(Vector3 _position) {
@@ -147,8 +132,6 @@ namespace UnityEngine {
 
 		public void Rotate(Vector3 _eulerAngles, Space _relativeTo = Space.Self) { Turn(Quaternion.Euler(_eulerAngles), _relativeTo); }
 
-		public void Rotate(float _x, float _y, float _z, Space _relativeTo = Space.Self) { Turn(Quaternion.Euler(_x, _y, _z), _relativeTo); }
-
 		public void Rotate(Vector3 _axis, float _angle, Space _relativeTo = Space.Self) { Turn(Quaternion.AngleAxis(_angle, _axis), _relativeTo); }
 
 		void Turn(Quaternion _q, Space _relativeTo) {
@@ -156,16 +139,6 @@ namespace UnityEngine {
 				m_localRotation = m_localRotation * _q;
 			} else {
 				rotation = _q * rotation;
-			}
-		}
-
-		public void LookAt(Transform _target) { LookAt(_target.position, Vector3.up); }
-		public void LookAt(Transform _target, Vector3 _worldUp) { LookAt(_target.position, _worldUp); }
-		public void LookAt(Vector3 _worldPosition) { LookAt(_worldPosition, Vector3.up); }
-
-		public void LookAt(Vector3 _worldPosition, Vector3 _worldUp) {
-			if (_worldPosition != position) {
-				rotation = Quaternion.LookRotation(_worldPosition - position, _worldUp);
 			}
 		}
 

@@ -1,8 +1,6 @@
 // Stand-in for the Unity engine's TransparencySortMode: how a camera sorts transparent objects.
 namespace UnityEngine {
 	public enum TransparencySortMode {
-		Default,
-		Perspective,
-		Orthographic
+		Orthographic = 2
 	}
 }

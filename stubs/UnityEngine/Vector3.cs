@@ -8,7 +8,6 @@ namespace UnityEngine {
 		public float x, y, z;
 
 		public Vector3(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-		public Vector3(float _x, float _y) { x = _x; y = _y; z = 0f; }
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
@@ -38,16 +37,10 @@ namespace UnityEngine {
 		}
 
 		public void Set(float _x, float _y, float _z) { x = _x; y = _y; z = _z; }
-		public void Scale(Vector3 _s) { x *= _s.x; y *= _s.y; z *= _s.z; }
 
-		public static Vector3 Scale(Vector3 _a, Vector3 _b) { return new Vector3(_a.x * _b.x, _a.y * _b.y, _a.z * _b.z); }
 		public static float Dot(Vector3 _a, Vector3 _b) { return _a.x * _b.x + _a.y * _b.y + _a.z * _b.z; }
 		public static Vector3 Cross(Vector3 _a, Vector3 _b) {
 			return new Vector3(_a.y * _b.z - _a.z * _b.y, _a.z * _b.x - _a.x * _b.z, _a.x * _b.y - _a.y * _b.x);
-		}
-		public static float Distance(Vector3 _a, Vector3 _b) { return (_a - _b).magnitude; }
-		public static float Angle(Vector3 _from, Vector3 _to) {
-			return (float)Math.Acos(Mathf.Clamp(Dot(_from.normalized, _to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
 		}
 		public static Vector3 Lerp(Vector3 _a, Vector3 _b, float _t) {
 			_t = Mathf.Clamp01(_t);

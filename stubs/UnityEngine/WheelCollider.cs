@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 
 		bool grounded;
-		WheelHit groundHit;
 
 		internal override Bounds localBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
 
@@ -29,11 +28,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public bool GetGroundHit(out WheelHit _hit) {
-			_hit = groundHit;
-			return grounded;
-		}
-
 		// One fixed step: find the ground under the wheel and push the body (suspension, motor, brake, sideways grip).
 		internal void Step(Rigidbody _body, int _wheelCount, float _dt, List<Collider> _colliders) {
 			Vector3 up = transform.up, pos = transform.TransformPoint(center);
@@ -41,7 +35,6 @@ namespace UnityEngine {
 			RaycastHit rh = new RaycastHit();
 			grounded = isLive && Physics.Cast(new Ray(pos + up * radius, -up), reach + radius, Physics.AllLayers, _body, false, _colliders, out rh);
 			if (!grounded) {
-				groundHit = new WheelHit();
 				return;
 			}
 			float share = _body.mass / _wheelCount;
@@ -60,8 +53,6 @@ namespace UnityEngine {
 			float lateral = -vs * share / _dt * 0.5f * Mathf.Clamp01(sidewaysFriction.stiffness);
 			Vector3 com = _body.worldCenterOfMass;
 			_body.AddForceAtPosition(forward * drive + sideways * lateral, pos + up * Vector3.Dot(com - pos, up));
-
-			groundHit = new WheelHit { point = rh.point, normal = rh.normal, force = support, collider = rh.collider };
 		}
 	}
 }
