@@ -212,10 +212,14 @@ public static class Host
 		Frame();
 	}
 
-	public static void Key(KeyCode _key)
+	// A key pressed and held down for _seconds (at least a frame).
+	public static void Key(KeyCode _key, float _seconds)
 	{
 		Input.SetKeyDown(_key);
+		Input.SetKey(_key, true);
 		Frame();
+		Wait(_seconds - frameTime);
+		Input.SetKey(_key, false);
 	}
 
 	// What is on screen: the scene, the pop-ups, the texts and the buttons that are active.

@@ -104,8 +104,10 @@ public static partial class Scenes
 		SceneFiller.values.Remove("NewPartsChecker.workshopButton");
 		SceneFiller.then.Remove("TopBar.workshopButton");
 		InputManager input = hud.GetComponent<InputManager>();
+		// One back button: the menu's, which the top bar and the InputManager (Escape) name too.
 		UnityEngine.Object.Destroy(input.backUIControl.gameObject);
-		input.backUIControl = menu.backButton;
+		UnityEngine.Object.Destroy(menu.barTop.backButton.gameObject);
+		input.backUIControl = menu.barTop.backButton = menu.backButton;
 
 		// What a state shows (its options, buttons, texts) lies under its node; the bottom bar takes the options while it runs.
 		foreach (FieldInfo field in typeof(MenuState2).GetFields())
@@ -135,6 +137,7 @@ public static partial class Scenes
 			counter.bg.height = 0.8f;
 		}
 		menu.barTop.multiplayerGasButton.GetComponent<GasCounterController>().gasMeterType = GasCounterController.GasMeterType.Multiplayer;
+		menu.barTop.multiplayerGasButton.transform.parent = menu.barTop.multiplayerGas.transform;
 
 		// The bottom bar: inside BottomBar, along the foot of the screen, in front of the grid.
 		MenuBottomBar bar = menu.bottomBar;
@@ -145,13 +148,18 @@ public static partial class Scenes
 		barCollider.center = new Vector3(8f, -0.825f, 0f);
 		barCollider.size = new Vector3(16f, 1.65f, 0.2f);
 
-		// The decal colours in a row along the top of the screen, in front of the grid.
+		// To pixels: a grid unit is what the screen's height holds 11.5 of (as seen at z=10 by a 60-degree camera).
+		float pixels = Screen.height / (20f * Mathf.Tan(30f * Mathf.Deg2Rad));
+		// The decal colours in a row along the top of the screen, in front of the grid. The list measures itself and its colours
+		// in its own units, unscaled pixels, and takes a touch before the colour under it.
 		ScrollList2 colours = menu.stateWorkshopParts.decalColorsScrollList;
-		colours.transform.position = colours.topLeft.position = new Vector3(-7.5f, 5.07f, 9.5f);
+		colours.transform.localScale = new Vector3(1f / pixels, 1f / pixels, 1f);
+		colours.topLeft.position = colours.transform.position = new Vector3(-7.5f, 5.07f, 9.5f);
 		colours.bottomRight.position = new Vector3(7.5f, 5.07f, 9.5f);
-		colours.padding = 0.1f;
-		colours.GetComponent<BoxCollider>().center = new Vector3(7.5f, 0f, 0.1f);
-		colours.GetComponent<BoxCollider>().size = new Vector3(15f, 0.8f, 0.2f);
+		colours.padding = 0.1f * pixels;
+		colours.GetComponent<BoxCollider>().center = new Vector3(7.5f * pixels, 0f, -0.2f);
+		colours.GetComponent<BoxCollider>().size = new Vector3(15f * pixels, 0.8f * pixels, 0.2f);
+		menu.stateWorkshopParts.decalColorButtonPrefab.GetComponent<BoxCollider>().size = new Vector3(1.4f * pixels, 0.8f * pixels, 0.2f);
 
 		// The cars along the top of the screen, behind the controller that takes touches on the 3D view.
 		MenuCameraController controller = menu.stateMainMenu.menuCameraController;
@@ -163,13 +171,8 @@ public static partial class Scenes
 			pivot.gameObject.layer = LayerMask.NameToLayer("HUD");
 			pivot.gameObject.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 2f);
 		}
-		// The volume sliders run a little to either side of where they stand.
-		foreach (Slider slider in new[] { options.musicVolumeSlider, options.fxVolumeSlider })
-			slider.limits = new Rect(slider.transform.localPosition.x - 1f, slider.transform.localPosition.y, 2f, 0f);
 
-		// To pixels: a grid unit is what the screen's height holds 11.5 of (as seen at z=10 by a 60-degree camera).
-		// The options' camera, in the menu, sees pixels too; the controller of the 3D view measures its drags in them.
-		float pixels = Screen.height / (20f * Mathf.Tan(30f * Mathf.Deg2Rad));
+		// The menu to pixels. The options' camera, in the menu, sees pixels too; the controller of the 3D view measures its drags in them.
 		go.transform.localScale = new Vector3(pixels, pixels, 1f);
 		options.camera.orthographic = true;
 		options.camera.orthographicSize = hud.orthographicSize;

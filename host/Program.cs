@@ -4,7 +4,7 @@ using System.IO;
 using UnityEngine;
 
 // The start: `dotnet run --project host [-- SCENE] [--data DIR] [--script FILE]`, then commands on standard input
-// (or from the script): touch NAME [N] (the Nth of that name from the top), drag NAME DX DY, hold NAME SECONDS, steer SECONDS, key NAME, wait SECONDS, screen, scene NAME, quit.
+// (or from the script): touch NAME [N] (the Nth of that name from the top), drag NAME DX DY, hold NAME SECONDS, steer SECONDS, key NAME [SECONDS], wait SECONDS, screen, scene NAME, quit.
 public static class Program
 {
 	public static int Main(string[] _args)
@@ -65,7 +65,7 @@ public static class Program
 						Console.WriteLine("no race wheel on screen");
 					break;
 				case "key":
-					Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+					Host.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1]), words.Length > 2 ? Number(words[2]) : 0f);
 					break;
 				case "wait":
 					Host.Wait(Number(words[1]));
@@ -77,7 +77,7 @@ public static class Program
 					shown = null;
 					break;
 				default:
-					Console.WriteLine("commands: touch NAME [N], drag NAME DX DY, hold NAME SECONDS, steer SECONDS, key NAME, wait SECONDS, screen, scene NAME, quit");
+					Console.WriteLine("commands: touch NAME [N], drag NAME DX DY, hold NAME SECONDS, steer SECONDS, key NAME [SECONDS], wait SECONDS, screen, scene NAME, quit");
 					break;
 			}
 		}

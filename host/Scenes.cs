@@ -118,6 +118,9 @@ public static partial class Scenes
 		Options(menu.toggleWheelPosition, "left", "right");
 		Options(menu.toggleWheelSize, "big", "small");
 		Options(menu.toggleLanguageButton, "english", "spanish", "french", "german", "italian");
+		// The volume sliders run a little to either side of where they stand.
+		foreach (Slider slider in new[] { menu.musicVolumeSlider, menu.fxVolumeSlider })
+			slider.limits = new Rect(slider.transform.localPosition.x - 1f, slider.transform.localPosition.y, 2f, 0f);
 		return menu;
 	}
 

@@ -169,6 +169,7 @@ public static partial class Scenes
 			counter.bg.height = 0.8f;
 		}
 		topBar.multiplayerGasButton.GetComponent<GasCounterController>().gasMeterType = GasCounterController.GasMeterType.Multiplayer;
+		topBar.multiplayerGasButton.transform.parent = topBar.multiplayerGas.transform;
 		display.finalLapTxt.GetComponent<BravoText>().SetText("FINAL LAP");
 		display.finalLapTxt.gameObject.SetActive(false);
 		display.wrongWayTxt.GetComponent<BravoText>().SetText("WRONG WAY");

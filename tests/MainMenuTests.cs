@@ -10,6 +10,8 @@ public class MainMenuTests
 		Assert.IsType<StateMainMenu>(TestGame.CurrentState());
 		foreach (string option in new[] { "Workshop", "Career", "Multiplayer", "Options", "Gacha" })
 			Assert.Contains("\"" + option + "\"", Host.Screen());
+		Assert.DoesNotContain("MultiplayerFuel", Host.Screen());
+		Assert.DoesNotContain("backButton", Host.Screen());
 		TestGame.Touch("Career");
 		Assert.IsType<StateCareer>(TestGame.CurrentState());
 	}

@@ -101,11 +101,11 @@ public class RaceTests
 	}
 
 	// A track started directly, its debug menu open: the cars wait at the goal.
-	static void DebugRace()
+	static void DebugRace(SaveGame.GameConfig.ControlType _control = SaveGame.GameConfig.ControlType.AI)
 	{
 		TestGame.Fresh();
 		SaveGame save = TestGame.Save(SaveGame.TutorialInfo.MaintutorialState.Done);
-		save.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI;
+		save.gameConfig.controlType = _control;
 		DataStore.Save(save, DataStore.persistentDataPath + "/savegame.json");
 		Host.Start("track_F1_01");
 		Host.Wait(1);
@@ -177,6 +177,9 @@ public class RaceTests
 		Host.Wait(2);
 		Assert.Equal(RaceState.instance.statePause, Now());
 		Assert.Equal(paused, car.position);
+		float volume = Blackboard.Instance.saveGame.gameConfig.musicVolume;
+		Host.Drag(Host.ScreenPosition(Host.FindControl("musicVolumeSlider").gameObject), new Vector2(-5, 0));
+		Assert.InRange(Blackboard.Instance.saveGame.gameConfig.musicVolume, volume - 0.1f, volume - 0.01f);
 		TestGame.Touch("resumeButton");
 		Host.Wait(1);
 		Assert.Equal(RaceState.instance.stateRace, Now());
@@ -202,6 +205,17 @@ public class RaceTests
 		}
 		Assert.Equal(new[] { "track_F1_01", "main_menu" }, loads);
 		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void TheKeyboardControlDrivesTheCarWhileTheUpKeyIsHeld()
+	{
+		DebugRace(SaveGame.GameConfig.ControlType.KEYBOARD);
+		TestGame.Touch("goButton");
+		Host.Wait(5);
+		Vector3 start = RaceState.instance.carUser.transform.position;
+		Host.Key(KeyCode.UpArrow, 3);
+		Assert.True((RaceState.instance.carUser.transform.position - start).magnitude > 10);
 	}
 
 	[Fact]

@@ -115,4 +115,22 @@ public class WorkshopTests
 		TestGame.Touch("coinsButton");
 		Assert.Equal(3, Saved().selectedPart.Get(F1, "skinColor"));
 	}
+
+	[Fact]
+	public void EveryDecalColourOfTheListCanBePickedAfterADrag()
+	{
+		TestGame.MainMenu(_s => { });
+		TestGame.Touch("Workshop");
+		Host.Wait(1);
+		TestGame.Touch("Customize");
+		TestGame.Touch("decal");
+		TestGame.Touch("Thumbnail_decal_4");
+		ScrollList2 list = UnityEngine.Object.FindObjectOfType<MenuState2>().stateWorkshopParts.decalColorsScrollList;
+		Host.Drag(Host.ScreenPosition(list.buttons[5].gameObject), new Vector2(-200, 0));
+		foreach (int i in new[] { list.buttons.Count - 1, 0 })
+		{
+			Host.Drag(Host.ScreenPosition(list.buttons[i].gameObject), Vector2.zero);
+			Assert.Equal(i, Blackboard.Instance.saveGame.selectedPart.Get(F1, "decalColor"));
+		}
+	}
 }
