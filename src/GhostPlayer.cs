@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using UnityEngine;
 
-// Plays a GhostData back: moves the target along the samples, interpolating between them over time; onGhostPlayDone at the last one.
+// Plays a GhostData back: moves the target along the samples, interpolating between them over time, in step with the recorder
+// (a sample is placed at the frame it was taken); onGhostPlayDone at the last one.
 public class GhostPlayer : MonoBehaviour {
 	public event Action onGhostPlayDone;
 	public Transform target;
@@ -30,8 +31,8 @@ public class GhostPlayer : MonoBehaviour {
 			return;
 		}
 
-		time += Time.deltaTime;
 		Place();
+		time += Time.deltaTime;
 
 		if (idx >= info.samples.Count - 1) {
 			done = true;

@@ -53,8 +53,16 @@ public class GhostRecorder : MonoBehaviour {
 		time += Time.deltaTime;
 	}
 
+	// A race that ended at the line is saved with a last sample there, at the race time.
 	public byte[] Save(float _raceTime) {
 		data.raceTime = _raceTime;
+		if (!float.IsInfinity(_raceTime) && (data.samples.Count == 0 || data.samples[data.samples.Count - 1].time < _raceTime)) {
+			GhostData.Sample sample = new GhostData.Sample();
+			sample.time = _raceTime;
+			sample.position = target.position;
+			sample.rotation = target.rotation.eulerAngles;
+			data.samples.Add(sample);
+		}
 		return data.ToBytes();
 	}
 

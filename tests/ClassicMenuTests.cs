@@ -57,13 +57,19 @@ public class ClassicMenuTests
 	}
 
 	// One time trial on the first track, the player's car on AI control, to its end; "You win" or "You Lose".
-	static string TimeTrial()
+	// _watch, if given, is handed the ghost as the race starts.
+	static string TimeTrial(Action<GhostPlayer> _watch = null)
 	{
 		Host.Start("classic_menu");
 		Host.Wait(1);
 		TestGame.Touch("buttonTimeAttack");
 		Host.Wait(0.5f);
 		TestGame.Touch("tracks0");
+		if (_watch != null)
+		{
+			Assert.True(TestGame.WaitFor(() => RaceState.instance.GetComponent<FSM>().GetCurrentState() == RaceState.instance.stateRace, 10));
+			_watch(UnityEngine.Object.FindObjectOfType<GhostPlayer>());
+		}
 		Assert.True(TestGame.WaitFor(() => Host.Screen().Contains("You win") || Host.Screen().Contains("You Lose"), 300), "the race did not end:\n" + Host.Screen());
 		return Host.Screen().Contains("You win") ? "You win" : "You Lose";
 	}
@@ -92,9 +98,20 @@ public class ClassicMenuTests
 		float driven = GhostData.Load(path).raceTime;
 		Assert.True(driven < slowGhost * 0.75f, driven + " against " + slowGhost);
 
+		// The ghost ends, and crosses the line, at its race time.
 		float fastGhost = Pace(path, 0.5f);
-		Assert.Equal("You Lose", TimeTrial());
+		float start = 0, ended = 0, atLine = 0;
+		Assert.Equal("You Lose", TimeTrial((GhostPlayer _ghost) => {
+			start = Time.time;
+			_ghost.onGhostPlayDone += () => ended = Time.time - start;
+			RaceState.instance.lapCounter.onLapCompleted += (LapCounter.TargetData _data, int _laps) => {
+				if (_data.target == _ghost.transform && _laps == Blackboard.Instance.raceConfig.nLaps)
+					atLine = Time.time - start;
+			};
+		}));
 		Assert.Equal(fastGhost, GhostData.Load(path).raceTime);
+		Assert.InRange(ended, fastGhost - 0.005f, fastGhost + Host.frameTime + 0.005f);
+		Assert.InRange(atLine, fastGhost - 0.005f, fastGhost + 2 * Host.frameTime);
 	}
 
 	[Fact]

@@ -63,9 +63,21 @@ public class MultiplayerTests
 			Assert.True(Host.Touch("playButton", 1));
 			Host.Wait(2);
 			TestGame.Touch("Race");
+			Assert.True(TestGame.WaitFor(() => RaceState.instance != null && RaceState.instance.GetComponent<FSM>() != null && RaceState.instance.GetComponent<FSM>().GetCurrentState() == RaceState.instance.stateRace, 20), Host.Screen());
+			// The opponent's ghost ends at its race time; the one who crosses the line first wins.
+			float start = Time.time, lineB = 0, ghostEnd = 0;
+			Object.FindObjectOfType<GhostPlayer>().onGhostPlayDone += () => ghostEnd = Time.time - start;
+			RaceState.instance.lapCounter.onLapCompleted += (LapCounter.TargetData _data, int _laps) => {
+				if (_laps == Blackboard.Instance.raceConfig.nLaps && _data.target == RaceState.instance.carUser.transform)
+					lineB = Time.time - start;
+			};
 			RaceToTheEnd();
+			Assert.True(TestGame.WaitFor(() => lineB > 0, 10));
 			Assert.True(TestGame.WaitFor(() => !string.IsNullOrEmpty(Matches(userB)[0].solvedRace.GetGhost(1)), 30));
 			Match raced = Matches(userB)[0];
+			float timeA = GhostData.LoadFromBase64String(raced.solvedRace.GetGhost(0)).raceTime;
+			Assert.InRange(ghostEnd, timeA - 0.005f, timeA + Host.frameTime + 0.005f);
+			Assert.Equal(lineB < ghostEnd ? 1 : 0, raced.player1.score);
 			Assert.Equal(1, raced.player0.score + raced.player1.score);
 			Assert.Equal(Match.MatchState.RecordingRaceForOpponent, raced.RaceState);
 
