@@ -38,8 +38,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public void AddRelativeForce(Vector3 _force, ForceMode _mode = ForceMode.Force) { AddForce(transform.TransformDirection(_force), _mode); }
-
 		public void AddTorque(Vector3 _torque, ForceMode _mode = ForceMode.Force) {
 			switch (_mode) {
 			case ForceMode.Force: torque += _torque; break;
@@ -60,7 +58,6 @@ namespace UnityEngine {
 			return velocity + Vector3.Cross(angularVelocity, _worldPoint - worldCenterOfMass);
 		}
 
-		public void MovePosition(Vector3 _position) { transform.position = _position; }
 		public void MoveRotation(Quaternion _rotation) { transform.rotation = _rotation; }
 
 		// Diagonal inertia of a solid box around the body's colliders, in the body's local axes.
