@@ -36,11 +36,7 @@ public class GhostRecorder : MonoBehaviour {
 		}
 
 		if (frame % (frameSkip + 1) == 0) {
-			GhostData.Sample sample = new GhostData.Sample();
-			sample.time = time;
-			sample.position = target.position;
-			sample.rotation = target.rotation.eulerAngles;
-			data.samples.Add(sample);
+			AddSample(time);
 
 			if (data.samples.Count >= maxSamples) {
 				paused = true;
@@ -57,13 +53,17 @@ public class GhostRecorder : MonoBehaviour {
 	public byte[] Save(float _raceTime) {
 		data.raceTime = _raceTime;
 		if (!float.IsInfinity(_raceTime) && (data.samples.Count == 0 || data.samples[data.samples.Count - 1].time < _raceTime)) {
-			GhostData.Sample sample = new GhostData.Sample();
-			sample.time = _raceTime;
-			sample.position = target.position;
-			sample.rotation = target.rotation.eulerAngles;
-			data.samples.Add(sample);
+			AddSample(_raceTime);
 		}
 		return data.ToBytes();
+	}
+
+	void AddSample(float _time) {
+		GhostData.Sample sample = new GhostData.Sample();
+		sample.time = _time;
+		sample.position = target.position;
+		sample.rotation = target.rotation.eulerAngles;
+		data.samples.Add(sample);
 	}
 
 	public void Save(string _path, float _raceTime) {
