@@ -9,7 +9,7 @@ public static partial class Scenes
 	{
 		EnsureBlackboard();
 		Camera hud = UICamera("HUDCamera");
-		PauseMenu options = PauseMenuNode("Options");
+		PauseMenu options = PauseMenuNode("Options", false);
 
 		SceneFiller.values["HUDGuide.fovFixer"] = hud.gameObject.AddComponent<FovFixer>();
 		SceneFiller.values["StateMainMenu.camera2D"] = hud;

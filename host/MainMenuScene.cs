@@ -23,7 +23,7 @@ public static partial class Scenes
 		hud.orthographic = true;
 		hud.orthographicSize = Screen.height / 2f;
 		GameObject cam3d = SceneFiller.Create("MainCamera", typeof(Camera), typeof(CameraManager), typeof(MenuCamera));
-		PauseMenu options = PauseMenuNode("Options");
+		PauseMenu options = PauseMenuNode("Options", false);
 		GameObject googlePlay = new GameObject("GooglePlay");
 		googlePlay.transform.parent = options.transform;
 		SceneFiller.names["GooglePlayMenu.achievementsButton"] = new[] { "Achievements" };
@@ -103,11 +103,9 @@ public static partial class Scenes
 			SceneFiller.values.Remove(key);
 		SceneFiller.values.Remove("NewPartsChecker.workshopButton");
 		SceneFiller.then.Remove("TopBar.workshopButton");
-		InputManager input = hud.GetComponent<InputManager>();
-		// One back button: the menu's, which the top bar and the InputManager (Escape) name too.
-		UnityEngine.Object.Destroy(input.backUIControl.gameObject);
+		// One back button: the menu's, which the top bar names too.
 		UnityEngine.Object.Destroy(menu.barTop.backButton.gameObject);
-		input.backUIControl = menu.barTop.backButton = menu.backButton;
+		menu.barTop.backButton = menu.backButton;
 
 		// What a state shows (its options, buttons, texts) lies under its node; the bottom bar takes the options while it runs.
 		foreach (FieldInfo field in typeof(MenuState2).GetFields())
@@ -229,9 +227,6 @@ public static partial class Scenes
 		SceneFiller.names.Remove("ScrollList2.buttons");
 		SceneFiller.kinds.Remove("ScrollList2.buttons");
 		// The list runs across the middle of the screen, its packs in front of it, each with its debug button just below.
-		InputManager input = popUp.GetComponent<InputManager>();
-		UnityEngine.Object.DestroyImmediate(input.backUIControl.gameObject);
-		input.backUIControl = popUp.GetComponent<CoinsPopUp3>().okButton;
 		ScrollList2 list = popUp.GetComponent<CoinsPopUp3>().scrollList2;
 		list.transform.position = new Vector3(-7f, 0f, 10f);
 		list.topLeft.position = new Vector3(-7f, 0.5f, 10f);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 // The scenes and prefabs of the game as the host builds them: each a few root objects with their components;
@@ -37,6 +38,8 @@ public static partial class Scenes
 
 	public static void RegisterPrefabs()
 	{
+		// An InputManager's back control is one the game's code gives it (a character pop-up's menu), none other.
+		SceneFiller.values["InputManager.backUIControl"] = null;
 		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
 		foreach (string character in new[] { "mechanic", "boss0", "boss1", "boss2", "boss3", "boss4", "boss5", "boss6", "boss7", "boss8", "boss9", "boss10", "boss11" })
 			Resources.Register("characters/" + character, SceneFiller.Prefab(character, typeof(exSprite)));
@@ -98,12 +101,20 @@ public static partial class Scenes
 			foreach (Component debug in new Component[] { fuel.refillButton, fuel.fillOneButton, fuel.timeText, fuel.timeOneText })
 				debug.transform.parent = fuel.developNode.transform;
 		};
-		return PopUp("CharacterPopUp", typeof(CharacterPopUp));
+		GameObject go = PopUp("CharacterPopUp", typeof(CharacterPopUp));
+		// A menu's back is its Cancel, or its OK where it has no Cancel.
+		foreach (CharacterPopUpMenu menu in go.GetComponent<CharacterPopUp>().nodes)
+		{
+			FieldInfo back = menu.GetType().GetField("cancelButton") ?? menu.GetType().GetField("okButton");
+			UnityEngine.Object.DestroyImmediate(menu.backUIControl.gameObject);
+			menu.backUIControl = back == null ? null : (UIControl)back.GetValue(menu);
+		}
+		return go;
 	}
 
 	// The options (pause) menu of the menus and the tracks, with the names of the options its toggles compare.
 	// It comes inactive: its Awake runs when the caller has placed it and activates it.
-	static PauseMenu PauseMenuNode(string _name)
+	static PauseMenu PauseMenuNode(string _name, bool _race)
 	{
 		GameObject go = new GameObject(_name);
 		go.SetActive(false);
@@ -118,6 +129,10 @@ public static partial class Scenes
 		Options(menu.toggleWheelPosition, "left", "right");
 		Options(menu.toggleWheelSize, "big", "small");
 		Options(menu.toggleLanguageButton, "english", "spanish", "french", "german", "italian");
+		// Resume, Exit and Retry are the race's: only its pause state handles them.
+		if (!_race)
+			foreach (BoundingBoxButton button in new[] { menu.resumeButton, menu.exitButton, menu.retryButton })
+				UnityEngine.Object.DestroyImmediate(button.gameObject);
 		// The volume sliders run a little to either side of where they stand.
 		foreach (Slider slider in new[] { menu.musicVolumeSlider, menu.fxVolumeSlider })
 			slider.limits = new Rect(slider.transform.localPosition.x - 1f, slider.transform.localPosition.y, 2f, 0f);

@@ -94,7 +94,7 @@ public static partial class Scenes
 		SceneFiller.prefabs["DisplayPrefab"] = TrackDisplayPrefab;
 		SceneFiller.prefabs["debugMenuPrefab"] = TrackDebugMenuPrefab;
 		SceneFiller.prefabs["pauseMenuPrefab"] = () => {
-			GameObject go = PauseMenuNode("PauseMenu").gameObject;
+			GameObject go = PauseMenuNode("PauseMenu", true).gameObject;
 			Engine.MakePrefab(go);
 			go.SetActive(true);
 			return go;

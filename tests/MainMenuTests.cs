@@ -27,6 +27,21 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void EscapeAsksToQuitOnTheMainMenuAndNotInTheWorkshop()
+	{
+		TestGame.MainMenu(_s => { });
+		TestGame.Touch("Workshop");
+		Host.Key(KeyCode.Escape, 0f);
+		Host.Wait(1);
+		Assert.IsType<StateWorkshop>(TestGame.CurrentState());
+		Assert.Null(Object.FindObjectOfType<CharacterPopUp>());
+		TestGame.Touch("Back");
+		Host.Key(KeyCode.Escape, 0f);
+		Host.Wait(1);
+		Assert.Contains("\"Do you want to quit the game?\"", Host.Screen());
+	}
+
+	[Fact]
 	public void TheOptionsSaveAChangedVolumeAndControlType()
 	{
 		TestGame.MainMenu(_s => { });
@@ -35,6 +50,7 @@ public class MainMenuTests
 		SaveGame.GameConfig.ControlType control = before.controlType;
 		TestGame.Touch("Options");
 		Host.Wait(1);
+		Assert.DoesNotContain("resumeButton", Host.Screen());
 		Host.Drag(Host.ScreenPosition(Host.FindControl("musicVolumeSlider").gameObject), new Vector2(-30, 0));
 		TestGame.Touch("toggleControlButton");
 		TestGame.Touch("Back");
