@@ -38,8 +38,9 @@ public static partial class Scenes
 
 	public static void RegisterPrefabs()
 	{
-		// An InputManager's back control is one the game's code gives it (a character pop-up's menu), none other.
+		// No back control is made up: an InputManager's is one the game's code gives it (a character pop-up's menu), a menu's its own button.
 		SceneFiller.values["InputManager.backUIControl"] = null;
+		SceneFiller.values["CharacterPopUpMenu.backUIControl"] = null;
 		SceneFiller.prefabs["characterInfoPopUpPrefab"] = CharacterPopUpPrefab;
 		foreach (string character in new[] { "mechanic", "boss0", "boss1", "boss2", "boss3", "boss4", "boss5", "boss6", "boss7", "boss8", "boss9", "boss10", "boss11" })
 			Resources.Register("characters/" + character, SceneFiller.Prefab(character, typeof(exSprite)));
@@ -106,8 +107,8 @@ public static partial class Scenes
 		foreach (CharacterPopUpMenu menu in go.GetComponent<CharacterPopUp>().nodes)
 		{
 			FieldInfo back = menu.GetType().GetField("cancelButton") ?? menu.GetType().GetField("okButton");
-			UnityEngine.Object.DestroyImmediate(menu.backUIControl.gameObject);
-			menu.backUIControl = back == null ? null : (UIControl)back.GetValue(menu);
+			if (back != null)
+				menu.backUIControl = (UIControl)back.GetValue(menu);
 		}
 		return go;
 	}
