@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
@@ -7,6 +8,10 @@ using UnityEngine;
 // (or from the script): touch NAME [N] (the Nth of that name from the top), drag NAME DX DY, hold NAME SECONDS, steer SECONDS, key NAME [SECONDS], wait SECONDS, screen, scene NAME, quit.
 public static class Program
 {
+	// The words each command needs, its own included.
+	static readonly Dictionary<string, int> wordCounts = new Dictionary<string, int>() {
+		{ "touch", 2 }, { "drag", 4 }, { "hold", 3 }, { "steer", 2 }, { "key", 2 }, { "wait", 2 }, { "scene", 2 } };
+
 	public static int Main(string[] _args)
 	{
 		string scene = "splash";
@@ -43,6 +48,9 @@ public static class Program
 			string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0)
 				continue;
+			int count;
+			if (wordCounts.TryGetValue(words[0], out count) && words.Length < count)
+				words[0] = "usage";
 			switch (words[0])
 			{
 				case "touch":
