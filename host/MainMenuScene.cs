@@ -207,7 +207,11 @@ public static partial class Scenes
 		SceneFiller.prefabs["gachaPopUp"] = () => {
 			SceneFiller.counts["GachaPopUp.buttons"] = 2;
 			SceneFiller.names["GachaPopUp.buttons"] = new[] { "SeePrize", "SeeLater" };
-			return PopUp("GachaPopUp", typeof(GachaPopUp));
+			GameObject popUp = PopUp("GachaPopUp", typeof(GachaPopUp));
+			// Each button shows its label.
+			foreach (BoundingBoxButton button in popUp.GetComponent<GachaPopUp>().buttons)
+				SceneFiller.Add(Child(button.gameObject, "label").gameObject, typeof(BravoText));
+			return popUp;
 		};
 		Resources.Register("popups/CoinsPopUpCoins", CoinsPopUpPrefab("CoinsPopUpCoins", "coinspack", CoinButton.CoinType.Coins));
 		Resources.Register("popups/CoinsPopUpDiamonds", CoinsPopUpPrefab("CoinsPopUpDiamonds", "coins2pack", CoinButton.CoinType.Diamonds));

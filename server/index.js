@@ -37,6 +37,13 @@ async function main() {
     allowClientClassCreation: true,
     schema: { definitions },
     push: { adapter: pushAdapter },
+    // The game's pushes: only the server holds the master key that Parse asks of a push. Its cloud code calls the
+    // server over HTTP (this version's direct access cannot route the paramless /push).
+    directAccess: false,
+    cloud: Parse => {
+      Parse.Cloud.define('sendPushToChannel', req =>
+        Parse.Push.send({ channels: [req.params.channel], data: { alert: req.params.message } }, { useMasterKey: true }));
+    },
   });
   await server.start();
   const app = express();

@@ -50,6 +50,8 @@ public class GachaPopUp : TRN2PopUp
 	{
 		GachaPopUp gpp = ((GameObject)Instantiate(Blackboard.Instance.gachaPopUp)).GetComponent<GachaPopUp>();
 		gpp.Set(_text, new OnPopUpDismissed[2] { _onButton0Clicked, _onButton1Clicked });
+		gpp.buttons[0].GetComponentInChildren<BravoText>().SetKey(_button0Text);
+		gpp.buttons[1].GetComponentInChildren<BravoText>().SetKey(_button1Text);
 
 		if (_part != null)
 		{

@@ -33,7 +33,7 @@ public class HTTPRequest
 			{
 				string defaultError = LocalizationManager.getInstance().GetText("CONNECTION_ERROR");
 
-				Hashtable ht = (Hashtable) HTTP.JsonSerializer.Decode(_request.response.Text);
+				Hashtable ht = HTTP.JsonSerializer.Decode(_request.response.Text) as Hashtable;
 
 				if(ht == null)
 				{
@@ -42,21 +42,21 @@ public class HTTPRequest
 						-1, 
 						Debug.isDebugBuild ? "Error (" + _request.response.status + ") " + _request.response.message + " " + _request.uri : defaultError);
 				}
-				else if(ht["error"] != null && ht.Count == 1)
+				else if(ht["error"] is Hashtable && ht.Count == 1)
 				{
 					Hashtable htError = (Hashtable)ht["error"];
 
 					_onRequestFailed(
 						_request.response.status, 
-						(int)htError["code"],
-						Debug.isDebugBuild ? "Error (" + _request.response.status + ") \n" + (string)htError["message"] + "(" + htError["code"] + ")" : defaultError);
+						htError["code"] is int ? (int)htError["code"] : -1,
+						Debug.isDebugBuild ? "Error (" + _request.response.status + ") \n" + htError["message"] + "(" + htError["code"] + ")" : defaultError);
 				}
 				else
 				{
 					_onRequestFailed(
 						_request.response.status, 
-						(int)ht["code"],
-						Debug.isDebugBuild ? "Error (" + _request.response.status + ") \n" + (string)ht["error"] + "(" + (int)ht["code"] + ")" : defaultError);
+						ht["code"] is int ? (int)ht["code"] : -1,
+						Debug.isDebugBuild ? "Error (" + _request.response.status + ") \n" + ht["error"] + "(" + ht["code"] + ")" : defaultError);
 				}
 			}
 		}

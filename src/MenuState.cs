@@ -319,6 +319,7 @@ public class MenuState : MonoBehaviour {
 		
 		public void OnAnimOutEnd()
 		{
+			pauseMenu.onPauseAnimFinished -= OnAnimOutEnd;
 			pauseMenu.gameObject.SetActive(false);
 			ChangeState(nextState);
 		}
@@ -670,11 +671,11 @@ public class MenuState : MonoBehaviour {
 								ParseCalls.SetUserFacebookId(Blackboard.Instance.assynchMatchInfo.user, loggedInUser.id, (userUpdated) => {
 									cachedLoading.Dismiss(() => { ChangeToState(owner.stateFacebookMultiplayer); });
 								}, (int s, int c, string _msg) => {
-									OnRequestFailed(_msg);
+									cachedLoading.Dismiss(() => { OnRequestFailed(_msg); });
 								});
 							}
 						}, (int s, int c, string _msg) => {
-							OnRequestFailed(_msg);
+							cachedLoading.Dismiss(() => { OnRequestFailed(_msg); });
 						});
 					}
 					else if (Blackboard.Instance.assynchMatchInfo.user.facebookId == loggedInUser.id)

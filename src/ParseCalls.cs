@@ -183,18 +183,12 @@ public static class ParseCalls {
 		Send("POST", "/installations", body, (ht) => { _onSubscribed(); }, _onFailed);
 	}
 
-	// Parse only accepts pushes sent with the master key.
+	// Parse only accepts pushes sent with the master key, which stays on the server: its cloud function sends the push.
 	public static void SendPushToChannel(string _channel, string _message, Action _onSent, HTTPRequest.OnRequestFailed _onFailed) {
-		ArrayList channels = new ArrayList();
-		channels.Add(_channel);
-		Hashtable data = new Hashtable();
-		data["alert"] = _message;
 		Hashtable body = new Hashtable();
-		body["channels"] = channels;
-		body["data"] = data;
-		HTTP.Request request = CreateRequest("POST", "/push", body);
-		request.SetHeader("X-Parse-Master-Key", Settings.Get("parseMasterKey"));
-		HTTPRequest.DoRequest(request, (r) => { _onSent(); }, _onFailed);
+		body["channel"] = _channel;
+		body["message"] = _message;
+		Send("POST", "/functions/sendPushToChannel", body, (ht) => { _onSent(); }, _onFailed);
 	}
 
 	static void SaveMatch(string _className, Match _match, OnMatchRetrieved _onMatchSaved, HTTPRequest.OnRequestFailed _onFailed) {

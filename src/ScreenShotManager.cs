@@ -50,7 +50,8 @@ public class ScreenShotManager : MonoBehaviour
     protected IEnumerator takeScreenShot()
     {
         Debug.Log("SCREENSHOT");
-        string myimgRoot = "Pony"+ PlayerPrefs.GetInt("SavedScreenId",0).ToString()+DateTime.Now.ToShortTimeString()+".jpg";
+        yield return new WaitForEndOfFrame();
+        string myimgRoot = "Pony"+ PlayerPrefs.GetInt("SavedScreenId",0).ToString()+DateTime.Now.ToShortTimeString()+".png";
 	
 		string path = saveScreenshotToSDCard();
                 
@@ -75,7 +76,7 @@ public class ScreenShotManager : MonoBehaviour
 
         GameObject.Destroy(image);
 
-        string path = Path.Combine(Application.persistentDataPath, "Pony"+ PlayerPrefs.GetInt("SavedScreenId",0).ToString()+DateTime.Now.ToShortTimeString()+".jpg");
+        string path = Path.Combine(Application.persistentDataPath, "Pony"+ PlayerPrefs.GetInt("SavedScreenId",0).ToString()+DateTime.Now.ToShortTimeString()+".png");
 
         System.IO.File.WriteAllBytes(path, bytes);
         

@@ -138,7 +138,7 @@ public class Splash : MonoBehaviour {
     if(dailyRacesStartTimeStr != null) {
       string[] dailyRacesStartTimes = dailyRacesStartTimeStr.Split(':');
       ParseInt(dailyRacesStartTimes[0], ref gParams.dailyRacesStartTimeHour);
-      ParseInt(dailyRacesStartTimes[1], ref gParams.dailyRacesStartTimeMinutes);
+      ParseInt(dailyRacesStartTimes.Length > 1 ? dailyRacesStartTimes[1] : "0", ref gParams.dailyRacesStartTimeMinutes);
     }
 
     ParseInt(TweaksManager.GetGameConfigurationValue("gachaMachinePrice"), ref gParams.gachaMachinePrice);
@@ -197,7 +197,7 @@ public class Splash : MonoBehaviour {
 
   private bool ParseFloat(string _str, ref float _f) {
     float f;
-    if(float.TryParse(_str, out f)) {
+    if(float.TryParse(_str, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f)) {
       _f = f;
       return true;
     }

@@ -338,7 +338,7 @@ public class StateCareer : MainMenuState
         if (_difficulty != -1)
         {
             Blackboard.RaceConfig.CPUSettings playerCarSpecs = TRN2Utils.GetCarSpecs(currentRaceCategory);
-            Blackboard.RaceConfig.CPUSettings cpu = Blackboard.Instance.careerDef.tier[currentTier].tierRaces[(int)currentRaceCategory].ladderRaces.races[currentTrack].cpuSettings;
+            Blackboard.RaceConfig.CPUSettings cpu = Blackboard.Instance.careerDef.tier[currentTier].tierRaces[(int)currentRaceCategory].ladderRaces.races[_selectedStage].cpuSettings;
             SetWarnings(playerCarSpecs, cpu);
         }
 
@@ -493,7 +493,7 @@ public class StateCareer : MainMenuState
                         if (tier.tierRaces[(int)currentRaceCategory].ladderRaces.races[currentTrack].cpuSettings.LessEqual(playerCarSpecs))
                         {
                             SaveGame.CareerProgression.TierProgression.CategoryProgression baseRaceSeries = Blackboard.Instance.saveGame.careerProgression.GetTierProgression(currentTier).Get(currentRaceCategory);
-                            baseRaceSeries.raceSeriesStage = Mathf.Min(baseRaceSeries.raceSeriesStage + 1, currentTrack + 1);
+                            baseRaceSeries.raceSeriesStage = Mathf.Max(baseRaceSeries.raceSeriesStage, Mathf.Min(baseRaceSeries.raceSeriesStage + 1, currentTrack + 1));
                         }
                         else
                         {

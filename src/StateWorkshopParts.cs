@@ -146,7 +146,7 @@ public class StateWorkshopParts : MainMenuState
 		int count = Blackboard.Instance.vehicleSpecs.GetSize(VehicleSpecs.CategoryToStr(_category), _partName);
 
 		//Si es un paramtro comun a todos los carros, no ordenamos acorde a si los tiene o no, porque no se puede adquirir de antemano.
-		if(Array.IndexOf(VehicleSpecs.GetCommonAttributes(), _partName) == -1)
+		if(Array.IndexOf(VehicleSpecs.GetCommonAttributes(), _partName) != -1)
 		{
 			//Primero listamos los que estan disponibles
 			for(int i=0; i<count; ++i)
@@ -293,7 +293,7 @@ public class StateWorkshopParts : MainMenuState
     				case "spoiler":		owner.menuCamera.Set(carParts.spoiler.transform, 0.75f, new Vector2(180f, -30f), new Vector2(0.69f, 0.4f));	break;
     				case "decal": 
 
-									if(selectedIdx != 0 && Resources.Load("decals/decal_" + selectedIdx) == null)								
+									if(items[selectedIdx].partIdx != 0 && Resources.Load("decals/decal_" + items[selectedIdx].partIdx) == null)								
 										owner.menuCamera.Set(vehicle.transform, 1.35f, new Vector2(130f, 0f), new Vector2(0.68f, 0.57f));	
 									else															
 										owner.menuCamera.Set(vehicle.transform, 1.35f, new Vector2(130f, 0f), new Vector2(0.68f, 0.54f));	
@@ -318,7 +318,7 @@ public class StateWorkshopParts : MainMenuState
     				case "spoiler":		owner.menuCamera.Set(boatParts.spoiler.transform, 0.95f, new Vector2(180f, -30f), new Vector2(0.73f, 0.4f));	break;
     				case "decal":		
     				
-									if(selectedIdx != 0 && Resources.Load("decals/decal_" + selectedIdx) == null)								
+									if(items[selectedIdx].partIdx != 0 && Resources.Load("decals/decal_" + items[selectedIdx].partIdx) == null)								
 										owner.menuCamera.Set(vehicle.transform, 1.35f, new Vector2(130f, 0f), new Vector2(0.75f, 0.69f));
 									else															
 										owner.menuCamera.Set(vehicle.transform, 1.35f, new Vector2(130f, 0f), new Vector2(0.75f, 0.60f));

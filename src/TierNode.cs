@@ -214,7 +214,7 @@ public class TierNode : MonoBehaviour
         }
         else
         {
-            _text.SetText(string.Empty + raceToBeDone * 100f / careerDefRaces.Length + "%");
+            _text.SetText(string.Empty + (int)(raceToBeDone * 100f / careerDefRaces.Length) + "%");
                 
             Blackboard.RaceConfig.CPUSettings raceSpecs = careerDefRaces[raceToBeDone].cpuSettings;
             Blackboard.RaceConfig.CPUSettings trnSpec = TRN2Utils.GetCarSpecs(_category);

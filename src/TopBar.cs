@@ -34,6 +34,11 @@ public class TopBar : MonoBehaviour
 
     public void HideInstant()
     {
+        if (tween != null)
+        {
+            tween.destroy();
+        }
+
         gameObject.SetActive(false);
         pivot.position = transform.position + Vector3.up * 100;
     }

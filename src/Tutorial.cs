@@ -150,7 +150,7 @@ public class Tutorial : MonoBehaviour
 			{
 				label.FontColorTop = new Color(label.FontColorTop.r, label.FontColorTop.g, label.FontColorTop.b, _alpha);
 				label.FontColorBottom = new Color(label.FontColorBottom.r, label.FontColorBottom.g, label.FontColorBottom.b, _alpha);
-				label.OutlineColor = new Color(label.OutlineColor.r, label.OutlineColor.g, label.OutlineColor.b, (int)_alpha);
+				label.OutlineColor = new Color(label.OutlineColor.r, label.OutlineColor.g, label.OutlineColor.b, _alpha);
 			}
 			else
 			{

@@ -33,9 +33,9 @@ public class TutorialUIControl : UIControl
         if (targetUIControl != null)
         {
             // Send the touch to the target UIControl
-			Ray ray = targetCamera.ScreenPointToRay(InputHandler.Touches[0].position);
+			Ray ray = targetCamera.ScreenPointToRay(_collisionInfo.touchInfo.inputManager.camera.WorldToScreenPoint(_collisionInfo.touchInfo.collPoint));
             RaycastHit hit;
-            targetUIControl.collider.Raycast(_collisionInfo.touchRay, out hit, float.PositiveInfinity);
+            targetUIControl.collider.Raycast(ray, out hit, float.PositiveInfinity);
 
             UIControl uicontrol = targetUIControl;
             InputManager.TouchInfo touchInfo = _collisionInfo.touchInfo;

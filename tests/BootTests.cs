@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -60,6 +61,30 @@ public class BootTests
 		}
 		finally
 		{
+			Environment.SetEnvironmentVariable("TRN2_tweaksFile", null);
+		}
+	}
+
+	[Fact]
+	public void AStartTimeOfOnlyAnHourAndDecimalPointTweaksReadTheSameOnADeviceWithDecimalCommas()
+	{
+		string dir = TestGame.Fresh();
+		string file = Path.Combine(dir, "tweaks.json");
+		File.WriteAllText(file, "{ \"dailyRacesStartTime\": \"18\", \"inGameRewardNitroChainMult\": \"2.5\" }");
+		Environment.SetEnvironmentVariable("TRN2_tweaksFile", file);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal("track_F1_03", TestGame.Boot());
+			GameParams saved = DataStore.Load<GameParams>(dir + "/gameParams.json");
+			Assert.Equal(18, saved.dailyRacesStartTimeHour);
+			Assert.Equal(0, saved.dailyRacesStartTimeMinutes);
+			Assert.Equal(2.5f, saved.inGameRewards.nitroChainMult);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 			Environment.SetEnvironmentVariable("TRN2_tweaksFile", null);
 		}
 	}

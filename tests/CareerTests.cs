@@ -43,6 +43,18 @@ public class CareerTests
 	}
 
 	[Fact]
+	public void ALadderOfFewerRacesThanTheBossSeriesShowsItsOwnRaceAfterTheBoss()
+	{
+		Map(_s => _s.careerProgression.GetTierProgression(0).Get(Blackboard.ScenarioType.F1).bossStage = 1);
+		CareerDef.LadderRace ladder = Blackboard.Instance.careerDef.tier[0].tierRaces[(int)Blackboard.ScenarioType.F1].ladderRaces;
+		ladder.races = new[] { ladder.races[0] };
+		Touch("F1Boss");
+		Touch("F1Race");
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(ladder.races[0].reward.ToString(), Object.FindObjectOfType<MenuState2>().stateCareer.rewardTxt.GetText());
+	}
+
+	[Fact]
 	public void ARaceHarderThanTheCarAsksBeforeItStarts()
 	{
 		Map(_s => { });

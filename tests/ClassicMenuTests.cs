@@ -125,6 +125,23 @@ public class ClassicMenuTests
 			string id = Blackboard.Instance.saveGame.parseUser;
 			Assert.True(string.IsNullOrEmpty(ServerUser(id).facebookId));
 			Host.Wait(2);
+			// A lookup the server refuses takes the loading pop-up away and shows the error, which leads back to the menu.
+			Environment.SetEnvironmentVariable("TRN2_parseApplicationId", "another-app");
+			try
+			{
+				TestGame.Touch("newFriendsMatchButton");
+				Assert.True(TestGame.WaitFor(() => UnityEngine.Object.FindObjectOfType<InfoPopUp>() != null, 20), Host.Screen());
+				Host.Wait(1);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<LoadingPopUp>());
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("TRN2_parseApplicationId", null);
+			}
+			TestGame.Touch("okButton");
+			Host.Wait(1);
+			TestGame.Touch("buttonMultiplayer");
+			Host.Wait(2);
 			TestGame.Touch("newFriendsMatchButton");
 			Assert.True(TestGame.WaitFor(() => ServerUser(id).facebookId == me, 20), Host.Screen());
 		});

@@ -85,6 +85,8 @@ public class FacebookTests
 		int before = PlayerPrefs.GetInt("SavedScreenId", 0);
 		TestGame.Touch("ScreenShot");
 		Host.Wait(1);
+		// The frame is read once it is drawn.
+		Assert.DoesNotContain(Engine.exceptions, _e => _e.Message.Contains("ReadPixels"));
 		Assert.Equal(before + 1, PlayerPrefs.GetInt("SavedScreenId", 0));
 		string[] shots = Directory.GetFiles(DataStore.persistentDataPath, "Pony*");
 		Assert.Single(shots);

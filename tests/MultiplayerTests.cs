@@ -103,5 +103,32 @@ public class MultiplayerTests
 		Assert.True(TestGame.WaitFor(() => status != 0, 20));
 		Assert.Equal(404, status);
 		Assert.Equal(101, code);
+
+		// A refusal whose body has no code of Parse's ({"error":"unauthorized"}) still reaches the failure.
+		Environment.SetEnvironmentVariable("TRN2_parseApplicationId", "another-app");
+		try
+		{
+			status = 0;
+			ParseCalls.GetUser("no-such-user", (User _u) => status = 200, (int _s, int _c, string _m) => { status = _s; code = _c; });
+			Assert.True(TestGame.WaitFor(() => status != 0, 20));
+			Assert.Equal(403, status);
+			Assert.Equal(-1, code);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TRN2_parseApplicationId", null);
+		}
+	}
+
+	[Fact]
+	public void APushToAPlayersChannelIsSentByTheServerWithoutAMasterKeyInTheGame()
+	{
+		TestGame.Fresh();
+		SceneFiller.Create("Blackboard", typeof(Blackboard));
+		Assert.Null(Settings.Get("parseMasterKey"));
+		string result = null;
+		ParseCalls.SendPushToChannel("User_nobody", "hello", () => result = "sent", (int _s, int _c, string _m) => result = _s + " " + _m);
+		Assert.True(TestGame.WaitFor(() => result != null, 20));
+		Assert.Equal("sent", result);
 	}
 }

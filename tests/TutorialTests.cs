@@ -99,6 +99,18 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void ATutorialWhoseCameraLooksFromElsewhereHandsATouchToItsTargetWhereTheTargetIsTouched()
+	{
+		Menu(State.Shop);
+		Ok();
+		Object.FindObjectOfType<Tutorial>().transform.position += new Vector3(300f, 200f, 0f);
+		Host.Wait(0.5f);
+		TestGame.Touch("Workshop");
+		Host.Wait(1);
+		Assert.IsType<StateWorkshop>(TestGame.CurrentState());
+	}
+
+	[Fact]
 	public void TheShopTutorialBuysAChassisAndADecalThenItsBossRaceEndsIt()
 	{
 		Menu(State.Shop);

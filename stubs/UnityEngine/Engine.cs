@@ -11,6 +11,8 @@ namespace UnityEngine {
 		public static Action<string> onLoadLevel;
 		// Every exception logged (a script's exception is caught and logged as Unity does, and the frame goes on): tests look here.
 		public static List<Exception> exceptions = new List<Exception>();
+		// While the end-of-frame coroutines run: the frame is drawn, its pixels can be read.
+		internal static bool drawingFrame;
 
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -41,7 +43,9 @@ namespace UnityEngine {
 			Broadcast("Update");
 			Resume(NextFrame);
 			Broadcast("LateUpdate");
+			drawingFrame = true;
 			Resume(EndOfFrame);
+			drawingFrame = false;
 			RemoveDoomed();
 			Input.EndFrame();
 		}

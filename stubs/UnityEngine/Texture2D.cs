@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine's Texture2D: an image of a size with no pixels kept; EncodeToPNG gives a valid blank PNG of that size, LoadImage reads the size of a PNG.
+// ReadPixels outside the frame's drawing (before a WaitForEndOfFrame) reads no frame: the error Unity gives is logged in Engine.exceptions.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -15,7 +16,11 @@ namespace UnityEngine {
 			format = _format;
 		}
 
-		public void ReadPixels(Rect _source, int _destX, int _destY, bool _recalculateMipMaps) { }
+		public void ReadPixels(Rect _source, int _destX, int _destY, bool _recalculateMipMaps) {
+			if (!Engine.drawingFrame) {
+				Debug.LogException(new InvalidOperationException("ReadPixels was called to read pixels from system frame buffer, while not inside drawing frame."));
+			}
+		}
 
 		public bool LoadImage(byte[] _data) {
 			if (_data == null || _data.Length < 24 || _data[1] != 'P' || _data[2] != 'N' || _data[3] != 'G') {
