@@ -29,10 +29,11 @@ public class CarParts : VehicleParts {
 		SetSkin(skin);
 	}
 
-	// The skin is the chassis' paint job.
+	// The skin is the chassis' paint job: its texture from Resources/skins/<category>.
 	public void SetSkin(int _idx) {
 		skin = _idx;
 		chassis.renderer.material.name = "skin_" + _idx;
+		chassis.renderer.material.mainTexture = (Texture)Resources.Load("skins/" + VehicleSpecs.CategoryToStr(category) + "/skin_" + _idx, typeof(Texture));
 	}
 
 	public void SetWheels(int _idx) {

@@ -147,7 +147,7 @@ public class Display : MonoBehaviour
     {
         assynchMultiplayerMessage.SetText(_message);
         Vector3 pos = new Vector3(0, assynchMultiplayerMessage.transform.localPosition.y, assynchMultiplayerMessage.transform.localPosition.z);
-        assynchMultiplayerMessage.transform.position = pos + Vector3.right * 3000;
+        assynchMultiplayerMessage.transform.localPosition = pos + Vector3.right * 3000;
         assynchMultiplayerMessage.gameObject.SetActive(true);
         Go.to(assynchMultiplayerMessage.transform, 1, new GoTweenConfig().localPosition(pos).setEaseType(GoEaseType.QuadOut));
     }
@@ -194,9 +194,9 @@ public class Display : MonoBehaviour
 
 	public void SetTarget( Transform _target )
 	{
-		if(target != null)
+		if(previousTarget != null)
 		{
-			VehicleFeedback oldFeedback = target.GetComponent<VehicleFeedback>();
+			VehicleFeedback oldFeedback = previousTarget.GetComponent<VehicleFeedback>();
 			if(oldFeedback != null)
 			{
 				oldFeedback.onNitroTaken -= OnNitroTaken;
@@ -241,7 +241,7 @@ public class Display : MonoBehaviour
 		raceCamera.GetComponent<RaceCamera>().SetTarget(target);
 		raceCamera.GetComponent<SpringCamera>().target = target;
 		
-		CarIA carIA = target.GetComponent<CarIA>();
+		CarIA carIA = target != null ? target.GetComponent<CarIA>() : null;
 		if(trackHelper != null)
 			if(carIA != null)
 			{
@@ -253,8 +253,8 @@ public class Display : MonoBehaviour
 				trackHelper.SetActive( false );
 			}
 		
-		LapCounter.TargetData data = lapCounter.GetTargetData(target);
-		if(lapCounter.GetTargetData(target) != null)
+		LapCounter.TargetData data = lapCounter != null ? lapCounter.GetTargetData(target) : null;
+		if(data != null)
 			OnPositionChanged(data, data.GetPosition());
 		
 	}

@@ -92,11 +92,11 @@ public class LapCounter : MonoBehaviour {
 			while(Vector3.Dot(target.position - lapCounter.circuit.GetPoint(currentIdx + 1), lapCounter.circuit.GetNormal(currentIdx + 1)) > 0)
 			{
 				currentIdx++;
-				maxIdx = Mathf.Max(currentIdx, maxIdx);
 
-				if(currentIdx % lapCounter.circuit.GetNPoints() == 0 && lapCounter.onLapCompleted != null) {
+				if(currentIdx % lapCounter.circuit.GetNPoints() == 0 && currentIdx > maxIdx && lapCounter.onLapCompleted != null) {
 					lapCounter.onLapCompleted(this, currentIdx / lapCounter.circuit.GetNPoints());
 				}
+				maxIdx = Mathf.Max(currentIdx, maxIdx);
 
 				if(currentIdx >= wrongWayIdx)
 				{
@@ -166,9 +166,10 @@ public class LapCounter : MonoBehaviour {
 
 		for(int i = 0; i < data.Count; i++)
 		{
-			if(i != data[i].position && onPositionChanged != null)
+			if(i != data[i].position)
 			{
-				onPositionChanged(data[i], i);
+				if(onPositionChanged != null)
+					onPositionChanged(data[i], i);
 				data[i].position = i;
 			}
 		}

@@ -87,7 +87,7 @@ public class RaceCamera : TRN2Camera
 		targetCachedTransform = _target;
 		cachedTarget = _target;
 		
-		if(audioListener != null)
+		if(audioListener != null && cachedTarget != null)
 		{
 			audioListener.transform.parent = cachedTarget;
 			audioListener.transform.position = cachedTarget.position;

@@ -182,7 +182,8 @@ public class RaceState : MonoBehaviour
 			if (GhostPlayer.Exists(TRN2Utils.GetGhostPath()))
 			{
 				GameObject	ghostCar = CreateGhostPlayer(GhostData.Load(TRN2Utils.GetGhostPath()));
-				display.rankings.raceResults.AddRank(ghostCar.name, ghostCar.GetComponent<GhostPlayer>().info.raceTime);
+				if (ghostCar != null)
+					display.rankings.raceResults.AddRank(ghostCar.name, ghostCar.GetComponent<GhostPlayer>().info.raceTime);
 			}
 
 		}

@@ -232,7 +232,7 @@ public class Vehicle : IVehicle
 			ambientalSoundSource = null;
 		}
 
-		if (engineSoundSource != null && engineSoundSource.isPlaying)
+		if (engineSoundSource != null && engineSoundSource.isPlaying && engineSoundSource.clip != turnOffEngine)
 		{
 			engineSoundSource.loop = false;
 			engineSoundSource.Stop();
@@ -266,9 +266,6 @@ public class Vehicle : IVehicle
 	private void OnRunningFixedUpdate()
 	{
 		currentSpeed = cachedTransform.InverseTransformDirection(cachedRigidbody.velocity).z;
-
-		if (usingBackDrive)
-			torqueModifier *= 0.25f;
 
 		switch (carSpecs.WheelDrive)
 		{
@@ -469,7 +466,7 @@ public class Vehicle : IVehicle
 
 		else
 		{
-			if (engineSoundSource.clip != engineIdle)
+			if (engineSoundSource.clip != engineIdle && (engineSoundSource.clip != turnOnEngine || !engineSoundSource.isPlaying))
 			{
 				PrepareAudioSource(ref engineSoundSource, true);
 				SoundManager.Instance.Play3DSound(engineIdle, engineSoundSource);
@@ -503,6 +500,9 @@ public class Vehicle : IVehicle
 	public override void Accelerate(float accelerationMultiplier)
 	{
 		torqueModifier = carSpecs.torqueCurve.Evaluate(currentSpeed) * torqueFactor;
+
+		if (usingBackDrive)
+			torqueModifier *= 0.25f;
 
 		foreach (WheelCollider aWheel in wheelColliders) 
 		{

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A car or boat of the menus built from its parts: each part is a child object (a box with a renderer) named after the part and
-// its index; switching a part replaces that child. Colours come from TRN2Utils.colorsArray / neonColorsArray.
+// A car or boat of the menus built from its parts: each part is a child object (a box: its mesh and renderer) named after the part and
+// its index; switching a part replaces that child. Colours come from TRN2Utils.colorsArray / neonColorsArray, decals from Resources/decals.
 public class VehicleParts : MonoBehaviour {
 	public Blackboard.ScenarioType category;
 	public int neon;
@@ -35,6 +35,7 @@ public class VehicleParts : MonoBehaviour {
 	public void SetDecal(int _idx) {
 		decal = ReplacePart(decal, "decal", _idx);
 		decal.SetActive(_idx != 0);
+		decal.renderer.material.mainTexture = (Texture)(Resources.Load("decals/decal_" + _idx, typeof(Texture)) ?? Resources.Load("decals/decal_" + _idx + "t", typeof(Texture)));
 		Paint(decal, TRN2Utils.colorsArray[decalColor]);
 	}
 
@@ -76,8 +77,9 @@ public class VehicleParts : MonoBehaviour {
 			Destroy(_old);
 		}
 
-		GameObject part = new GameObject(_part + "_" + _idx);
-		part.AddComponent<MeshRenderer>();
+		GameObject part = GameObject.CreatePrimitive(PrimitiveType.Cube);
+		part.name = _part + "_" + _idx;
+		DestroyImmediate(part.collider);
 		part.layer = gameObject.layer;
 		part.transform.parent = transform;
 		part.transform.localPosition = position;

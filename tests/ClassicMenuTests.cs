@@ -115,6 +115,17 @@ public class ClassicMenuTests
 	}
 
 	[Fact]
+	public void ATimeTrialWhoseSavedGhostIsBrokenIsRacedWithoutItAndSavesANewOne()
+	{
+		Menu(_s => _s.gameConfig.controlType = SaveGame.GameConfig.ControlType.AI);
+		StagesDef.Stage stage = Blackboard.Instance.stagesDef.stages.Find(_s => _s.scene == StagesDef.SceneId.F1_01);
+		string path = DataStore.persistentDataPath + "/ghost_" + Blackboard.trackPaths[(int)stage.scene] + "_" + stage.circuitIndex + (stage.mirrored ? "_mirror" : "") + ".ghost";
+		File.WriteAllBytes(path, new byte[] { 9, 9 });
+		Assert.Equal("You win", TimeTrial());
+		Assert.NotNull(GhostData.Load(path));
+	}
+
+	[Fact]
 	public void TheOlderMultiplayerCreatesAParseUserThenLinksItsFacebookId()
 	{
 		string me = "fbC" + Guid.NewGuid().ToString("N").Substring(0, 8);

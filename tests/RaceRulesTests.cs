@@ -70,6 +70,31 @@ public class RaceRulesTests
 		Assert.Equal(System.TimeSpan.Zero, board.gasMeter.TimeUntilFull());
 	}
 
+	static bool Plays(GameObject _car, AudioClip[] _clips)
+	{
+		return System.Array.Exists(_car.GetComponentsInChildren<AudioSource>(), _s => _s.isPlaying && System.Array.IndexOf(_clips, _s.clip) >= 0);
+	}
+
+	// A car whose sounds bank is set: its engine is heard starting before it idles, and stopping.
+	[Fact]
+	public void AnEngineIsHeardStartingBeforeItIdlesAndStopping()
+	{
+		TestGame.Fresh();
+		SceneFiller.Create("Blackboard", typeof(Blackboard));
+		GameObject car = TRN2Utils.CreateSavedCar(Blackboard.ScenarioType.F1);
+		car.rigidbody.isKinematic = true;
+		SceneFiller.Add(car, typeof(VehicleSoundsBank));
+		VehicleSoundsBank bank = car.GetComponent<VehicleSoundsBank>();
+		car.GetComponent<Vehicle>().soundsBank = bank;
+		Host.Frame();
+		Assert.True(Plays(car, bank.engineTurnOn));
+		Host.Wait(1.5f);
+		Assert.True(Plays(car, bank.engineIdle));
+		car.GetComponent<Vehicle>().TurnEngine(false);
+		Host.Frame();
+		Assert.True(Plays(car, bank.engineTurnOff));
+	}
+
 	[Fact]
 	public void ARecordedGhostIsReadBackAndPlayedAlongItsPath()
 	{

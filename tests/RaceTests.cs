@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -143,6 +144,29 @@ public class RaceTests
 		for (int i = 2; i <= 6; i++)
 			place(a, i);
 		Assert.False(wrongWay);
+	}
+
+	static bool Follows(Display _display, GameObject _car)
+	{
+		System.Delegate handlers = (System.Delegate)typeof(VehicleFeedback).GetField("onNitroTaken", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_car.GetComponent<VehicleFeedback>());
+		return handlers != null && System.Array.Exists(handlers.GetInvocationList(), _d => _d.Target == _display);
+	}
+
+	[Fact]
+	public void TheDisplayLetsGoOfTheCarItFollowedWhenGivenAnotherOrNone()
+	{
+		DebugRace();
+		Display display = RaceState.instance.display;
+		GameObject user = RaceState.instance.carUser;
+		Transform other = RaceState.instance.lapCounter.data.Find(_d => _d.target.gameObject != user).target;
+		Assert.True(Follows(display, user));
+		display.target = other;
+		Host.Frame();
+		Assert.False(Follows(display, user));
+		Assert.Equal(other, display.raceCamera.GetComponent<SpringCamera>().target);
+		display.SetTarget(null);
+		display.SetTarget(user.transform);
+		Assert.True(Follows(display, user));
 	}
 
 	[Fact]

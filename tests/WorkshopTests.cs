@@ -104,6 +104,16 @@ public class WorkshopTests
 	}
 
 	[Fact]
+	public void APickedSkinIsPaintedOnTheCarsBody()
+	{
+		TestGame.MainMenu(_s => { });
+		Shop("skin", 2);
+		CarParts car = (CarParts)UnityEngine.Object.FindObjectOfType<MenuState2>().carParts[(int)F1];
+		Assert.Equal("skin_2", car.chassis.renderer.sharedMaterial.mainTexture.name);
+		Assert.NotNull(car.chassis.GetComponent<MeshFilter>().sharedMesh);
+	}
+
+	[Fact]
 	public void ACustomizedColourIsSavedInTheSelectedParts()
 	{
 		TestGame.MainMenu(_s => _s.money = 5000);

@@ -136,6 +136,22 @@ namespace UnityEngine {
 			return r;
 		}
 
+		static Dictionary<PrimitiveType, Mesh> primitives = new Dictionary<PrimitiveType, Mesh>();
+
+		// A shape of the engine's own: its mesh (one asset a shape), a renderer with the default material and a box collider.
+		public static GameObject CreatePrimitive(PrimitiveType _type) {
+			GameObject go = new GameObject(_type.ToString());
+			Mesh mesh;
+			if (!primitives.TryGetValue(_type, out mesh)) {
+				primitives[_type] = mesh = new Mesh();
+				mesh.name = _type.ToString();
+			}
+			go.AddComponent<MeshFilter>().sharedMesh = mesh;
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<BoxCollider>();
+			return go;
+		}
+
 		// By name among the active objects of the scene; "a/b" and "/a/b" are paths (the latter from a root).
 		public static GameObject Find(string _name) {
 			string[] parts = _name.Split('/');
