@@ -71,7 +71,7 @@ namespace UnityEngine {
 		public static Vector3 operator *(Vector3 _a, float _d) { return new Vector3(_a.x * _d, _a.y * _d, _a.z * _d); }
 		public static Vector3 operator *(float _d, Vector3 _a) { return new Vector3(_a.x * _d, _a.y * _d, _a.z * _d); }
 		public static Vector3 operator /(Vector3 _a, float _d) { return new Vector3(_a.x / _d, _a.y / _d, _a.z / _d); }
-		public static bool operator ==(Vector3 _a, Vector3 _b) { return (_a - _b).sqrMagnitude < 9.99999944E-11f; }
+		public static bool operator ==(Vector3 _a, Vector3 _b) { return (_a - _b).sqrMagnitude < kEpsilon * kEpsilon; }
 		public static bool operator !=(Vector3 _a, Vector3 _b) { return !(_a == _b); }
 
 		public override bool Equals(object _other) {
