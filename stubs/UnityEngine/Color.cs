@@ -14,7 +14,7 @@ namespace UnityEngine {
 		public static Color blue { get { return new Color(0f, 0f, 1f); } }
 		public static Color white { get { return new Color(1f, 1f, 1f); } }
 		public static Color black { get { return new Color(0f, 0f, 0f); } }
-		public static Color yellow { get { return new Color(1f, 0.921568632f, 0.0156862754f); } }
+		public static Color yellow { get { return new Color(1f, 235f / 255f, 4f / 255f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
 
 		public static bool operator ==(Color _x, Color _y) { return _x.r == _y.r && _x.g == _y.g && _x.b == _y.b && _x.a == _y.a; }
