@@ -61,7 +61,7 @@ public static partial class Scenes
 		SceneFiller.names["StateWorkshopParts.decalColorButtonPrefab"] = new[] { "DecalColor" };
 		SceneFiller.names["TopBar.gasButton"] = new[] { "Fuel" };
 		SceneFiller.names["TopBar.multiplayerGasButton"] = new[] { "MultiplayerFuel" };
-		SceneFiller.counts["StateMainMenu.options"] = 5;
+		SceneFiller.counts["StateMainMenu.options"] = mainMenuOptions.Length;
 		SceneFiller.counts["StateWorkshop.carIcons"] = carParts.Length;
 		SceneFiller.counts["StateWorkshop.boatIcons"] = boatParts.Length;
 		SceneFiller.counts["StateWorkshopCustomizeCar.optionsCars"] = customizeParts.Length;
