@@ -136,7 +136,6 @@ public static class SceneFiller
 		Type ft = _f.FieldType;
 		if (ft == typeof(string))
 			return _current == null ? "" : null;
-		Component parent = _holder;
 		Type[] kinds = Lookup(SceneFiller.kinds, _owner, _f);
 		string[] itemNames = Lookup(names, _owner, _f);
 		int count = 0;
@@ -157,7 +156,7 @@ public static class SceneFiller
 			int n = counted ? count : 3;
 			Array made = Array.CreateInstance(elem, n);
 			for (int i = 0; i < n; i++)
-				made.SetValue(Item(parent, elem, _f.Name, i, kinds, itemNames, _depth), i);
+				made.SetValue(Item(_holder, elem, _f.Name, i, kinds, itemNames, _depth), i);
 			return made;
 		}
 		if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
@@ -168,14 +167,14 @@ public static class SceneFiller
 			Type elem = ft.GetGenericArguments()[0];
 			if (counted && Fillable(elem) && _depth < maxDepth)
 				for (int i = 0; i < count; i++)
-					list.Add(Item(parent, elem, _f.Name, i, kinds, itemNames, _depth));
+					list.Add(Item(_holder, elem, _f.Name, i, kinds, itemNames, _depth));
 			return list;
 		}
 		if (_current != null && !(_current is UnityEngine.Object && (UnityEngine.Object)_current == null))
 			return null;
 		if (!Fillable(ft) || _depth >= maxDepth)
 			return null;
-		return Item(parent, ft, _f.Name, -1, kinds, itemNames, _depth);
+		return Item(_holder, ft, _f.Name, -1, kinds, itemNames, _depth);
 	}
 
 	static bool Fillable(Type _t)
