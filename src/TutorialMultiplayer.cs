@@ -77,14 +77,14 @@ public class TutorialMultiplayer : MonoBehaviour
 			Tutorial.Disable(tierNode.transform);
 				Tutorial.Enable(tierNode.Multiplayer.transform);
 			
-			tierNode.Multiplayer.onTouch+=OnDailyRacesClicked;
+			tierNode.Multiplayer.onTouch+=OnMultiplayerClicked;
 			});
 		});
 	}
 
-	void OnDailyRacesClicked(BoundingBoxButton _button)
+	void OnMultiplayerClicked(BoundingBoxButton _button)
 	{
-		tierNode.Multiplayer.onTouch-=OnDailyRacesClicked;
+		tierNode.Multiplayer.onTouch-=OnMultiplayerClicked;
 
 		CharacterPopUp.ShowCharacterPopUpOKCancel(CharacterPopUp.Character.Mechanic, "MESSAGE_TUTORIAL_MULTIPLAYER_FACEBOOK", "MNU_BTN_OK", "GACHA_SEE_LATER", delegate {
 
