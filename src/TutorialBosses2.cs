@@ -33,7 +33,7 @@ public class TutorialBosses2 : MonoBehaviour
 				Blackboard.Instance.gasMeter.FillOneUnit();
 			}
 
-			tutorial = (Instantiate(tutorialPrefab) as GameObject).GetComponent<Tutorial>();
+			tutorial = Instantiate(tutorialPrefab).GetComponent<Tutorial>();
 			tutorial.transform.parent = transform;
 			tutorial.SetMenuCamera(menuCameraController, tutorial.tutorialCamera.transform, "Tutorial");
 
@@ -41,9 +41,9 @@ public class TutorialBosses2 : MonoBehaviour
 			{
                 this.tierNode = this.menuState2.stateCareer.careerMap.tierNodes[menuState2.stateCareer.currentTier];
 
-				foreach (BoundingBoxButton bbb in this.menuState2.barTop.GetComponentsInChildren<BoundingBoxButton>(true))
+				foreach (BoundingBoxButton button in this.menuState2.barTop.GetComponentsInChildren<BoundingBoxButton>(true))
 				{
-					Tutorial.Disable(((BoundingBoxButton)bbb).transform);
+					Tutorial.Disable(button.transform);
 				}
                 
 				// Disable level change

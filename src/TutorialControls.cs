@@ -20,7 +20,7 @@ public class TutorialControls : MonoBehaviour
 		if(!Blackboard.Instance.raceConfig.careerSettings.ignoreCareerSettings &&
 			Blackboard.Instance.saveGame.tutorialInfo.mainTutorialState == SaveGame.TutorialInfo.MaintutorialState.Controls)
 		{
-			tutorial = (Instantiate(tutorialPrefab) as GameObject).GetComponent<Tutorial>();
+			tutorial = Instantiate(tutorialPrefab).GetComponent<Tutorial>();
 			tutorial.transform.parent = transform;
 			status = Status.Welcome;
 
@@ -101,7 +101,7 @@ public class TutorialControls : MonoBehaviour
 					status = Status.AwaitingFirstLap;
 					raceState.lapCounter.onLapCompleted += OnLapCompleted;
 
-					tutorialFinger = (Instantiate(tutorialFingerPrefab) as GameObject).GetComponent<TutorialFingerGuide>();
+					tutorialFinger = Instantiate(tutorialFingerPrefab).GetComponent<TutorialFingerGuide>();
 					tutorialFinger.onFingerChanged += OnFingerChanged;
 
 					tutorial.SetTarget(raceState.display.camera2D, tutorialFinger, tutorialFinger.gameObject);

@@ -29,7 +29,7 @@ public class TutorialDailyRaces : MonoBehaviour
 				Blackboard.Instance.gasMeter.FillOneUnit();
 			}
 			
-			tutorial = (Instantiate(tutorialPrefab) as GameObject).GetComponent<Tutorial>();
+			tutorial = Instantiate(tutorialPrefab).GetComponent<Tutorial>();
 			tutorial.transform.parent = transform;
 			
 			
@@ -41,9 +41,9 @@ public class TutorialDailyRaces : MonoBehaviour
 			{
 				menuState2.fsm.ChangeState(menuState2.stateCareer);
 				
-				foreach (BoundingBoxButton bbb in this.menuState2.barTop.GetComponentsInChildren<BoundingBoxButton>(true))
+				foreach (BoundingBoxButton button in this.menuState2.barTop.GetComponentsInChildren<BoundingBoxButton>(true))
 				{
-					Tutorial.Disable(((BoundingBoxButton)bbb).transform);
+					Tutorial.Disable(button.transform);
 				}
 				
 				Blackboard.Instance.saveGame.dailyRacesEnabled = true;
