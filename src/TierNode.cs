@@ -306,14 +306,14 @@ public class TierNode : MonoBehaviour
     
     public Vector3 GetCenter()
     {
-        Vector3 bounds = new Vector3(float.MinValue, float.MinValue, float.MinValue);
-        Vector3 bounds2 = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+        Vector3 max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
+        Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
         foreach (Transform child in transform)
         {
-            bounds = new Vector3(Mathf.Max(bounds.x, child.position.x), Mathf.Max(bounds.y, child.position.y), Mathf.Max(bounds.z, child.position.z));
-            bounds2 = new Vector3(Mathf.Min(bounds2.x, child.position.x), Mathf.Min(bounds2.y, child.position.y), Mathf.Min(bounds2.z, child.position.z));
+            max = new Vector3(Mathf.Max(max.x, child.position.x), Mathf.Max(max.y, child.position.y), Mathf.Max(max.z, child.position.z));
+            min = new Vector3(Mathf.Min(min.x, child.position.x), Mathf.Min(min.y, child.position.y), Mathf.Min(min.z, child.position.z));
         }
-        return (bounds + bounds2) * 0.5f;
+        return (max + min) * 0.5f;
     }
 
     public void OnDrawGizmosSelected()
