@@ -100,7 +100,7 @@ public class TrackSelector : MonoBehaviour
 		}
 	}
 
-	private void OnRightClicked(BoundingBoxButton _left)
+	private void OnRightClicked(BoundingBoxButton _right)
 	{
 		if (selected < buttons.Length - 1)
 		{
