@@ -129,11 +129,11 @@ public static class Host
 		return Touch(FindControl(_name, _nth));
 	}
 
-	static bool Touch(UIControl control)
+	static bool Touch(UIControl _control)
 	{
-		if (control == null)
+		if (_control == null)
 			return false;
-		Drag(ScreenPosition(control.gameObject), Vector2.zero);
+		Drag(ScreenPosition(_control.gameObject), Vector2.zero);
 		return true;
 	}
 
