@@ -31,12 +31,12 @@ public class RaceResults : MonoBehaviour {
 		if(ranks == null)
 		{
 			currentRankIdx = 0;
-			int num = 8;
+			int nRanks = 8;
 			
-			ranks = new Transform[num];
+			ranks = new Transform[nRanks];
 			ranks[0] = rankPrefab.transform;
 			
-			for(int i = 1; i < num; i++)
+			for(int i = 1; i < nRanks; i++)
 			{
 				ranks[i] = (Instantiate(rankPrefab, rankPrefab.transform.position, rankPrefab.transform.rotation) as GameObject).transform; 
 				ranks[i].parent = rankPrefab.transform.parent;
@@ -47,7 +47,7 @@ public class RaceResults : MonoBehaviour {
 				ranks[i].gameObject.SetActive(false);
 			}
 			
-			rankInfos.Capacity = num;
+			rankInfos.Capacity = nRanks;
 		}
 		
 		rankInfos.Add(new RankInfo(_name, _time));
