@@ -80,7 +80,7 @@ public class VehicleFeedback : MonoBehaviour {
       coins = (int)Blackboard.Instance.gameParams.inGameRewards.nitro;
     }
     else {
-      coins = (int)((float)Blackboard.Instance.gameParams.inGameRewards.nitro * (float)_chain * Blackboard.Instance.gameParams.inGameRewards.nitroChainMult);
+      coins = (int)(Blackboard.Instance.gameParams.inGameRewards.nitro * _chain * Blackboard.Instance.gameParams.inGameRewards.nitroChainMult);
     }
     nitroCoins += coins;
 
