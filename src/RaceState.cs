@@ -667,15 +667,15 @@ public class RaceState : MonoBehaviour
 
 			    case Match.MatchState.RaceAgainstOpponent:
 				    // Calc race results
-				    float   miliseconds = ((carUser.transform == _winner) ? _raceTime : float.PositiveInfinity);
+				    float   userRaceTime = ((carUser.transform == _winner) ? _raceTime : float.PositiveInfinity);
 
-				    if (miliseconds < carsGhost[0].GetComponent<GhostPlayer>().info.raceTime)
+				    if (userRaceTime < carsGhost[0].GetComponent<GhostPlayer>().info.raceTime)
 				    {
 					    // Won
 					    match.GetPlayer(TRN2Utils.GetAssynchPlayerIdx()).score++;
                         display.rankings.StartMessageEndAnimation("YOU_WIN", carUser.transform, reward, 0, true, true);
 				    }
-				    else if (miliseconds > carsGhost[0].GetComponent<GhostPlayer>().info.raceTime)
+				    else if (userRaceTime > carsGhost[0].GetComponent<GhostPlayer>().info.raceTime)
 				    {
 					    // Lost
 					    match.GetPlayer(TRN2Utils.GetAssynchOpponentIdx()).score++;
@@ -690,7 +690,7 @@ public class RaceState : MonoBehaviour
 
 				    // Save ghost
 				    GhostRecorder	recorder	= carUser.GetComponent<GhostRecorder>();
-				    string			ghost		= System.Convert.ToBase64String(recorder.Save(miliseconds));
+				    string			ghost		= System.Convert.ToBase64String(recorder.Save(userRaceTime));
 
 					Blackboard.Instance.assynchMatchInfo.user.GetUserName(delegate(string userName)
 					{
