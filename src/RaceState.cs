@@ -1022,15 +1022,15 @@ public class RaceState : MonoBehaviour
     {
         Dictionary<string, int> carParts = new Dictionary<string,int>();
         Type t;
-        switch ((int)scenarioType)
+        switch (scenarioType)
         {
-        case (int)Blackboard.ScenarioType.DIRT:
+        case Blackboard.ScenarioType.DIRT:
             t = typeof(VehicleSpecs.CarSpecs);
             break;
-        case (int)Blackboard.ScenarioType.F1:
+        case Blackboard.ScenarioType.F1:
             t = typeof(VehicleSpecs.CarSpecs);
             break;
-        case (int)Blackboard.ScenarioType.WATER:
+        case Blackboard.ScenarioType.WATER:
             t = typeof(VehicleSpecs.BoatSpecs);
             break;
         default:
