@@ -44,13 +44,13 @@ public class CarParts : VehicleParts {
 	}
 
 	protected override void GetLayout(string _part, out Vector3 _position, out Vector3 _size) {
-		float wheel = category == Blackboard.ScenarioType.DIRT ? 0.9f : 0.7f;
+		float wheelSize = category == Blackboard.ScenarioType.DIRT ? 0.9f : 0.7f;
 		switch (_part) {
 		case "chassis":	_position = new Vector3(0f, 0.45f, 0f);		_size = new Vector3(1.4f, 0.5f, 3.8f);		break;
 		case "engine":	_position = new Vector3(0f, 0.85f, -0.9f);	_size = new Vector3(0.7f, 0.4f, 0.8f);		break;
 		case "spoiler":	_position = new Vector3(0f, 1.05f, -1.8f);	_size = new Vector3(1.5f, 0.1f, 0.4f);		break;
 		case "decal":	_position = new Vector3(0f, 0.71f, 0.5f);	_size = new Vector3(0.8f, 0.02f, 1.2f);		break;
-		case "wheel":	_position = Vector3.zero;					_size = new Vector3(0.3f, wheel, wheel);	break;
+		case "wheel":	_position = Vector3.zero;					_size = new Vector3(0.3f, wheelSize, wheelSize);	break;
 		default:		base.GetLayout(_part, out _position, out _size);									break;
 		}
 	}
