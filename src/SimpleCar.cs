@@ -15,10 +15,10 @@ public class SimpleCar : IVehicle {
 		float maxTurn = turnSpeed * Time.deltaTime;
 		transform.Rotate(Vector3.up, Mathf.Clamp(angle, -maxTurn, maxTurn), Space.World);
 
-		Vector3 local = transform.InverseTransformDirection(rigidbody.velocity);
-		float slide = local.x;
-		local.x = Mathf.Lerp(local.x, 0f, grip * Time.deltaTime);
-		rigidbody.velocity = transform.TransformDirection(local);
+		Vector3 localVelocity = transform.InverseTransformDirection(rigidbody.velocity);
+		float slide = localVelocity.x;
+		localVelocity.x = Mathf.Lerp(localVelocity.x, 0f, grip * Time.deltaTime);
+		rigidbody.velocity = transform.TransformDirection(localVelocity);
 
 		if (squidSound != null && Mathf.Abs(slide) > topSpeed * 0.25f && !squidSound.isPlaying) {
 			squidSound.Play();
