@@ -4,10 +4,6 @@ public class CollisionSound : MonoBehaviour
 {
 	public AudioClip clip;
 
-	public CollisionSound()
-	{
-	}
-
 	public void OnCollisionEnter(Collision _collision)
 	{
 		if (_collision.relativeVelocity.sqrMagnitude > 0.3f)
