@@ -33,20 +33,20 @@ public class CoinButton : MonoBehaviour
 
 	private string FormatWithCommas(int _coins)
 	{
-		string empty = string.Concat(string.Empty, _coins);
-		string empty1 = string.Empty;
-		int length = empty.Length - 1;
-		while (length > 2)
+		string digits = string.Empty + _coins;
+		string formatted = string.Empty;
+		int i = digits.Length - 1;
+		while (i > 2)
 		{
-			empty1 = string.Concat(new object[] { ",", empty[length - 2], empty[length - 1], empty[length], empty1 });
-			length -= 3;
+			formatted = "," + digits[i - 2] + digits[i - 1] + digits[i] + formatted;
+			i -= 3;
 		}
-		while (length >= 0)
+		while (i >= 0)
 		{
-			empty1 = string.Concat(empty[length], empty1);
-			length--;
+			formatted = digits[i] + formatted;
+			i--;
 		}
-		return empty1;
+		return formatted;
 	}
 
 	private void GetCoins()
