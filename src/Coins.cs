@@ -17,19 +17,19 @@ public class Coins : MonoBehaviour
 
 	private void OnDisable()
 	{
-		BoundingBoxButton component = base.GetComponent<BoundingBoxButton>();
-		if (component != null)
+		BoundingBoxButton button = base.GetComponent<BoundingBoxButton>();
+		if (button != null)
 		{
-			component.onTouch -= new BoundingBoxButton.TouchHandler(this.OnButtonTouch);
+			button.onTouch -= new BoundingBoxButton.TouchHandler(this.OnButtonTouch);
 		}
 	}
 
 	private void OnEnable()
 	{
-		BoundingBoxButton component = base.GetComponent<BoundingBoxButton>();
-		if (component != null)
+		BoundingBoxButton button = base.GetComponent<BoundingBoxButton>();
+		if (button != null)
 		{
-			component.onTouch += new BoundingBoxButton.TouchHandler(this.OnButtonTouch);
+			button.onTouch += new BoundingBoxButton.TouchHandler(this.OnButtonTouch);
 		}
 	}
 
@@ -43,7 +43,7 @@ public class Coins : MonoBehaviour
 		if (Blackboard.Instance.saveGame.money != this.cachedCoins)
 		{
 			this.cachedCoins = Blackboard.Instance.saveGame.money;
-			base.GetComponentInChildren<BravoTextEx2D>().SetText(string.Concat(string.Empty, this.cachedCoins));
+			base.GetComponentInChildren<BravoTextEx2D>().SetText(string.Empty + this.cachedCoins);
 		}
 	}
 }

@@ -34,24 +34,24 @@ public class CoinsPopUp3 : TRN2PopUp
 	{
 		TRN2Utils.DoOnNextFrame(this, () => {
 			Transform parent = this.scrollList2.transform.parent;
-			Vector3 vector3 = this.scrollList2.transform.localScale;
-			Vector3 vector31 = this.scrollList2.transform.localPosition;
+			Vector3 scale = this.scrollList2.transform.localScale;
+			Vector3 position = this.scrollList2.transform.localPosition;
 			this.scrollList2.transform.parent = null;
 			this.scrollList2.transform.localScale = Vector3.one;
 			this.scrollList2.Fit();
 			this.scrollList2.transform.parent = parent;
-			this.scrollList2.transform.localPosition = vector31;
-			this.scrollList2.transform.localScale = vector3;
+			this.scrollList2.transform.localPosition = position;
+			this.scrollList2.transform.localScale = scale;
 			for (int i = 0; i < this.scrollList2.buttons.Count; i++)
 			{
-				CoinButton component = this.scrollList2.buttons[i].GetComponent<CoinButton>();
-				if (component.type == CoinButton.CoinType.Coins)
+				CoinButton coinButton = this.scrollList2.buttons[i].GetComponent<CoinButton>();
+				if (coinButton.type == CoinButton.CoinType.Coins)
 				{
-					component.bestValue.SetActive(i == Blackboard.Instance.gameParams.bestCoinsValue);
+					coinButton.bestValue.SetActive(i == Blackboard.Instance.gameParams.bestCoinsValue);
 				}
 				else
 				{
-					component.bestValue.SetActive(i == Blackboard.Instance.gameParams.bestDiamondsValue);
+					coinButton.bestValue.SetActive(i == Blackboard.Instance.gameParams.bestDiamondsValue);
 				}
 			}
 		});
