@@ -12,21 +12,21 @@ public class CarSpecsBar : MonoBehaviour
 
 	public void Set(float _max, float _default, float _maxImprovement, int _nImprovements)
 	{
-		float num = (_maxImprovement - _default) / (float)((int)this.separators.Length - 1);
-		for (int i = 0; i < (int)this.separators.Length; i++)
+		float step = (_maxImprovement - _default) / (this.separators.Length - 1);
+		for (int i = 0; i < this.separators.Length; i++)
 		{
-			this.separators[i].transform.position = new Vector3(this.fill.transform.position.x + (_default + num * (float)i) / _max * (float)this.background.width, this.separators[i].position.y, this.separators[i].position.z);
+			this.separators[i].transform.position = new Vector3(this.fill.transform.position.x + (_default + step * i) / _max * this.background.width, this.separators[i].position.y, this.separators[i].position.z);
 		}
-		this.fill.width = (_default + num * (float)_nImprovements) / _max * (float)this.background.width;
+		this.fill.width = (_default + step * _nImprovements) / _max * this.background.width;
 	}
 
 	public void Set(float _min, float _max, int _nImprovements)
 	{
-		float num = (_max - _min) / (float)((int)this.separators.Length - 1);
-		for (int i = 0; i < (int)this.separators.Length; i++)
+		float step = (_max - _min) / (this.separators.Length - 1);
+		for (int i = 0; i < this.separators.Length; i++)
 		{
-			this.separators[i].transform.position = new Vector3(this.fill.transform.position.x + (_min + num * (float)i) * (float)this.background.width, this.separators[i].position.y, this.separators[i].position.z);
+			this.separators[i].transform.position = new Vector3(this.fill.transform.position.x + (_min + step * i) * this.background.width, this.separators[i].position.y, this.separators[i].position.z);
 		}
-		this.fill.width = (_min + num * (float)_nImprovements) * (float)this.background.width;
+		this.fill.width = (_min + step * _nImprovements) * this.background.width;
 	}
 }
