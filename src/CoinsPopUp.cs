@@ -107,10 +107,9 @@ public class CoinsPopUp : TRN2PopUp
 
 	private void Start()
 	{
-		CoinsPopUp.CoinsPkg[] coinsPkgArray = this.coins;
-		for (int i = 0; i < (int)coinsPkgArray.Length; i++)
+		for (int i = 0; i < this.coins.Length; i++)
 		{
-			coinsPkgArray[i].Set();
+			this.coins[i].Set();
 		}
 		this.developNode.SetActive(Debug.isDebugBuild);
 	}
@@ -134,7 +133,7 @@ public class CoinsPopUp : TRN2PopUp
 
 		public void Set()
 		{
-			this.coinsTxt.SetText(string.Concat(new object[] { string.Empty, this.coins, " ", LocalizationManager.getInstance().GetText("Coins") }));
+			this.coinsTxt.SetText(string.Empty + this.coins + " " + LocalizationManager.getInstance().GetText("Coins"));
 			this.priceTxt.SetText("--");
 			StoreManager.GetProductInfo(this.id, (string _id, IStore.PublicProductInfo _info) => {
 				if (this.priceTxt != null)
