@@ -83,9 +83,6 @@ public class Blackboard : MonoBehaviour {
 			public float hardPathOffset;
 			public float minHandicap = -0.3f;
 			public float maxHandicap = 0.3f;
-
-			public HandicapSettings() {
-			}
 		}
 
 		public int circuitIdx;

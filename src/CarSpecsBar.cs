@@ -6,10 +6,6 @@ public class CarSpecsBar : MonoBehaviour
 	public exSpriteBorder fill;
 	public Transform[] separators;
 
-	public CarSpecsBar()
-	{
-	}
-
 	public void Set(float _max, float _default, float _maxImprovement, int _nImprovements)
 	{
 		float step = (_maxImprovement - _default) / (this.separators.Length - 1);

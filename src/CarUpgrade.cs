@@ -5,8 +5,4 @@ public class CarUpgrade : MonoBehaviour
 	public Camera cam3d;
 
 	public Transform carPivot;
-
-	public CarUpgrade()
-	{
-	}
 }

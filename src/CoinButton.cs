@@ -22,10 +22,6 @@ public class CoinButton : MonoBehaviour
 
 	public BoundingBoxButton freeButton;
 
-	public CoinButton()
-	{
-	}
-
 	private void Awake()
 	{
 		this.coins = Blackboard.Instance.gameParams.getPackQuantity(this.id);

@@ -6,10 +6,6 @@ public class Coins : MonoBehaviour
 
 	public GameObject coinsPopUp;
 
-	public Coins()
-	{
-	}
-
 	private void OnButtonTouch(BoundingBoxButton _button)
 	{
 		UnityEngine.Object.Instantiate(this.coinsPopUp);

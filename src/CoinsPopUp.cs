@@ -19,10 +19,6 @@ public class CoinsPopUp : TRN2PopUp
 
 	public BoundingBoxButton GetFreeButton;
 
-	public CoinsPopUp()
-	{
-	}
-
 	public override void OnEnterIdleState()
 	{
 		this.okButton.onTouch += new BoundingBoxButton.TouchHandler(this.OnButtonTouch);
@@ -126,10 +122,6 @@ public class CoinsPopUp : TRN2PopUp
 		public BravoText priceTxt;
 
 		public CoinType type;
-
-		public CoinsPkg()
-		{
-		}
 
 		public void Set()
 		{

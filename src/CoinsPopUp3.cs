@@ -6,10 +6,6 @@ public class CoinsPopUp3 : TRN2PopUp
 
 	public ScrollList2 scrollList2;
 
-	public CoinsPopUp3()
-	{
-	}
-
 	public void Dismiss()
 	{
 		base.fsm.ChangeState(base.stateOut);
