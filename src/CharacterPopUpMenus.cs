@@ -173,17 +173,17 @@ public class CharacterPopUpMenuOKCancel : CharacterPopUpMenu
 	
 	public override void OnEnterIdleState()
 	{
-		okButton.onTouch += OnOkClicked;
-		cancelButton.onTouch += OnOkClicked;
+		okButton.onTouch += OnButtonClicked;
+		cancelButton.onTouch += OnButtonClicked;
 	}
 	
 	public override void OnExitIdleState()
 	{
-		okButton.onTouch -= OnOkClicked;
-		cancelButton.onTouch -= OnOkClicked;
+		okButton.onTouch -= OnButtonClicked;
+		cancelButton.onTouch -= OnButtonClicked;
 	}
 	
-	private void OnOkClicked(BoundingBoxButton _button)
+	private void OnButtonClicked(BoundingBoxButton _button)
 	{
 		if(_button == okButton)
 		{
@@ -254,17 +254,17 @@ public class CharacterPopUpSpec : CharacterPopUpMenu
 	
 	public override void OnEnterIdleState()
 	{
-		okButton.onTouch += OnOkClicked;
-		cancelButton.onTouch += OnOkClicked;
+		okButton.onTouch += OnButtonClicked;
+		cancelButton.onTouch += OnButtonClicked;
 	}
 	
 	public override void OnExitIdleState()
 	{
-		okButton.onTouch -= OnOkClicked;
-		cancelButton.onTouch -= OnOkClicked;
+		okButton.onTouch -= OnButtonClicked;
+		cancelButton.onTouch -= OnButtonClicked;
 	}
 	
-	private void OnOkClicked(BoundingBoxButton _button)
+	private void OnButtonClicked(BoundingBoxButton _button)
 	{
 		if(_button == okButton)
 		{
