@@ -56,11 +56,11 @@ public class GachaPopUp : TRN2PopUp
 		if (_part != null)
 		{
 			TRN2Utils.ChangeLayerRecursively(_part.gameObject, LayerMask.NameToLayer("InfoPopUp"));
-			Vector3 _localScale = _part.localScale;
+			Vector3 localScale = _part.localScale;
 			_part.parent = gpp.pivot;
 			_part.localPosition = Vector3.zero;
 			_part.localRotation = Quaternion.identity;
-			_part.localScale = _localScale;
+			_part.localScale = localScale;
 		}
 
 		return gpp;
