@@ -16,8 +16,8 @@ public class MenuCameraController : UIControl
 	{
 		Vector2 delta;
 		
-		delta.x = (float)InputHandler.Touches[0].deltaPosition.x / Screen.width * k * Time.deltaTime;
-		delta.y = -(float)InputHandler.Touches[0].deltaPosition.y / Screen.height * k * Time.deltaTime;
+		delta.x = InputHandler.Touches[0].deltaPosition.x / Screen.width * k * Time.deltaTime;
+		delta.y = -InputHandler.Touches[0].deltaPosition.y / Screen.height * k * Time.deltaTime;
 		menuCamera.AddSpeed(delta);
 		
 		if (!moved)
