@@ -239,10 +239,7 @@ public class MenuState2 : MonoBehaviour
 		};
 		TRN2PopUp.OnPopUpDismissed onNo = () => {};
 
-		var c = CharacterPopUp.Character.Mechanic;
-		var t = "SURE_TO_DELETE_MATCH";
-
-		CharacterPopUp.ShowCharacterPopUpOKCancel(c, t, "MNU_BTN_OK", "OPTION_CANCEL", onYes, onNo);	
+		CharacterPopUp.ShowCharacterPopUpOKCancel(CharacterPopUp.Character.Mechanic, "SURE_TO_DELETE_MATCH", "MNU_BTN_OK", "OPTION_CANCEL", onYes, onNo);	
 	}
 	
 	public void GoToShop (Blackboard.ScenarioType _category, string _selectedPart, int _partIdx)
@@ -289,7 +286,6 @@ public class MenuState2 : MonoBehaviour
 	
 	public void OnNewPartsAvailable ()
 	{
-        int char_idx = 0;
 		string message = "MESSAGE_PIECE_SUGGESTION";
 		string btn1    = "MNU_BTN_WORKSHOP";
 		string btn2    = "GACHA_SEE_LATER";
@@ -300,7 +296,7 @@ public class MenuState2 : MonoBehaviour
 			fsm.ChangeState(stateWorkshop);
 		};
 		TRN2PopUp.OnPopUpDismissed callback2 = () => {};
-        CharacterPopUp.ShowCharacterPopUpOKCancel((CharacterPopUp.Character)char_idx, message, btn1, btn2, callback1, callback2);
+        CharacterPopUp.ShowCharacterPopUpOKCancel(CharacterPopUp.Character.Mechanic, message, btn1, btn2, callback1, callback2);
 
 	}
 
