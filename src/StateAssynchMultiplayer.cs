@@ -331,11 +331,11 @@ public class StateAssynchMultiplayer : MainMenuState
 						    CharacterPopUp.Character.Mechanic, "MESSAGE_HARD_RACE", "OPTION_IMPROVE", "OPTION_RACE", "OPTION_CANCEL", 
 						    delegate(){
 									string pieceName;
-									int price;
-									TRN2Utils.GetBestNextPiece( category, out pieceName, out price );
-									if( price != -1 )
+									int pieceIdx;
+									TRN2Utils.GetBestNextPiece( category, out pieceName, out pieceIdx );
+									if( pieceIdx != -1 )
 									{
-										owner.GoToShop( category, pieceName, price );
+										owner.GoToShop( category, pieceName, pieceIdx );
 									}
 									else 
 									{

@@ -114,9 +114,9 @@ public class StateCareer : MainMenuState
         Blackboard.RaceConfig.CPUSettings carSpecs = TRN2Utils.GetCarSpecs(currentRaceCategory);
 
         CharacterPopUp.ShowCharacterSpecPopUp(CharacterPopUp.Character.Mechanic, string.Empty, spec, carSpecs, cpuWarningSettings, () => {
-		    string part; int level;
-            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out level);
-            owner.GoToShop(currentRaceCategory, part, level);
+		    string part; int partIdx;
+            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out partIdx);
+            owner.GoToShop(currentRaceCategory, part, partIdx);
 		}, () => {});
 	}
 
@@ -406,9 +406,9 @@ public class StateCareer : MainMenuState
                     if (!raceSet.cpuSettings.LessEqual(playerCarSpecs))
                     {
                         CharacterPopUp.ShowCharacterPopUp3Buttons(CharacterPopUp.Character.Mechanic, "MESSAGE_HARD_RACE_LADDER", "OPTION_IMPROVE", "OPTION_RACE", "OPTION_CANCEL", () => {
-                            string part; int level;
-                            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out level);
-                            owner.GoToShop(currentRaceCategory, part, level);
+                            string part; int partIdx;
+                            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out partIdx);
+                            owner.GoToShop(currentRaceCategory, part, partIdx);
                         }, () => {
                             Blackboard.Instance.gasMeter.Consume();
 
@@ -441,9 +441,9 @@ public class StateCareer : MainMenuState
                     if (!raceSet.cpuSettings.LessEqual(playerCarSpecs) && !skipHardRaceWarning)
                     {
                         CharacterPopUp.ShowCharacterPopUp3Buttons(CharacterPopUp.Character.Mechanic, "MESSAGE_HARD_RACE", "OPTION_IMPROVE", "OPTION_RACE", "OPTION_CANCEL", () => {
-                            string part; int level;
-                            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out level);
-                            owner.GoToShop(currentRaceCategory, part, level);
+                            string part; int partIdx;
+                            TRN2Utils.GetBestNextPiece(currentRaceCategory, out part, out partIdx);
+                            owner.GoToShop(currentRaceCategory, part, partIdx);
                         }, () => {
                             Blackboard.Instance.gasMeter.Consume();
 
