@@ -478,7 +478,7 @@ public class StateWorkshopParts : MainMenuState
 			{
 				int idx = (int)_selectedCar.category;
 				shadows[idx].GetComponent<FlashColorEffect>().Set(TRN2Utils.neonColorsArray[_selectedCar.neon]);
-				if(idx == 2) //si es un boat
+				if(idx == (int)Blackboard.ScenarioType.WATER) //si es un boat
 					boatSupportShadow.GetComponent<FlashColorEffect>().Set(TRN2Utils.neonColorsArray[_selectedCar.neon]);
 			}
 			
