@@ -71,9 +71,9 @@ public class MatchInfoPopUp : TRN2PopUp
 		CreateCar(playerPivot, _category, Blackboard.Instance.saveGame.selectedPart.GetParts(_category));
 
 		int opponentIdx = TRN2Utils.GetAssynchOpponentIdx();
-		GhostData game = GhostData.LoadFromBase64String(rd.GetGhost(opponentIdx));
+		GhostData ghost = GhostData.LoadFromBase64String(rd.GetGhost(opponentIdx));
 
-		CreateCar(opponentPivot, _category, game.carData);
+		CreateCar(opponentPivot, _category, ghost.carData);
 
 		_match.GetPlayer(opponentIdx).user.GetUserName(delegate(string _str)
 		{
@@ -81,7 +81,7 @@ public class MatchInfoPopUp : TRN2PopUp
 		});
 
 		_playerSpecs = TRN2Utils.GetCarSpecs(_category, Blackboard.Instance.saveGame.selectedPart.GetParts(_category));
-		_opponentSpecs = TRN2Utils.GetCarSpecs(_category, game.carData);
+		_opponentSpecs = TRN2Utils.GetCarSpecs(_category, ghost.carData);
 
 		Blackboard.RaceConfig.CPUSettings playerSpecs = _playerSpecs;
 		Blackboard.RaceConfig.CPUSettings opponentSpecs = _opponentSpecs;
@@ -101,9 +101,9 @@ public class MatchInfoPopUp : TRN2PopUp
 
 	public static MatchInfoPopUp ShowMatchInfoPopUp(Match _match, OnPopUpDismissed _onOkClicked, OnPopUpDismissed _onCancelClicked, out Blackboard.ScenarioType _category, out Blackboard.RaceConfig.CPUSettings _playerSpecs, out Blackboard.RaceConfig.CPUSettings _opponentSpecs)
     {
-		MatchInfoPopUp gpp = ((GameObject)Instantiate(Blackboard.Instance.matchInfoPopUp)).GetComponent<MatchInfoPopUp>();
-        gpp.Set(_match, new OnPopUpDismissed[2] { _onOkClicked, _onCancelClicked }, out _category, out _playerSpecs, out _opponentSpecs);
-        return gpp;
+		MatchInfoPopUp popUp = ((GameObject)Instantiate(Blackboard.Instance.matchInfoPopUp)).GetComponent<MatchInfoPopUp>();
+        popUp.Set(_match, new OnPopUpDismissed[2] { _onOkClicked, _onCancelClicked }, out _category, out _playerSpecs, out _opponentSpecs);
+        return popUp;
     }
 
 	private void Update()
