@@ -64,13 +64,13 @@ public class Splash : MonoBehaviour {
   private void UpdateVersion<T>(string _data, string _url, ref string _saveGameURL, string _path, ref T _ref){
     Debug.Log ("New " + _path + " vesion found: " + _url);
 
-    T animDef = JsonReader.Deserialize<T>(_data);
-    if(animDef != null) {
-      DataStore.Save<T> (animDef, _path);
+    T definition = JsonReader.Deserialize<T>(_data);
+    if(definition != null) {
+      DataStore.Save<T> (definition, _path);
 
       _saveGameURL = _url;
       Blackboard.Instance.Save();
-      _ref = animDef;
+      _ref = definition;
     } else {
       Debug.LogError ("Cannot parse json");
     }
@@ -79,8 +79,8 @@ public class Splash : MonoBehaviour {
   private void CheckUpdates( string _urlKey, string _currentURL, System.Action<string, string> _onNewURLGet, System.Action _onCheckDone){
     string url = TweaksManager.GetGameConfigurationValue(_urlKey);
     if(url != _currentURL && url != null && url != string.Empty && url != "0"){
-      HTTP.Request moveSetXMLRequest = new HTTP.Request("GET", url);
-      HTTPRequest.DoRequest(moveSetXMLRequest, (HTTP.Request _r)=>{
+      HTTP.Request request = new HTTP.Request("GET", url);
+      HTTPRequest.DoRequest(request, (HTTP.Request _r)=>{
         _onNewURLGet(_r.response.Text, url);
         _onCheckDone();
       }, (int _s, int _c, string _m) => {
