@@ -241,8 +241,8 @@ public class StateWorkshopParts : MainMenuState
 
 	void SetBorderColor(int _idx)
 	{
-		exSpriteBorder tmp = owner.bottomBar.GetItem(_idx).GetComponentInChildren<exSpriteBorder>();
-		tmp.color = TRN2Utils.Color256(255, 255, 255);
+		exSpriteBorder border = owner.bottomBar.GetItem(_idx).GetComponentInChildren<exSpriteBorder>();
+		border.color = TRN2Utils.Color256(255, 255, 255);
 	}
 
 	public void SelectItem(Blackboard.ScenarioType _category, string _partName, int _idx)
