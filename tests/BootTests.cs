@@ -31,60 +31,60 @@ public class BootTests
 	[Fact]
 	public void AnUnreadableTweaksFileStillEndsTheBoot()
 	{
-		string dir = TestGame.Fresh();
-		Environment.SetEnvironmentVariable("TRN2_tweaksFile", Path.Combine(dir, "missing.json"));
-		try
-		{
+		WithTweaks(null, _dir => {
 			Assert.Equal("track_F1_03", TestGame.Boot());
 			Assert.Equal(new GameParams().fuelCells, Blackboard.Instance.gameParams.fuelCells);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("TRN2_tweaksFile", null);
-		}
+		});
 	}
 
 	[Fact]
 	public void ATweakThatIsNotANumberKeepsTheDefault()
 	{
-		string dir = TestGame.Fresh();
-		string file = Path.Combine(dir, "tweaks.json");
-		File.WriteAllText(file, "{ \"fuelCells\": \"many\", \"multiplayerFuelCells\": \"7\", \"gachaRewardSequence\": [\"2\", \"x\", \"4\"] }");
-		Environment.SetEnvironmentVariable("TRN2_tweaksFile", file);
-		try
-		{
+		WithTweaks("{ \"fuelCells\": \"many\", \"multiplayerFuelCells\": \"7\", \"gachaRewardSequence\": [\"2\", \"x\", \"4\"] }", _dir => {
 			TestGame.Boot();
-			GameParams saved = DataStore.Load<GameParams>(dir + "/gameParams.json");
+			GameParams saved = DataStore.Load<GameParams>(_dir + "/gameParams.json");
 			Assert.Equal(new GameParams().fuelCells, saved.fuelCells);
 			Assert.Equal(7, saved.multiplayerFuelCells);
 			Assert.Equal(new[] { 2, 0, 4 }, saved.gachaRewardSequence);
-		}
-		finally
-		{
-			Environment.SetEnvironmentVariable("TRN2_tweaksFile", null);
-		}
+		});
 	}
 
 	[Fact]
 	public void AStartTimeOfOnlyAnHourAndDecimalPointTweaksReadTheSameOnADeviceWithDecimalCommas()
 	{
+		WithTweaks("{ \"dailyRacesStartTime\": \"18\", \"inGameRewardNitroChainMult\": \"2.5\" }", _dir => {
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				Assert.Equal("track_F1_03", TestGame.Boot());
+				GameParams saved = DataStore.Load<GameParams>(_dir + "/gameParams.json");
+				Assert.Equal(18, saved.dailyRacesStartTimeHour);
+				Assert.Equal(0, saved.dailyRacesStartTimeMinutes);
+				Assert.Equal(2.5f, saved.inGameRewards.nitroChainMult);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
+		});
+	}
+
+	// Runs _test on a fresh game whose tweaks setting names a file holding _json (a missing file where _json is null),
+	// then puts the setting back.
+	static void WithTweaks(string _json, Action<string> _test)
+	{
 		string dir = TestGame.Fresh();
-		string file = Path.Combine(dir, "tweaks.json");
-		File.WriteAllText(file, "{ \"dailyRacesStartTime\": \"18\", \"inGameRewardNitroChainMult\": \"2.5\" }");
+		string file = Path.Combine(dir, _json == null ? "missing.json" : "tweaks.json");
+		if (_json != null)
+			File.WriteAllText(file, _json);
 		Environment.SetEnvironmentVariable("TRN2_tweaksFile", file);
-		CultureInfo culture = CultureInfo.CurrentCulture;
-		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try
 		{
-			Assert.Equal("track_F1_03", TestGame.Boot());
-			GameParams saved = DataStore.Load<GameParams>(dir + "/gameParams.json");
-			Assert.Equal(18, saved.dailyRacesStartTimeHour);
-			Assert.Equal(0, saved.dailyRacesStartTimeMinutes);
-			Assert.Equal(2.5f, saved.inGameRewards.nitroChainMult);
+			_test(dir);
 		}
 		finally
 		{
-			CultureInfo.CurrentCulture = culture;
 			Environment.SetEnvironmentVariable("TRN2_tweaksFile", null);
 		}
 	}
